@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class BusBrakeLight : MonoBehaviour
+{
+TexturePlane plane;
+float lastSpeed;
+Car car;
+void Start()
+{
+	plane = GetComponent<TexturePlane>();
+	car = Bus.GetInstance().GetComponent<Car>();
+}
+void Update()
+{
+	// The light shows on any frame whose max speed dropped since the last one, not on actual
+	// deceleration.
+	if(car.maxSpeed < lastSpeed)
+	{
+		plane.color.a = 1;
+	}
+	else
+	{
+		plane.color.a = 0;
+	}
+	 	
+	lastSpeed = car.maxSpeed;	
+}
+}

@@ -1,0 +1,71 @@
+using System.Runtime;
+using UnityEngine;
+
+public class ColliderHelper
+{
+	public ColliderHelper () 
+	{	
+	}
+	
+	/// <summary>
+	/// Adds a copy of a box, sphere or capsule collider to target. Any other collider type is
+	/// ignored without error.
+	/// </summary>
+	public static void CopyColliderTo( Collider source, GameObject target )
+	{		
+		if( source is BoxCollider )
+		{
+			// The cast gives a typed argument, which selects the private overload instead of this
+			// method.
+			CopyColliderTo( source as BoxCollider, target );
+		}
+		else if ( source is SphereCollider )
+		{
+			CopyColliderTo( source as SphereCollider, target );
+		}
+		else if ( source is CapsuleCollider )
+		{
+			CopyColliderTo( source as CapsuleCollider, target );
+		}		
+	}
+	
+	private static void CopyColliderTo( BoxCollider collider, GameObject target )
+	{
+		BoxCollider box = target.AddComponent<BoxCollider>();
+		
+		box.center = collider.center;
+		// Extents are half the size, so setting them reproduces the source size.
+		box.extents = collider.extents;
+		
+		// Only shape, material, enabled state and trigger flag are copied.
+		box.sharedMaterial = collider.sharedMaterial;
+		box.enabled = collider.enabled;
+		box.isTrigger = collider.isTrigger;
+	}
+	
+	private static void CopyColliderTo( SphereCollider collider, GameObject target )
+	{
+		SphereCollider box = target.AddComponent<SphereCollider>();
+
+		box.center = collider.center;
+		box.radius = collider.radius;
+
+		box.sharedMaterial = collider.sharedMaterial;
+		box.enabled = collider.enabled;
+		box.isTrigger = collider.isTrigger;
+	}
+	
+	private static void CopyColliderTo( CapsuleCollider collider, GameObject target )
+	{
+		CapsuleCollider box = target.AddComponent<CapsuleCollider>();
+
+		box.center = collider.center;
+		box.direction = collider.direction;
+		box.height = collider.height;
+		box.radius = collider.radius;
+
+		box.sharedMaterial = collider.sharedMaterial;
+		box.enabled = collider.enabled;
+		box.isTrigger = collider.isTrigger;
+	}
+}

@@ -1,0 +1,55 @@
+using UnityEngine;
+using System.Collections;
+
+/// <summary>
+/// Inflates the tire in steps by playing segments of the "bus_rise" clip.
+/// </summary>
+public class FlatTire : DispatchingMonoBehaviour
+{
+	AnimationState animState;
+	Animation animation;
+	private float currentTime = 0f;
+	
+    void Start()
+	{
+		Minigame2Game game = UnityObjectHelper.FindObjectByType<Minigame2Game>();
+		animation = game.GetComponentInChildren<Animation>();
+		animState = animation["bus_rise"];
+	}
+	
+    void Update()
+	{
+		
+    }
+	
+	// called by Pump.cs
+	public bool Inflate(float fraction)
+	{
+		// Fraction is clamped to [0,1] for the duration, e.g. a 2 s clip with fraction 0.25 plays
+		// 0.5 s.
+		float duration = animState.clip.length * Mathf.Clamp01(fraction);
+		StartCoroutine("InflateCoroutine",duration);
+		
+		// The unclamped fraction is used here. Returning true tells the pump to stop.
+		if (animState.normalizedTime + fraction >= 1)
+			// Stop pump usage
+			return true;
+		else
+			// Pump again
+			return false;
+	}
+	
+	IEnumerator InflateCoroutine(float time)
+	{
+		animState.time = currentTime;
+		animation.Play("bus_rise");	
+		yield return new WaitForSeconds(time);
+		currentTime += time;
+		animation.Stop();
+		
+		// Exact float equality, so TireRepaired is sent only if the summed durations land exactly
+		// on the clip length.
+		if(currentTime == animState.clip.length)
+			DispatchMessage("TireRepaired");
+	}
+}
