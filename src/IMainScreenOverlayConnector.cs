@@ -1,15 +1,7 @@
 /// <summary>
-/// What the main screen overlay and the parents page ask of the game: its settings and the
-/// parents page's opening and closing.
+/// What the main screen overlay asks of the game: whether the promotion is shown.
 /// </summary>
 public interface IMainScreenOverlayConnector
 {
 	bool GetShowPromotion();
-	bool GetSoundEnabled();
-	bool GetMusicEnabled();
-	void SetShowPromotion(bool on);
-	void SetSoundEnabled(bool on);
-	void SetMusicEnabled(bool on);
-	void CloseParentsPage();
-	void OpenParentsPage();
 }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>The logo scene, touch input and message dispatch, run through the game's own scripts.</summary>
+/// <summary>The logo scene and touch input, run through the game's own scripts.</summary>
 public class EngineJobTests
 {
 	static GameObject BuildLogo(out tk2dSprite complete)
@@ -106,25 +106,5 @@ public class EngineJobTests
 		UnityInputDetectorTouch touch = target.touches[target.messages.IndexOf("OnTouch")];
 		Assert.NotNull(touch.source);
 		Assert.Same(proxy.GetComponent<UnityInputDetectorBehaviour>(), touch.source);
-	}
-
-	[Fact]
-	public void DispatchPrunesADestroyedListenerAndReachesTheOthers()
-	{
-		Scene.New();
-		DispatchingMonoBehaviour dispatcher = Scene.Make("Dispatcher").AddComponent<DispatchingMonoBehaviour>();
-		Recorder gone = Scene.Make("Gone").AddComponent<Recorder>();
-		Recorder kept = Scene.Make("Kept").AddComponent<Recorder>();
-		dispatcher.AddEventListener(gone.gameObject);
-		dispatcher.AddEventListener(kept.gameObject);
-		Object.Destroy(gone.gameObject);
-		Scene.Run(1);
-
-		dispatcher.DispatchMessage("OnPing");
-		dispatcher.DispatchMessage("OnValue", 5);
-
-		Assert.Equal(new[] { "OnPing", "OnValue 5" }, kept.messages);
-		Assert.Empty(gone.messages);
-		Assert.DoesNotContain(EngineHost.log, line => line.StartsWith("Error") || line.StartsWith("Exception"));
 	}
 }

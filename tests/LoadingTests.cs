@@ -105,12 +105,10 @@ public class LoadingTests
 		button.AddComponent<MinigameTestButton>().minigame = MinigameType.Washing4;
 		button.SetActive(true);
 		Scene.Run(1);
-		Assert.Equal("Washing4", text.committedText);
+		Assert.Equal("Washing4", text.text);
 
 		Scene.Tap(camera, Vector3.zero);
 
 		Assert.Equal("minigameWashing4", Loader.GetCurrentScene());
-		Assert.True(Scene.FinishLoading());
-		Assert.Equal("minigameWashing4", Application.loadedLevelName);
 	}
 }

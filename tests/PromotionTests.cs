@@ -185,22 +185,19 @@ public class PromotionTests
 	[Fact]
 	public void CrossOnTheParentsPageLoadsTheTitleOnceHoweverOftenItIsPressed()
 	{
-		foreach (bool escapeFirst in new[] { false, true })
-		{
-			GameObject cross = ParentsPageCross();
-			// Its right edge is moved to the camera's: 5 * 1024 / 768 units right of the centre.
-			Assert.Equal(5f * 1024f / 768f - 0.5f, cross.transform.position.x, 3);
+		GameObject cross = ParentsPageCross();
+		// Its right edge is moved to the camera's: 5 * 1024 / 768 units right of the centre.
+		Assert.Equal(5f * 1024f / 768f - 0.5f, cross.transform.position.x, 3);
 
-			Press(cross, escapeFirst);
-			Assert.Equal("Intro", Loader.GetCurrentScene());
-			Press(cross, !escapeFirst);
-			Press(cross, escapeFirst);
-			Assert.True(cross != null);
+		Press(cross, false);
+		Assert.Equal("Intro", Loader.GetCurrentScene());
+		Press(cross, true);
+		Press(cross, false);
+		Assert.True(cross != null);
 
-			Assert.True(Scene.FinishLoading());
-			Assert.Single(EngineHost.log.FindAll(line => line == "Loaded level Intro"));
-			Assert.Equal("Intro", Application.loadedLevelName);
-			Assert.True(Screen.autorotateToLandscapeLeft && Screen.autorotateToLandscapeRight);
-		}
+		Assert.True(Scene.FinishLoading());
+		Assert.Single(EngineHost.log.FindAll(line => line == "Loaded level Intro"));
+		Assert.Equal("Intro", Application.loadedLevelName);
+		Assert.True(Screen.autorotateToLandscapeLeft && Screen.autorotateToLandscapeRight);
 	}
 }

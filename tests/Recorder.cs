@@ -18,6 +18,4 @@ public class Recorder : MonoBehaviour
 	void OnTouchAndRelease(UnityInputDetectorTouch t) { Note("OnTouchAndRelease", t); }
 	void OnTouchAnywhere(UnityInputDetectorTouch t) { Note("OnTouchAnywhere", t); }
 	void OnTouchReleaseAnywhere(UnityInputDetectorTouch t) { Note("OnTouchReleaseAnywhere", t); }
-	void OnPing() { messages.Add("OnPing"); }
-	void OnValue(object value) { messages.Add("OnValue " + value); }
 }

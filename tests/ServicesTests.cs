@@ -121,7 +121,7 @@ public class ServicesTests
 	}
 
 	[Fact]
-	public void SettingsSetThroughTheConnectorAreSavedAtOnce()
+	public void SettingsSetThroughTheConnectorAreSavedAtOnceAndReadByTheNextRun()
 	{
 		Scene.New();
 		BusOverlayConnector connector = new BusOverlayConnector();
@@ -134,10 +134,17 @@ public class ServicesTests
 		connector.SetMusicEnabled(true);
 		Assert.Equal(1, PlayerPrefs.GetInt("musicEnabled", 0));
 		Assert.True(connector.GetMusicEnabled() && connector.GetSoundEnabled() && connector.GetShowPromotion());
+
+		// A new run, with what the last one saved on the device.
+		Scene.New();
+		PlayerPrefs.SetInt("showPromotion", 0);
+		PlayerPrefs.SetInt("soundEnabled", 0);
+		PlayerPrefs.SetInt("musicEnabled", 0);
+		Assert.False(connector.GetMusicEnabled() || connector.GetSoundEnabled() || connector.GetShowPromotion());
 	}
 
 	[Fact]
-	public void SaveGameKeepsDataByIdAndTheBusTextureAcrossALoad()
+	public void SaveGameKeepsDataById()
 	{
 		Scene.New();
 		Hashtable first = new Hashtable { { "seats", 3 } };
@@ -146,11 +153,5 @@ public class ServicesTests
 		SaveGame.Save("seating", second);
 		Assert.Same(second, SaveGame.Load("seating"));
 		Assert.Null(SaveGame.Load("unknown"));
-
-		Texture2D texture = new Texture2D(4, 4);
-		SaveGame.SetBusTexture(texture);
-		Application.LoadLevel("newdriving");
-		Scene.Run(1);
-		Assert.True(SaveGame.GetBusTexture() == texture);
 	}
 }

@@ -183,8 +183,10 @@ public class TitleTests
 
 		Scene.Tap(camera, overlay.transform.Find("parentsbutton").position);
 		Assert.True(lockWindow.gameObject.activeSelf);
-		Assert.Equal("For parents", lockWindow.Find("title").GetComponent<tk2dTextMesh>().committedText);
+		Assert.Equal("For parents", lockWindow.Find("title").GetComponent<tk2dTextMesh>().text);
 		HoldLock(1f);
+		Scene.Tap(camera, lockWindow.Find("lock").position);
+		Scene.Run(3.1f);
 		Assert.True(lockWindow.gameObject.activeSelf);
 		Assert.False(Loader.IsLoading());
 		Assert.False(promotionScene.animation.isPlaying);
@@ -228,7 +230,7 @@ public class TitleTests
 		Scene.Run(2);
 		Assert.True(screen.IsLoaded() && image.enabled);
 		Assert.Same(data.GetPromotionalTexture(), image.sharedMaterial.mainTexture);
-		Assert.Equal("Mehr Apps", screen.transform.Find("text").GetComponent<tk2dTextMesh>().committedText);
+		Assert.Equal("Mehr Apps", screen.transform.Find("text").GetComponent<tk2dTextMesh>().text);
 	}
 
 	[Fact]

@@ -1,6 +1,5 @@
 // Stand-in for the Vectrosity plug-in, written from the game's callers (VectrosityLineDrawer): a
-// VectorLine holds its points, material, width, colours and texture scale; Vector "draws" a line by
-// keeping the points it was last drawn with. Nothing is rendered.
+// VectorLine holds its points, material, width, colours and texture scale. Nothing is rendered.
 using UnityEngine;
 
 public enum LineType
@@ -24,7 +23,6 @@ public class VectorLine
 	public float textureScale = 1f;
 
 	Color[] colors;
-	Vector3[] drawn;
 
 	public VectorLine(string name, Vector3[] points, Material material, float width, LineType lineType, Joins joins)
 	{
@@ -48,22 +46,13 @@ public class VectorLine
 	{
 		points = newPoints;
 	}
-
-	internal void Draw()
-	{
-		drawn = points == null ? new Vector3[0] : (Vector3[])points.Clone();
-	}
 }
 
 public static class Vector
 {
-	/// <summary>Draws the line in the world with its current points.</summary>
+	/// <summary>Draws the line in the world with its current points: nothing is rendered.</summary>
 	public static void DrawLine3D(VectorLine line)
 	{
-		if (line != null)
-		{
-			line.Draw();
-		}
 	}
 
 	public static void SetTextureScale(VectorLine line, float textureScale)

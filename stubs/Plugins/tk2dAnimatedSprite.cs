@@ -71,11 +71,6 @@ public class tk2dAnimatedSprite : tk2dSprite
 		get { return anim != null && clipId >= 0 && clipId < anim.clips.Length ? anim.clips[clipId] : null; }
 	}
 
-	public bool isPlaying
-	{
-		get { return playing; }
-	}
-
 	/// <summary>The id of the clip with this name, or -1.</summary>
 	public int GetClipIdByName(string clipName)
 	{
@@ -98,11 +93,6 @@ public class tk2dAnimatedSprite : tk2dSprite
 		Play(clipId);
 	}
 
-	public void Play(string clipName)
-	{
-		Play(GetClipIdByName(clipName));
-	}
-
 	/// <summary>Plays the clip with this id from its first frame.</summary>
 	public void Play(int id)
 	{
@@ -115,11 +105,6 @@ public class tk2dAnimatedSprite : tk2dSprite
 		clipTime = 0f;
 		playing = true;
 		ShowFrame(0);
-	}
-
-	public void Stop()
-	{
-		playing = false;
 	}
 
 	void Update()

@@ -26,10 +26,6 @@ namespace UnityEngine
 	{
 		public float time;
 		public string functionName;
-		public string stringParameter;
-		public float floatParameter;
-		public int intParameter;
-		public Object objectReferenceParameter;
 	}
 
 	public sealed class AnimationClip : Object
@@ -164,12 +160,6 @@ namespace UnityEngine
 			return s != null && Play(s.name, PlayMode.StopSameLayer);
 		}
 
-		public bool Play(PlayMode mode)
-		{
-			AnimationState s = DefaultState();
-			return s != null && Play(s.name, mode);
-		}
-
 		public bool Play(string animation)
 		{
 			return Play(animation, PlayMode.StopSameLayer);
@@ -195,11 +185,6 @@ namespace UnityEngine
 			s.weight = 1f;
 			s.fadeLeft = -1f;
 			return true;
-		}
-
-		public void CrossFade(string animation)
-		{
-			CrossFade(animation, 0.3f, PlayMode.StopSameLayer);
 		}
 
 		public void CrossFade(string animation, float fadeLength)
@@ -275,15 +260,6 @@ namespace UnityEngine
 		public void Rewind()
 		{
 			foreach (AnimationState s in states)
-			{
-				s.time = 0f;
-			}
-		}
-
-		public void Rewind(string name)
-		{
-			AnimationState s = this[name];
-			if (s != null)
 			{
 				s.time = 0f;
 			}

@@ -20,14 +20,12 @@ namespace UnityEngine
 			internal MonoBehaviour owner;
 			internal string methodName;
 			internal float due;
-			internal float repeat;
 
-			internal Invocation(MonoBehaviour owner, string methodName, float delay, float repeat)
+			internal Invocation(MonoBehaviour owner, string methodName, float delay)
 			{
 				this.owner = owner;
 				this.methodName = methodName;
 				this.due = Time.time + delay;
-				this.repeat = repeat;
 			}
 		}
 
@@ -314,14 +312,7 @@ namespace UnityEngine
 						{
 							continue;
 						}
-						if (i.repeat > 0f)
-						{
-							i.due += i.repeat;
-						}
-						else
-						{
-							mb.invocations.Remove(i);
-						}
+						mb.invocations.Remove(i);
 						Messages.CallMethod(mb, i.methodName, null, false, true);
 					}
 				}

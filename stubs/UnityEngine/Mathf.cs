@@ -14,13 +14,10 @@ namespace UnityEngine
 		public static float Sin(float f) { return System.MathF.Sin(f); }
 		public static float Cos(float f) { return System.MathF.Cos(f); }
 		public static float Tan(float f) { return System.MathF.Tan(f); }
-		public static float Asin(float f) { return System.MathF.Asin(f); }
 		public static float Acos(float f) { return System.MathF.Acos(f); }
-		public static float Atan(float f) { return System.MathF.Atan(f); }
 		public static float Atan2(float y, float x) { return System.MathF.Atan2(y, x); }
 		public static float Sqrt(float f) { return System.MathF.Sqrt(f); }
 		public static float Pow(float f, float p) { return System.MathF.Pow(f, p); }
-		public static float Exp(float p) { return System.MathF.Exp(p); }
 		public static float Log(float f) { return System.MathF.Log(f); }
 		public static float Log(float f, float p) { return System.MathF.Log(f, p); }
 		public static float Abs(float f) { return System.Math.Abs(f); }
@@ -78,12 +75,6 @@ namespace UnityEngine
 		public static float Repeat(float t, float length)
 		{
 			return Clamp(t - Floor(t / length) * length, 0f, length);
-		}
-
-		public static float PingPong(float t, float length)
-		{
-			t = Repeat(t, length * 2f);
-			return length - Abs(t - length);
 		}
 
 		// Shortest difference between two angles in degrees, in -180..180.

@@ -119,16 +119,7 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void Broadcast(GameObject go, string name, object arg, bool hasArg, SendMessageOptions options)
-		{
-			Send(go, name, arg, hasArg, SendMessageOptions.DontRequireReceiver);
-			foreach (Transform child in go.transform.children.ToArray())
-			{
-				Broadcast(child.gameObject, name, arg, hasArg, SendMessageOptions.DontRequireReceiver);
-			}
-		}
-
-		/// <summary>An animation event: the receiver's parameter type picks which of the event's values it gets.</summary>
+		/// <summary>An animation event: a receiver with a parameter gets the event.</summary>
 		internal static void SendEvent(GameObject go, AnimationEvent e)
 		{
 			bool received = false;
@@ -142,14 +133,8 @@ namespace UnityEngine
 				foreach (MethodInfo m in Find(mb.GetType(), e.functionName))
 				{
 					ParameterInfo[] ps = m.GetParameters();
-					object arg = null;
-					if (ps.Length == 1)
-					{
-						Type t = ps[0].ParameterType;
-						arg = t == typeof(string) ? e.stringParameter : t == typeof(float) ? e.floatParameter : t == typeof(int) ? (object)e.intParameter : t == typeof(AnimationEvent) ? (object)e : e.objectReferenceParameter;
-					}
 					received = true;
-					Invoke(mb, m, ps.Length == 1 ? new object[] { arg } : null);
+					Invoke(mb, m, ps.Length == 1 ? new object[] { e } : null);
 					break;
 				}
 			}

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's MonoBehaviour and its yield instructions: script callbacks found
-// by name, coroutines, Invoke and InvokeRepeating, run by the engine's frame loop.
+// by name, coroutines and Invoke, run by the engine's frame loop.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -46,12 +46,7 @@ namespace UnityEngine
 
 		public void Invoke(string methodName, float time)
 		{
-			invocations.Add(new Engine.Invocation(this, methodName, time, -1f));
-		}
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			invocations.Add(new Engine.Invocation(this, methodName, time, repeatRate));
+			invocations.Add(new Engine.Invocation(this, methodName, time));
 		}
 
 		public void CancelInvoke()
@@ -72,11 +67,6 @@ namespace UnityEngine
 		public bool IsInvoking()
 		{
 			return invocations.Count > 0;
-		}
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
 		}
 
 		internal override void EngineAwake()
@@ -118,10 +108,6 @@ namespace UnityEngine
 	{
 	}
 
-	public sealed class WaitForFixedUpdate : YieldInstruction
-	{
-	}
-
 	/// <summary>A running coroutine: a stack of enumerators and what the top one waits for.</summary>
 	public sealed class Coroutine : YieldInstruction
 	{
@@ -154,10 +140,6 @@ namespace UnityEngine
 			if (waitingFor is WaitForEndOfFrame)
 			{
 				return phase == Engine.Phase.EndOfFrame;
-			}
-			if (waitingFor is WaitForFixedUpdate)
-			{
-				return phase == Engine.Phase.Fixed;
 			}
 			if (phase != Engine.Phase.Update)
 			{
@@ -221,7 +203,7 @@ namespace UnityEngine
 				{
 					waitUntil = Time.time + ((WaitForSeconds)current).seconds;
 				}
-				else if (current is WaitForEndOfFrame || current is WaitForFixedUpdate)
+				else if (current is WaitForEndOfFrame)
 				{
 					notBeforeFrame = Time.frameCount;
 				}

@@ -13,7 +13,6 @@ namespace UnityEngine
 		int id = nextId++;
 		string objectName = "";
 		internal bool destroyed;
-		internal bool destroyQueued;
 
 		public virtual string name
 		{
