@@ -27,5 +27,7 @@ public class ForParentsButton : MonoBehaviour
 
     void OnParentLockUnlocked()
     {
+        parentLock.HideWindow();
+        PandaBusLoader.LoadParentsScene();
     }
 }

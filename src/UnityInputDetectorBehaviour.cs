@@ -291,13 +291,12 @@ public class UnityInputDetectorBehaviour : MonoBehaviour
                 else if(releaseEvent)
                 {
                     // OnTouchAndRelease fires only when the press and the release land on the same
-                    // detector. Any release clears the pending press, even one that lands on
-                    // nothing.
+                    // detector. Any release clears the pending press (below), even one that lands
+                    // on nothing.
                     if(lastTouchedDetector == detector)
                     {
                         triggerExtraSend = true;
                     }
-                    lastTouchedDetector = null;
                     message = "OnTouchRelease";
                 }
                 else {
@@ -322,6 +321,10 @@ public class UnityInputDetectorBehaviour : MonoBehaviour
                     }
                 }
             }
+        }
+        if(releaseEvent)
+        {
+            lastTouchedDetector = null;
         }
 
         // All detectors with OnTouchAnywhere

@@ -85,6 +85,17 @@ public class EngineJobTests
 		target.messages.Clear();
 		Scene.Tap(camera, new Vector3(-3f, 0f, 0f));
 		Assert.Equal(new[] { "OnTouchAnywhere", "OnTouchReleaseAnywhere" }, target.messages);
+
+		// A press on the target released on nothing, then a press on nothing released on the target: no tap.
+		Vector3 on = camera.WorldToScreenPoint(Vector3.zero), off = camera.WorldToScreenPoint(new Vector3(-3f, 0f, 0f));
+		foreach (Vector3[] pair in new[] { new[] { on, off }, new[] { off, on } })
+		{
+			EngineHost.SetMouse(pair[0], true);
+			Scene.Run(1);
+			EngineHost.SetMouse(pair[1], false);
+			Scene.Run(1);
+		}
+		Assert.DoesNotContain("OnTouchAndRelease", target.messages);
 	}
 
 	[Fact]

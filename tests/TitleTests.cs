@@ -199,6 +199,24 @@ public class TitleTests
 	}
 
 	[Fact]
+	public void PassingTheGateFromTheForParentsButtonLoadsTheParentsPage()
+	{
+		Scene.New();
+		Scene.LoaderScene();
+		BuildTitle();
+		Transform button = Button("forparents", null, new Vector3(5f, -3f, 0f)).transform;
+		button.gameObject.AddComponent<ForParentsButton>();
+		Scene.Run(3.5f);
+
+		Scene.Tap(camera, button.position);
+		HoldLock(3.1f);
+
+		Assert.False(lockWindow.gameObject.activeSelf);
+		Assert.Equal("parentspage", Loader.GetCurrentScene());
+		Assert.True(Scene.FinishLoading());
+	}
+
+	[Fact]
 	public void PassingTheGateFromThePromotionScreenSlidesThePromotionIn()
 	{
 		Scene.New();
