@@ -9,12 +9,11 @@ public class LanguageManager {
 	private static List<LanguageLoadCallback> listeners;
 	private static SystemLanguage currentLanguage;
 	/// <summary>
-	/// Loading the language already marked current returns at once, so listeners are not called
-	/// again.
+	/// Loading the language already loaded returns at once, so listeners are not called again.
 	/// </summary>
 	public static void Load(SystemLanguage language)
 	{
-		if (currentLanguage == language)
+		if (lookup != null && currentLanguage == language)
 		{
 			return;
 		}

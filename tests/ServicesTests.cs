@@ -106,8 +106,11 @@ public class ServicesTests
 		LanguageManager.AddListener(listener);
 		LanguageManager.AddListener(listener);
 
+		// The first language of the list loads on a device of that language.
+		LanguageManager.Load(SystemLanguage.Afrikaans);
+		Assert.Equal("For parents", LanguageManager.GetSnippet("parentlock_title"));
 		LanguageManager.Load(SystemLanguage.Dutch);
-		Assert.Equal(1, calls);
+		Assert.Equal(2, calls);
 		Assert.Equal(SystemLanguage.Dutch, LanguageManager.GetLoadedLanguage());
 		Assert.Equal("For parents", LanguageManager.GetSnippet("parentlock_title"));
 		Assert.StartsWith("Hello, grown-up!", LanguageManager.GetSnippet("parentlock_hold"));
@@ -117,7 +120,7 @@ public class ServicesTests
 		LanguageManager.Load(SystemLanguage.English);
 		LanguageManager.Load(SystemLanguage.English);
 		LanguageManager.RemoveListener(listener);
-		Assert.Equal(2, calls);
+		Assert.Equal(3, calls);
 	}
 
 	[Fact]
