@@ -51,7 +51,7 @@ public class PaintingCanvas : DispatchingMonoBehaviour {
 	void PostInitialization(){
 		bus = GameObject.Find("3D_ani_bus");
 		// The bus shows the canvas material's texture directly, so strokes appear on it while
-		// painting.
+		// painting; ResetCanvas hands it each fresh copy the same way.
 		bus.transform.Find("3D_bus_outside").renderer.material.SetTexture("_MainTex", renderer.material.mainTexture);
 	}
 
@@ -168,6 +168,9 @@ public class PaintingCanvas : DispatchingMonoBehaviour {
 		customizedTexture = new Texture2D( origTexture.width, origTexture.height, TextureFormat.RGBA32, false );
 		customizedTexture.SetPixels32( origTexture.GetPixels32() );
 		renderer.sharedMaterial.mainTexture = customizedTexture;
+		if( bus != null ){
+			PostInitialization();
+		}
 		isEdited = false;
 	}
 }

@@ -39,10 +39,12 @@ public class PosterTearingArea : DispatchingMonoBehaviour {
 	
 	void OnTouchMoveAnywhere( UnityInputDetectorTouch touch ){
 		// A move with no source object ends tracking. More than 0.5 units from the area tears the
-		// poster; for example 0.6 tears and 0.3 releases it.
+		// poster; for example 0.6 tears and 0.3 releases it. The touch is seen at the area's depth.
 		if( fingerid != -1 && touch.source == null ){
 			fingerid = -1;
-			distanceFromInitialPosition = Vector3.Distance( transform.position, touch.position );
+			Vector3 screen = Camera.mainCamera.WorldToScreenPoint( transform.position );
+			Vector3 position = Camera.mainCamera.ScreenToWorldPoint( new Vector3( touch.position.x, touch.position.y, screen.z ) );
+			distanceFromInitialPosition = Vector3.Distance( transform.position, position );
 			if( distanceFromInitialPosition > 0.5f ){
 				DispatchMessage( "TearPaper", null );
 			}

@@ -15,13 +15,15 @@ static class Scene
 
 	/// <summary>
 	/// A new engine; the music tracks the game keeps across scenes are forgotten with the objects
-	/// that played them, and the settings read once a run, as they would be in a new run.
+	/// that played them, and the settings read once a run and the painted bus, as they would be in
+	/// a new run.
 	/// </summary>
 	public static void New()
 	{
 		EngineHost.Reset();
 		typeof(MusicManager).GetField("activeMusic", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		typeof(PersistentData).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(SaveGame).GetField("busTexture", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 	}
 
 	/// <summary>An inactive object, so that its components wake only when Activate is called.</summary>
