@@ -52,6 +52,9 @@ public class LevelBar : DispatchingMonoBehaviour {
 	
 	public void StartFilling()
 	{
+		//cancel invokation to stop gas filled
+		if (IsInvoking("DelayStopFilling"))
+			CancelInvoke("DelayStopFilling");
 		isFilling = true;
 		sound.Play();
 	}
@@ -80,10 +83,6 @@ public class LevelBar : DispatchingMonoBehaviour {
 	/// </summary>
 	private void FillingBar()
 	{
-		//cancel invokation to stop gas filled
-		if (IsInvoking("DelayStopFilling"))
-			CancelInvoke("DelayStopFilling");
-			
 		// The fraction of the tank filled this frame: with timeToFill 4 and a 0.02 s frame, the
 		// ratio is 0.005.
 		float ratio = Time.deltaTime/timeToFill;
