@@ -47,9 +47,9 @@ public class FlatTire : DispatchingMonoBehaviour
 		currentTime += time;
 		animation.Stop();
 		
-		// Exact float equality, so TireRepaired is sent only if the summed durations land exactly
-		// on the clip length.
-		if(currentTime == animState.clip.length)
+		// The summed durations reach the clip length only within float rounding, or pass it when
+		// airByPush does not divide it.
+		if(currentTime >= animState.clip.length - 0.0001f)
 			DispatchMessage("TireRepaired");
 	}
 }

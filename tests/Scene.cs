@@ -127,3 +127,23 @@ static class Scene
 		return RunUntil(() => !Loader.IsLoading() && GameObject.Find("loader") == null, 10f);
 	}
 }
+
+static class Finger
+{
+	/// <summary>
+	/// Finger 0 put down at a world point, moved in steps of one frame to another and lifted there,
+	/// as touches seen through the camera.
+	/// </summary>
+	public static void Drag(Camera camera, Vector3 from, Vector3 to, int frames = 30)
+	{
+		EngineHost.AddTouch(0, camera.WorldToScreenPoint(from), TouchPhase.Began);
+		Scene.Run(1);
+		for (int i = 1; i <= frames; i++)
+		{
+			EngineHost.AddTouch(0, camera.WorldToScreenPoint(Vector3.Lerp(from, to, i / (float)frames)), TouchPhase.Moved);
+			Scene.Run(1);
+		}
+		EngineHost.AddTouch(0, camera.WorldToScreenPoint(to), TouchPhase.Ended);
+		Scene.Run(1);
+	}
+}

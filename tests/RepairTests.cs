@@ -1,0 +1,98 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>The tire repair and engine repair minigames and the drag helpers they rest on.</summary>
+public class RepairTests
+{
+	static Animation Clips(GameObject go, params string[] names)
+	{
+		Animation animation = go.AddComponent<Animation>();
+		animation.playAutomatically = false;
+		foreach (string name in names)
+		{
+			string[] clip = name.Split(':');
+			animation.AddClip(EngineHost.AnimationClip(clip[0], float.Parse(clip[1])), clip[0]);
+		}
+		return animation;
+	}
+
+	static Camera ChildCamera(Transform parent, bool orthographic)
+	{
+		GameObject go = Scene.Make("Camera", parent);
+		go.transform.position = new Vector3(0f, 0f, -10f);
+		go.tag = "MainCamera";
+		Camera camera = go.AddComponent<Camera>();
+		camera.orthographic = orthographic;
+		return camera;
+	}
+
+	static GameObject Touchable(string name, Transform parent, Vector3 position)
+	{
+		GameObject go = Scene.Make(name, parent);
+		go.transform.position = position;
+		go.AddComponent<BoxCollider>();
+		go.AddComponent<UnityInputDetectorBehaviour>();
+		return go;
+	}
+
+	/// <summary>The tire scene: the bandage lies on the hole, the hand waits left, the pump above.</summary>
+	static Minigame2Game TireScene(float airByPush, out Camera camera)
+	{
+		GameObject root = Scene.Build("minigame2");
+		Clips(root, "paste_bandage:1", "come_to_tire:1", "pump_leave:1", "pumpup:0.5", "pump_inflate:0.5", "bus_rise:2");
+		camera = ChildCamera(root.transform, true);
+		Scene.Make("tire", root.transform).AddComponent<FlatTire>();
+		GameObject hole = Scene.Make("hole", root.transform);
+		hole.transform.position = new Vector3(2f, -1f, 0f);
+		hole.AddComponent<BoxCollider>().isTrigger = true;
+		GameObject hand = Scene.Make("hand", root.transform);
+		hand.transform.position = new Vector3(-3f, 0f, 0f);
+		Clips(hand, "come_in:1", "go_away:1");
+		hand.AddComponent<PandaHand>();
+		Scene.Make("anchor", Scene.Make("Sprite", hand.transform).transform);
+		GameObject bandage = Touchable("bandage", root.transform, hole.transform.position);
+		bandage.AddComponent<Rigidbody>().isKinematic = true;
+		bandage.AddComponent<ParticleSystem>();
+		bandage.AddComponent<Drag>();
+		bandage.AddComponent<Bandage>();
+		GameObject pump = Touchable("pump", root.transform, new Vector3(3f, 3f, 0f));
+		pump.GetComponent<Collider>().enabled = false;
+		pump.AddComponent<Pump>().airByPush = airByPush;
+		return root.AddComponent<Minigame2Game>();
+	}
+
+	[Fact]
+	public void TireRepairPastesTheBandageThenPumpsTheTireFullAndLoadsTheDrivingGame()
+	{
+		Scene.New();
+		Scene.LoaderScene();
+		Camera camera;
+		Minigame2Game game = TireScene(0.3f, out camera);
+		game.gameObject.SetActive(true);
+		Scene.Run(1);
+		Transform root = game.transform;
+		Transform bandage = root.GetComponentInChildren<Bandage>().transform;
+		Animation hand = root.Find("hand").animation;
+		Assert.Same(root.Find("hand/Sprite/anchor"), bandage.parent);
+		Assert.True(hand.IsPlaying("come_in"));
+
+		Finger.Drag(camera, bandage.position, new Vector3(2f, -1.2f, 0f));
+		Assert.Same(root, bandage.parent);
+		Assert.True(hand.IsPlaying("go_away"));
+		Assert.True(Scene.RunUntil(() => root.animation.IsPlaying("paste_bandage"), 1f));
+		Assert.Equal(new Vector3(2f, -1f, 0f), bandage.position);
+		Assert.True(Scene.RunUntil(() => root.animation.IsPlaying("come_to_tire"), 1.1f));
+		Assert.Equal(15, bandage.GetComponent<ParticleSystem>().particleCount);
+
+		Collider handle = root.Find("pump").collider;
+		int pushes = 0;
+		while (Scene.RunUntil(() => handle.enabled, 1.5f))
+		{
+			Scene.Tap(camera, handle.transform.position);
+			pushes++;
+		}
+		Assert.Equal(4, pushes);
+		Assert.True(Scene.RunUntil(() => root.animation.IsPlaying("pump_leave"), 1f));
+		Assert.True(Scene.RunUntil(() => Loader.GetCurrentScene() == "newdriving", 6f));
+	}
+}
