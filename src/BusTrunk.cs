@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Trunk lid driven by one clip: normalized time 0 is closed and 1 is open.
+/// Trunk lid driven by one clip: normalized time 0 is open and 1 is closed.
 /// </summary>
 public class BusTrunk : MonoBehaviour {
 

@@ -13,6 +13,7 @@ public class RepairTests
 			string[] clip = name.Split(':');
 			animation.AddClip(EngineHost.AnimationClip(clip[0], float.Parse(clip[1])), clip[0]);
 		}
+		animation.clip = animation.GetClip(names[0].Split(':')[0]);
 		return animation;
 	}
 
@@ -46,10 +47,10 @@ public class RepairTests
 		hole.transform.position = new Vector3(2f, -1f, 0f);
 		hole.AddComponent<BoxCollider>().isTrigger = true;
 		GameObject hand = Scene.Make("hand", root.transform);
+		Scene.Make("anchor", Scene.Make("Sprite", hand.transform).transform);
 		hand.transform.position = new Vector3(-3f, 0f, 0f);
 		Clips(hand, "come_in:1", "go_away:1");
 		hand.AddComponent<PandaHand>();
-		Scene.Make("anchor", Scene.Make("Sprite", hand.transform).transform);
 		GameObject bandage = Touchable("bandage", root.transform, hole.transform.position);
 		bandage.AddComponent<Rigidbody>().isKinematic = true;
 		bandage.AddComponent<ParticleSystem>();
@@ -94,5 +95,62 @@ public class RepairTests
 		Assert.Equal(4, pushes);
 		Assert.True(Scene.RunUntil(() => root.animation.IsPlaying("pump_leave"), 1f));
 		Assert.True(Scene.RunUntil(() => Loader.GetCurrentScene() == "newdriving", 6f));
+	}
+
+	static void PartAndSlot(Transform root, string name, Vector3 position, Vector3 slot)
+	{
+		GameObject part = Touchable(name, root, position);
+		part.layer = LayerMask.NameToLayer("EnginePart");
+		part.AddComponent<Rigidbody>().isKinematic = true;
+		part.AddComponent<PhysDrag>().distanceFromCamera = 10f;
+		GameObject position_ = Scene.Make("position_" + name, root);
+		GameObject placeholder = Scene.Make("placeholder", position_.transform);
+		position_.transform.position = slot;
+		position_.AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 12f);
+		position_.GetComponent<Collider>().isTrigger = true;
+		placeholder.AddComponent<MeshRenderer>();
+		part.AddComponent<EnginePart>().placeholder = placeholder.AddComponent<EnginePlaceholder>();
+	}
+
+	/// <summary>The engine scene: two loose parts on the drag plane z = 0, their slots on the engine at z = 5.</summary>
+	static void EngineScene()
+	{
+		GameObject root = Scene.Build("minigame3");
+		ChildCamera(root.transform, false);
+		GameObject trunk = Scene.Make("trunk", root.transform);
+		Clips(trunk, "open_close:1");
+		trunk.AddComponent<BusTrunk>();
+		Scene.Make("particleEmitter", root.transform).AddComponent<ParticleEmitter>().emit = false;
+		PartAndSlot(root.transform, "filter", new Vector3(-2f, -1f, 0f), new Vector3(2f, 1f, 5f));
+		PartAndSlot(root.transform, "battery", new Vector3(-2f, 1f, 0f), new Vector3(0f, 2f, 5f));
+		root.AddComponent<Minigame3Game>();
+		root.SetActive(true);
+	}
+
+	[Fact]
+	public void EngineRepairReloadsOnceThenEachPartDraggedToItsSlotGoesHomeAndTheTrunkClosesToTheDrivingGame()
+	{
+		Scene.New();
+		Scene.LoaderScene();
+		typeof(Minigame3Game).GetField("reload", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, true);
+		EngineHost.SetSceneBuilder("minigame3brokenengine", EngineScene);
+		EngineScene();
+		Scene.Run(2);
+		Assert.Equal(new[] { "Loaded level minigame3brokenengine" }, EngineHost.log.FindAll(l => l.StartsWith("Loaded")).ToArray());
+		Transform root = GameObject.Find("minigame3").transform;
+		Camera camera = Camera.mainCamera;
+
+		Transform filter = root.Find("filter");
+		Finger.Drag(camera, filter.position, new Vector3(2f, 1f, 0f));
+		Assert.True(Scene.RunUntil(() => filter.position == new Vector3(2f, 1f, 5f), 1f));
+		Assert.Equal(Vector3.one, filter.localScale);
+		Assert.True(Scene.RunUntil(() => root.Find("position_filter/placeholder").renderer.material.color.a == 0f, 1f));
+		Assert.False(root.Find("trunk").animation.isPlaying);
+
+		Finger.Drag(camera, root.Find("battery").position, new Vector3(0f, 2f, 0f));
+		Assert.True(Scene.RunUntil(() => root.Find("trunk").animation.IsPlaying("open_close"), 1f));
+		Assert.True(GameObject.Find("particleEmitter").particleEmitter.emit);
+		Assert.True(Scene.RunUntil(() => Loader.GetCurrentScene() == "newdriving", 5f));
+		Assert.Single(EngineHost.log.FindAll(l => l.StartsWith("Loaded level minigame3")));
 	}
 }
