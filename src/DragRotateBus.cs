@@ -28,9 +28,9 @@ public class DragRotateBus : MonoBehaviour
 		}
 		else
 		{
-			// On devices the finger id is used as an index into Input.touches, so the order of
-			// touches must match the finger ids.
-			return Input.touches[fingerId].position;
+			// On devices the finger's touch is found by its id: its index changes as other
+			// fingers lift.
+			return System.Array.Find(Input.touches, t => t.fingerId == fingerId).position;
 		}
 	}
 

@@ -168,9 +168,8 @@ public class PhysDrag : DispatchingMonoBehaviour
 	// Only for device
 	private bool DetectFingerMovement()
 	{
-		// The finger id is used as a touch index, which only holds while the touch order is
-		// unchanged.
-		Touch finger = Input.GetTouch(fingerid);
+		// The finger's touch is found by its id: its index changes as other fingers lift.
+		Touch finger = System.Array.Find(Input.touches, t => t.fingerId == fingerid);
 		
 		if(finger.phase == TouchPhase.Moved)
 		{

@@ -153,4 +153,37 @@ public class RepairTests
 		Assert.True(Scene.RunUntil(() => Loader.GetCurrentScene() == "newdriving", 5f));
 		Assert.Single(EngineHost.log.FindAll(l => l.StartsWith("Loaded level minigame3")));
 	}
+
+	[Fact]
+	public void ASecondFingerLeftAloneStillDragsAPartAndTurnsTheBus()
+	{
+		Scene.New();
+		Camera camera = ChildCamera(null, false);
+		GameObject part = Touchable("part", null, new Vector3(-2f, 0f, 0f));
+		part.AddComponent<Rigidbody>().isKinematic = true;
+		part.AddComponent<PhysDrag>().distanceFromCamera = 10f;
+		GameObject bus = Scene.Make("bus");
+		bus.transform.position = new Vector3(2f, 0f, 0f);
+		bus.AddComponent<SphereCollider>();
+		bus.AddComponent<UnityInputDetectorBehaviour>();
+		bus.AddComponent<DragRotateBus>();
+		Scene.Run(1);
+
+		System.Action<Vector3> slide = from =>
+		{
+			EngineHost.AddTouch(1, camera.WorldToScreenPoint(from), TouchPhase.Began);
+			Scene.Run(1);
+			for (int i = 1; i <= 30; i++)
+			{
+				EngineHost.AddTouch(1, camera.WorldToScreenPoint(from + Vector3.right * i / 30f), TouchPhase.Moved);
+				Scene.Run(1);
+			}
+		};
+		slide(part.transform.position);
+		Assert.InRange(part.transform.position.x, -1.1f, -0.9f);
+		EngineHost.AddTouch(1, Vector2.zero, TouchPhase.Ended);
+		Scene.Run(1);
+		slide(bus.transform.position);
+		Assert.InRange(bus.transform.eulerAngles.y, 348f, 354f);
+	}
 }
