@@ -186,4 +186,71 @@ public class RepairTests
 		slide(bus.transform.position);
 		Assert.InRange(bus.transform.eulerAngles.y, 348f, 354f);
 	}
+
+	[Fact]
+	public void PhysicDragMovesItsBodyAndDragRotateTurnsUnderTheMouse()
+	{
+		Scene.New();
+		Camera camera = Scene.Camera();
+		GameObject body = Touchable("body", null, new Vector3(-2f, 0f, 0f));
+		body.AddComponent<Rigidbody>().isKinematic = true;
+		body.AddComponent<PhysicDrag>();
+		GameObject dial = Touchable("dial", null, new Vector3(2f, 0f, 0f));
+		dial.AddComponent<DragRotate>();
+		Scene.Run(1);
+
+		// One unit right over half a second; the body follows at up to maxPower, 3 units a second.
+		for (int i = 0; i <= 30; i++)
+		{
+			EngineHost.SetMouse(camera.WorldToScreenPoint(new Vector3(-2f + i / 30f, 0f, 0f)), true);
+			Scene.Run(1);
+		}
+		Scene.Run(0.5f);
+		Assert.True(body.transform.position == new Vector3(-1f, 0f, 0f));
+		EngineHost.SetMouse(Vector3.zero, false);
+		Scene.Run(1);
+
+		// A quarter turn counter-clockwise round the dial, past its 90 degree limit.
+		for (int i = 0; i <= 40; i++)
+		{
+			float a = i * Mathf.PI / 60f;
+			EngineHost.SetMouse(camera.WorldToScreenPoint(dial.transform.position + new Vector3(Mathf.Cos(a), Mathf.Sin(a), 0f) * 0.4f), true);
+			Scene.Run(1);
+		}
+		Assert.Equal(90f, dial.transform.eulerAngles.z, 3);
+		EngineHost.SetMouse(Vector3.zero, false);
+		Scene.Run(1f);
+		Assert.InRange(dial.transform.eulerAngles.z, 86.5f, 87.5f);
+	}
+
+	class Heard : MonoBehaviour
+	{
+		public System.Collections.Generic.List<string> heard = new System.Collections.Generic.List<string>();
+		void OnTriggerEnter(object c) { heard.Add("trigger " + (c is ColliderEvent ? ((ColliderEvent)c).source.name + "/" + ((ColliderEvent)c).collider.name : ((Collider)c).name)); }
+		void OnCollisionEnter(object c) { heard.Add("collision " + (c is ColliderEvent ? ((ColliderEvent)c).source.name + "/" + ((ColliderEvent)c).collision.collider.name : ((Collision)c).collider.name)); }
+	}
+
+	[Fact]
+	public void ColliderListenersForwardTriggersAndCollisionsToTheirListeners()
+	{
+		Scene.New();
+		GameObject watched = Scene.Make("watched");
+		watched.AddComponent<BoxCollider>();
+		watched.AddComponent<Rigidbody>().isKinematic = true;
+		Heard one = Scene.Make("one").AddComponent<Heard>();
+		Heard two = Scene.Make("two").AddComponent<Heard>();
+		watched.AddComponent<ColliderEventListener>().AddEventListener(one.gameObject);
+		watched.AddComponent<ColliderEventListener2>().AddEventListener(two.gameObject);
+		Scene.Run(1);
+
+		Scene.Make("zone").AddComponent<BoxCollider>().isTrigger = true;
+		Scene.Run(2);
+		GameObject ball = Scene.Make("ball");
+		ball.AddComponent<SphereCollider>();
+		ball.AddComponent<Rigidbody>().useGravity = false;
+		Scene.Run(2);
+
+		Assert.Equal(new[] { "trigger zone", "collision ball" }, one.heard);
+		Assert.Equal(new[] { "trigger watched/zone", "collision watched/ball" }, two.heard);
+	}
 }
