@@ -155,6 +155,24 @@ public class RepairTests
 	}
 
 	[Fact]
+	public void APartDroppedOnAnotherPartsSlotStaysLooseAndHopsOffOnRelease()
+	{
+		Scene.New();
+		typeof(Minigame3Game).GetField("reload", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+		EngineScene();
+		Scene.Run(2);
+		Transform battery = GameObject.Find("minigame3").transform.Find("battery");
+
+		Finger.Drag(Camera.mainCamera, battery.position, new Vector3(2f, 1f, 0f));
+
+		Assert.True(battery.collider.enabled);
+		Assert.False(battery.rigidbody.isKinematic);
+		Assert.True(battery.rigidbody.velocity.y > 0f);
+		Scene.Run(1f);
+		Assert.False(GameObject.Find("trunk").animation.isPlaying);
+	}
+
+	[Fact]
 	public void ASecondFingerLeftAloneStillDragsAPartAndTurnsTheBus()
 	{
 		Scene.New();
