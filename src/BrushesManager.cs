@@ -66,9 +66,8 @@ public class BrushesManager : StepStateDispatcher
     void OnCleanStop()
     {
         controllersWashing--;
-        // Any single brush stopping pauses the timer, even if another brush is still counting as
-        // washing.
-        washing = false;
+        // The timer pauses only once no brush is counting as washing.
+        washing = controllersWashing > 0;
     }
 
     private void CleanCompleted()

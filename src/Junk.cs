@@ -113,13 +113,14 @@ public class Junk : DispatchingMonoBehaviour
             collider.enabled = false;
             iTweenParams param = new iTweenParams();
             param.position = c.transform.position;
-            // Position and rotation share one parameter set, so both tweens end at the same time
-            // but only the move triggers OnJunkInTrash.
+            // Position and rotation share one parameter set, so both tweens end at the same time;
+            // the callback is cleared before the rotation, so only the move triggers OnJunkInTrash.
             param.rotation = new Vector3(360,180,180);
             param.time = 0.5f;
             param.onComplete = "OnJunkInTrash";
             param.onCompleteTarget = gameObject;
             iTween.MoveTo(gameObject, param.ToHash());
+            param.onComplete = null;
             iTween.RotateTo(gameObject, param.ToHash());  
         }
 
@@ -172,6 +173,7 @@ public class Junk : DispatchingMonoBehaviour
 	{
 		state = JunkState.lying;
 		touchScript.enabled = true;
+		dragScript.Activate();
 		ReleaseObject();
 		rigidbody.drag = defautDragValue;
 		rigidbody.angularDrag = defautAngularDragValue;

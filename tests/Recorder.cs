@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>Records the touch messages its object receives.</summary>
+/// <summary>Records the touch messages (and a junk's OnJunkInTrash) its object receives.</summary>
 public class Recorder : MonoBehaviour
 {
 	public List<string> messages = new List<string>();
@@ -18,4 +18,5 @@ public class Recorder : MonoBehaviour
 	void OnTouchAndRelease(UnityInputDetectorTouch t) { Note("OnTouchAndRelease", t); }
 	void OnTouchAnywhere(UnityInputDetectorTouch t) { Note("OnTouchAnywhere", t); }
 	void OnTouchReleaseAnywhere(UnityInputDetectorTouch t) { Note("OnTouchReleaseAnywhere", t); }
+	void OnJunkInTrash(Junk j) { Note("OnJunkInTrash", null); }
 }

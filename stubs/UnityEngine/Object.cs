@@ -154,7 +154,7 @@ namespace UnityEngine
 			copy.transform.rotation = rotation;
 			foreach (KeyValuePair<object, object> pair in new List<KeyValuePair<object, object>>(map))
 			{
-				if (pair.Value is Component)
+				if (pair.Value is Component && !(pair.Value is Transform))
 				{
 					CopyFields(pair.Key, pair.Value, map);
 				}

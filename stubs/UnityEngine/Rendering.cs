@@ -305,6 +305,7 @@ namespace UnityEngine
 
 		List<Particle> particles = new List<Particle>();
 		bool playing;
+		float toEmit;
 
 		public float emissionRate = 10f;
 		public float startSpeed = 5f;
@@ -341,6 +342,7 @@ namespace UnityEngine
 				p.velocity = transform.forward * startSpeed;
 				p.lifetime = startLifetime;
 				p.startLifetime = startLifetime;
+				p.rotation = startRotation * Mathf.Rad2Deg;
 				particles.Add(p);
 			}
 		}
@@ -364,6 +366,28 @@ namespace UnityEngine
 			{
 				playing = true;
 			}
+		}
+
+		/// <summary>Particles move and age, and are gone at the end of their lifetime; a playing system emits at its rate.</summary>
+		internal override void EngineUpdate(float deltaTime)
+		{
+			for (int i = particles.Count - 1; i >= 0; i--)
+			{
+				Particle p = particles[i];
+				p.lifetime -= deltaTime;
+				p.position += p.velocity * deltaTime;
+				if (p.lifetime <= 0f)
+				{
+					particles.RemoveAt(i);
+				}
+				else
+				{
+					particles[i] = p;
+				}
+			}
+			toEmit = playing ? toEmit + emissionRate * deltaTime : 0f;
+			Emit((int)toEmit);
+			toEmit -= (int)toEmit;
 		}
 	}
 
