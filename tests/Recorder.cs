@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>Records the touch messages (and a junk's OnJunkInTrash) its object receives.</summary>
+/// <summary>Records the touch messages (and a junk's OnJunkInTrash, a game step's PrepareStep and StartStep) its object receives.</summary>
 public class Recorder : MonoBehaviour
 {
 	public List<string> messages = new List<string>();
@@ -19,4 +19,6 @@ public class Recorder : MonoBehaviour
 	void OnTouchAnywhere(UnityInputDetectorTouch t) { Note("OnTouchAnywhere", t); }
 	void OnTouchReleaseAnywhere(UnityInputDetectorTouch t) { Note("OnTouchReleaseAnywhere", t); }
 	void OnJunkInTrash(Junk j) { Note("OnJunkInTrash", null); }
+	void PrepareStep() { Note("PrepareStep", null); }
+	void StartStep() { Note("StartStep", null); }
 }

@@ -409,4 +409,43 @@ public class WashTests
 		Assert.True(bus.transform.Find("Shinny").particleSystem.isPlaying);
 		Assert.Equal(0f, (float)SaveGame.Load("busevents")["dirtpercentage"]);
 	}
+
+	[Fact]
+	public void TheTesterStepsThroughTheScenesStepsInIdOrderWithTheirCameras()
+	{
+		Scene.New();
+		Recorder[] steps = new Recorder[3];
+		foreach (int id in new[] { 2, 0, 1 })
+		{
+			GameObject step = Scene.Make("Step");
+			GameStepInfo info = step.AddComponent<GameStepInfo>();
+			info.id = id;
+			info.doTransition = id != 1;
+			info.camera = Scene.Make("Camera", step.transform).AddComponent<Camera>();
+			info.camera.transform.position = new Vector3(id * 10f, 0f, -10f);
+			info.camera.fieldOfView = 30f + id * 10f;
+			info.camera.tag = "MainCamera";
+			steps[id] = step.AddComponent<Recorder>();
+		}
+		Scene.Make("Tester").AddComponent<MiniGameTester>();
+		Scene.Run(2);
+		GameStepManager manager = Object.FindObjectOfType<GameStepManager>();
+		Assert.Equal(new[] { "PrepareStep" }, steps[0].messages);
+		Assert.Same(manager.camera, Camera.main);
+		Assert.Single(Camera.allCameras);
+
+		Scene.Run(1f);
+		Assert.Equal(new Vector3(0f, 0f, -10f), manager.transform.position);
+		Assert.Contains("StartStep", steps[0].messages);
+		Assert.Empty(steps[1].messages);
+
+		manager.StepComplete();
+		Assert.Equal(new[] { "PrepareStep", "StartStep" }, steps[1].messages);
+		Assert.Equal(new Vector3(10f, 0f, -10f), manager.transform.position);
+		Assert.Equal(40f, manager.camera.fieldOfView);
+		Assert.False(manager.IsAtLastStep());
+		manager.StepComplete();
+		Assert.Equal("PrepareStep", steps[2].messages[0]);
+		Assert.True(manager.IsAtLastStep());
+	}
 }
