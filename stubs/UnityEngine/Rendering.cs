@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's rendering types: renderers, materials, textures, meshes and
-// particles hold their state and draw nothing. Texture2D holds real pixels, so painting works.
+// particles hold their state and draw nothing; particles move, age and are emitted with the frames.
+// Texture2D holds real pixels, so painting works.
 using System.Collections.Generic;
 
 namespace UnityEngine
