@@ -53,7 +53,7 @@ public class RepairTests
 		hand.AddComponent<PandaHand>();
 		GameObject bandage = Touchable("bandage", root.transform, hole.transform.position);
 		bandage.AddComponent<Rigidbody>().isKinematic = true;
-		bandage.AddComponent<ParticleSystem>();
+		bandage.AddComponent<ParticleSystem>().playOnAwake = false;
 		bandage.AddComponent<Drag>();
 		bandage.AddComponent<Bandage>();
 		GameObject pump = Touchable("pump", root.transform, new Vector3(3f, 3f, 0f));
