@@ -33,7 +33,7 @@ namespace UnityEngine
 		public override bool Equals(object other)
 		{
 			Object o = other as Object;
-			if (other != null && o == null)
+			if (other != null && ReferenceEquals(o, null))
 			{
 				return false;
 			}
@@ -154,7 +154,7 @@ namespace UnityEngine
 			copy.transform.rotation = rotation;
 			foreach (KeyValuePair<object, object> pair in new List<KeyValuePair<object, object>>(map))
 			{
-				if (pair.Value is Component)
+				if (pair.Value is Component && !(pair.Value is Transform))
 				{
 					CopyFields(pair.Key, pair.Value, map);
 				}

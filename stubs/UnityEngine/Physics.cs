@@ -110,7 +110,11 @@ namespace UnityEngine
 			{
 				return false;
 			}
-			local = Mathf.Max(local, 0f);
+			// As in the engine, a ray that starts inside the box does not detect it.
+			if (local < 0f)
+			{
+				return false;
+			}
 			Vector3 localHit = origin + direction.normalized * local;
 			Vector3 worldHit = transform.TransformPoint(localHit);
 			distance = Vector3.Distance(ray.origin, worldHit);
