@@ -103,10 +103,10 @@ public class BusRearCamera : MonoBehaviour {
             if (fingerId > -1) {
 
                 Vector3 inputPos = Input.mousePosition;
-                // In the editor the mouse stands in for the touch, and the finger id is used as an
-                // index into Input.touches.
+                // In the editor the mouse stands in for the touch; on a device it is the touch with
+                // the held finger's id.
                 if (!Application.isEditor)
-                    inputPos = Input.touches[fingerId].position;
+                    inputPos = System.Array.Find(Input.touches, t => t.fingerId == fingerId).position;
 
                 // Half the screen width of drag gives full lock before the multiplier, e.g. 1080
                 // px wide, 270 px right gives 0.5, then 0.55 after the 1.1 multiplier.

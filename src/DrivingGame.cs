@@ -137,6 +137,9 @@ public class DrivingGame : MonoBehaviour
     }
     void OnDestroy()
     {
+        // The touch filter set in Initialize is the driving scene's own; the next scene gets the default.
+        UnityInputDetectorBehaviour.considerOnlyColliderWithScriptAttached = false;
+        UnityInputDetectorBehaviour.mask = -1;
         UnityInputDetectorBehaviour.RemoveExclusiveCamera(guiCamera);
         PandaBusLoader.onLoad -= OnLoad;
     }

@@ -151,8 +151,8 @@ public class NewGearShifter : MonoBehaviour {
             return Input.mousePosition;
         }
 
-        // On device, fingerId is used as an index into Input.touches.
-        return Input.touches[fingerId].position;
+        // On device, the touch with the held finger's id.
+        return System.Array.Find(Input.touches, t => t.fingerId == fingerId).position;
     }
 
     private Ray GetTouchRay() {

@@ -105,7 +105,7 @@ public class SteeringWheel : MonoBehaviour {
 		if (UnityEngine.Application.isEditor) {
 			mousePosition = Input.mousePosition;
 		} else {
-			mousePosition = Input.touches[fingerId].position;
+			mousePosition = System.Array.Find(Input.touches, t => t.fingerId == fingerId).position;
 		}
 
 		Ray ray = insideCamera.GetCamera().ScreenPointToRay(mousePosition);
@@ -130,7 +130,7 @@ public class SteeringWheel : MonoBehaviour {
 		if (UnityEngine.Application.isEditor) {
 			return Input.mousePosition;
 		} else {
-			return Input.touches[fingerId].position;
+			return System.Array.Find(Input.touches, t => t.fingerId == fingerId).position;
 		}
 	}
 

@@ -90,10 +90,7 @@ namespace UnityEngine
 
 	public static class SystemInfo
 	{
-		public static string deviceModel
-		{
-			get { return "Host"; }
-		}
+		public static string deviceModel { get; internal set; }
 	}
 
 	public static class PlayerPrefs

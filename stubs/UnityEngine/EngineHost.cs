@@ -27,6 +27,7 @@ namespace UnityEngine
 			Application.isEditor = false;
 			Application.platform = RuntimePlatform.OSXPlayer;
 			Application.systemLanguage = SystemLanguage.English;
+			SystemInfo.deviceModel = "Host";
 			Screen.width = 1024;
 			Screen.height = 768;
 			AudioListener.volume = 1f;
@@ -46,6 +47,7 @@ namespace UnityEngine
 		public static bool isEditor { set { Application.isEditor = value; } }
 		public static RuntimePlatform platform { set { Application.platform = value; } }
 		public static SystemLanguage systemLanguage { set { Application.systemLanguage = value; } }
+		public static string deviceModel { set { SystemInfo.deviceModel = value; } }
 
 		public static void SetScreen(int width, int height)
 		{

@@ -377,6 +377,11 @@ namespace UnityEngine
 		public Color color = Color.white;
 	}
 
+	/// <summary>A camera's flare layer; it holds only whether it is enabled.</summary>
+	public sealed class FlareLayer : Behaviour
+	{
+	}
+
 	public sealed class GUIText : Behaviour
 	{
 		public string text = "";
