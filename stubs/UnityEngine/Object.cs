@@ -154,7 +154,8 @@ namespace UnityEngine
 			copy.transform.rotation = rotation;
 			foreach (KeyValuePair<object, object> pair in new List<KeyValuePair<object, object>>(map))
 			{
-				if (pair.Value is Component)
+				// Transforms keep the hierarchy and places CloneTree gave them: the copy is a root.
+				if (pair.Value is Component && !(pair.Value is Transform))
 				{
 					CopyFields(pair.Key, pair.Value, map);
 				}
