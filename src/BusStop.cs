@@ -151,7 +151,7 @@ public class BusStop : MonoBehaviour {
             // the pool.
             int seatsAvailableForNew = seats.Count - seatsWithAnimal;
 
-            foreach(BusStopAnimalSpot spot in animalSpots) {
+            foreach(BusStopAnimalSpot spot in busStop.animalSpots) {
 
                 if(spot.GetAnimal() != null) {
                     seatsAvailableForNew--;
@@ -223,9 +223,8 @@ public class BusStop : MonoBehaviour {
         List<BusStopAnimalSpot> tmpAnimalSpots = new List<BusStopAnimalSpot>(animalSpots);
         int index = 0;
         for(int i = 0; i < count; i++) {
-            // Random.Range with ints excludes the upper bound, so the last spot in the list is
-            // never chosen.
-            index = UnityEngine.Random.Range(0, tmpAnimalSpots.Count - 1);
+            // Random.Range with ints excludes the upper bound, so every spot left can be chosen.
+            index = UnityEngine.Random.Range(0, tmpAnimalSpots.Count);
             BusStopAnimalSpot animalSpot = tmpAnimalSpots[index];
             tmpAnimalSpots.RemoveAt(index);
             // Stops filling when the animal pool is empty rather than leaving a spot claimed

@@ -473,7 +473,8 @@ public class DrivingGameAnimal : MonoBehaviour{
     /// wait at bus stops and jump onto zebra crossings.
     /// </summary>
     public void MakeAvailable(){
-		// Parking the animal and clearing the state come before it is re-added to the pool.
+		// Its spot, seat and crossing are given up, and it is parked, before it is re-added to the pool.
+		ReleaseOccupation();
 		ownTransform.position = invisiblePosition;
         state = State.None;
         DrivingGameAnimalPool.MakeAvailable(this);
@@ -512,9 +513,8 @@ public class DrivingGameAnimal : MonoBehaviour{
         p.onComplete = "OnWalkedIntoBus";
 		iTween.MoveTo(gameObject, p.ToHash());
 		if (step != null){
-			// The footstep loop uses p.time but not the 1-second delay, so the steps start before
-			// the walk does.
-			PlayStepFoot(p.time);
+			// The footsteps wait out the walk's 1-second delay.
+			PlayStepFoot(p.time, p.delay);
 		}
         state = State.WalkingIntoBus;
         DispatchStateChange();
@@ -552,19 +552,19 @@ public class DrivingGameAnimal : MonoBehaviour{
     /// when the animal reached the target transforms.
     /// </summary>
     /// <param name="time">Time.</param>
-	private void PlayStepFoot(float time){
+	private void PlayStepFoot(float time, float delay = 0f){
 		// The sound recursion stops once the remaining time drops to zero or below.
 		if(time > 0){
-			StartCoroutine("PlaySound", time);
+			StartCoroutine(PlaySound(time, delay));
 		}
 	}
 
-    private IEnumerator PlaySound(float time) {        
+    private IEnumerator PlaySound(float time, float delay) {        
+		yield return new WaitForSeconds(delay);
 		step.Play();
 		float length = step.clip.length + 0.5f;
-		// Each pass waits the clip length plus 1 second in total, but only clip length plus 0.5 is
-		// subtracted from the remaining time.
-		yield return new WaitForSeconds(length+0.5f);
+		// Each pass waits the clip length plus 0.5 seconds, the time it takes off the walk.
+		yield return new WaitForSeconds(length);
 		PlayStepFoot(time-length);
 	}
 	

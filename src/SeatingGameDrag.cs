@@ -130,7 +130,7 @@ public class SeatingGameDrag : MonoBehaviour {
 					// exit is forced so new animals can board.
 					doExit = (Random.Range(0f, 100f) > 50f);
 
-					if (inBus == bus.GetSeats().Count) {
+					if (inBus >= bus.GetSeats().Count) {
 						doExit = true;
 					}
 					Debug.Log("doExit " + doExit);
@@ -312,8 +312,8 @@ public class SeatingGameDrag : MonoBehaviour {
 		}
 	}
 	/// <summary>
-	/// Writes consecutive indices from 0 for seated animals only. Entries with higher indices left
-	/// over from an earlier save are not removed, so Load can read them back.
+	/// Writes consecutive indices from 0 for seated animals only, and clears the next index so that
+	/// Load stops there, past entries left over from an earlier save.
 	/// </summary>
 	public static void Save () {
 		int index = 0;
@@ -328,6 +328,7 @@ public class SeatingGameDrag : MonoBehaviour {
 				index ++;
 			}
 		}
+		SaveGame.Clear("animal" + index);
 	}
 
 }
