@@ -14,6 +14,8 @@ public class BusStopTests
 	StopSituation zone, normalZone, serviceZone;
 	NewBusStopSign sign;
 	Material signMaterial;
+	BusStop otherStop;
+	int seed = 1;
 
 	static GameObject At(string name, Transform parent, Vector3 local)
 	{
@@ -31,12 +33,14 @@ public class BusStopTests
 	/// The scene with the bus's inside (two seats under a camera looking down, the drag area, a
 	/// waiting spot 3 from the door, the exit), the seating game, a pool of one animal a group,
 	/// the stop sign on the GUI and patch A: a bus stop zone at z 10 with two animal spots, a
-	/// normal zone at 30 and a service zone at 50; patch B behind it. The earlier save seats
+	/// normal zone at 30 and a service zone at 50; patch B behind it, with a stop of one spot that
+	/// registers first. Draws repeat by the seed. The earlier save seats
 	/// animals of groups 1, 2… Without driveIn the editor forces patch A, so no stop is driven into.
 	/// </summary>
 	void Build(bool driveIn, int animals, params int[] seated)
 	{
 		DrivingScene.New();
+		EngineHost.randomSeed = seed;
 		EngineHost.platform = RuntimePlatform.OSXPlayer;
 		EngineHost.isEditor = !driveIn;
 		for (int i = 0; i < seated.Length; i++)
@@ -103,6 +107,10 @@ public class BusStopTests
 		normalZone = Zone(At("normal", patch.transform, new Vector3(0f, 0f, 30f)), StopSituation.SituationType.Normal);
 		serviceZone = Zone(At("service", patch.transform, new Vector3(0f, 0f, 50f)), StopSituation.SituationType.ServiceBuilding);
 		Patch other = Road("patchB");
+		otherStop = At("otherstop", other.transform, new Vector3(6f, 0f, 0f)).AddComponent<BusStop>();
+		otherStop.patch = other;
+		DrivingScene.Set(otherStop, "situations", new StopSituation[0]);
+		DrivingScene.Set(At("spot", otherStop.transform, Vector3.zero).AddComponent<BusStopAnimalSpot>(), "busStop", otherStop);
 		DrivingScene.Set(s.game.GetComponent<DrivingGame>(), "editorForceStartPatch", patch);
 
 		GameObject seatingGame = Scene.Build("seatinggame");
@@ -110,7 +118,7 @@ public class BusStopTests
 		DrivingGameAnimalPool pool = Scene.Build("animalpool").AddComponent<DrivingGameAnimalPool>();
 		DrivingScene.Set(pool, "prefabs", new[] { Animal(Scene.Build("prefabs").transform) });
 		DrivingScene.Set(pool, "preAllocate", animals);
-		foreach (GameObject go in new[] { patch.gameObject, other.gameObject, seatingGame, pool.gameObject })
+		foreach (GameObject go in new[] { other.gameObject, patch.gameObject, seatingGame, pool.gameObject })
 		{
 			go.SetActive(true);
 		}
@@ -239,12 +247,12 @@ public class BusStopTests
 		Assert.False(normalZone.cameras[0].GetCamera().enabled);
 	}
 
-	/// <summary>Runs until the animal reaches the state, noting when its footsteps sound.</summary>
-	List<float> RunUntil(DrivingGameAnimal animal, DrivingGameAnimal.State state, float seconds)
+	/// <summary>Runs until the animal reaches the state (or for the seconds, with none), noting when its footsteps sound.</summary>
+	List<float> RunUntil(DrivingGameAnimal animal, DrivingGameAnimal.State? state, float seconds)
 	{
 		AudioSource steps = animal.transform.Find("footstep_sound").audio;
 		List<float> heard = new List<float>();
-		Assert.True(Scene.RunUntil(() =>
+		Assert.Equal(state != null, Scene.RunUntil(() =>
 		{
 			if (steps.isPlaying)
 			{
@@ -266,9 +274,9 @@ public class BusStopTests
 		Assert.True(Vector3.Distance(zone.GetStopPosition(), s.bus.transform.position) < 0.5f);
 		Assert.True(seating.enabled);
 		List<float> steps = RunUntil(animal, DrivingGameAnimal.State.WaitingForSeat, 10f);
-		float arrived = Time.time;
 		Assert.True(steps[0] >= walk + 1f);
-		Assert.True(steps[steps.Count - 1] <= arrived);
+		float arrived = Time.time;
+		Assert.DoesNotContain(RunUntil(animal, null, 2f), t => t > arrived + 0.5f);
 
 		Tap(seating, seats[1].transform.position);
 		Assert.True(Scene.RunUntil(() => s.busScript.IsPlayerControlled(), 3f));
@@ -285,5 +293,60 @@ public class BusStopTests
 		s.Touch(1, s.Screen(s.gui, lever + new Vector3(0f, 1.5f, 0f)));
 		s.Run(1f);
 		Assert.True(s.bus.transform.position.z > at.z + 1f);
+	}
+
+	[Fact]
+	public void TheStopsAnimalWaitsAtAnyOfItsSpotsAndGoesBackToThePoolWhenItsPatchIsLeft()
+	{
+		seed = 2;
+		Build(false, 2);
+		BusStopAnimalSpot spot = busStop.GetAnimalSpots()[1];
+		DrivingGameAnimal animal = spot.GetAnimal();
+		Assert.Equal(DrivingGameAnimal.State.WaitingForBus, animal.GetState());
+		Assert.Equal(spot.transform.position, animal.transform.position);
+
+		patch.DeActivate();
+		Assert.Null(spot.GetAnimal());
+		Assert.Equal(DrivingGameAnimal.State.None, animal.GetState());
+		Assert.Equal(-5000f, animal.transform.position.y);
+	}
+
+	[Fact]
+	public void AFullBusLetsOneOffTheBoarderIsRefusedAnOccupiedSeatAndSurplusAnimalsElsewhereGoBack()
+	{
+		seed = 5;
+		Build(false, 2, 0, 1);
+		Assert.NotNull(seats[0].GetAnimal());
+		Assert.NotNull(seats[1].GetAnimal());
+		DrivingGameAnimal boarder = Waiting();
+		DrivingGameAnimal surplus = otherStop.GetAnimalSpots()[0].GetAnimal();
+		Assert.Equal(DrivingGameAnimal.State.WaitingForBus, surplus.GetState());
+		zone.dontWaitForStop = true;
+		MoveBus(zone.GetDriveInPosition());
+		Assert.True(Scene.RunUntil(() => boarder.GetState() == DrivingGameAnimal.State.WalkingIntoBus, 10f));
+		Seat left = seats.Find(seat => seat.GetAnimal() == null);
+		Seat taken = seats.Find(seat => seat.GetAnimal() != null);
+		Assert.NotNull(left);
+		Assert.NotNull(taken);
+		SeatingGameDrag.Save();
+		Assert.Equal(taken.GetId(), (int)SaveGame.Load("animal0")["seat"]);
+		Assert.Null(SaveGame.Load("animal1"));
+
+		RunUntil(boarder, DrivingGameAnimal.State.WaitingForSeat, 10f);
+		Vector3 from = seating.WorldToScreenPoint(boarder.transform.position + Vector3.up);
+		EngineHost.SetMouse(from, true);
+		s.Run(1);
+		EngineHost.SetMouse(seating.WorldToScreenPoint(taken.transform.position + Vector3.up), true);
+		s.Run(10);
+		EngineHost.SetMouse(seating.WorldToScreenPoint(taken.transform.position + Vector3.up), false);
+		s.Run(2);
+		Assert.Equal(DrivingGameAnimal.State.Floating, boarder.GetState());
+		Assert.NotEqual(boarder, taken.GetAnimal());
+
+		Tap(seating, left.transform.position);
+		Assert.True(Scene.RunUntil(() => s.busScript.IsPlayerControlled(), 3f));
+		Assert.Equal(boarder, left.GetAnimal());
+		Assert.Null(otherStop.GetAnimalSpots()[0].GetAnimal());
+		Assert.Equal(DrivingGameAnimal.State.None, surplus.GetState());
 	}
 }

@@ -45,6 +45,7 @@ namespace UnityEngine
 		}
 
 		public static bool isEditor { set { Application.isEditor = value; } }
+		public static int randomSeed { set { Random.Seed(value); } }
 		public static RuntimePlatform platform { set { Application.platform = value; } }
 		public static SystemLanguage systemLanguage { set { Application.systemLanguage = value; } }
 		public static string deviceModel { set { SystemInfo.deviceModel = value; } }

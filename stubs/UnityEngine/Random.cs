@@ -3,7 +3,13 @@ namespace UnityEngine
 {
 	public static class Random
 	{
-		static readonly System.Random generator = new System.Random();
+		static System.Random generator = new System.Random();
+
+		/// <summary>The host's seed, for draws that repeat from run to run.</summary>
+		internal static void Seed(int seed)
+		{
+			generator = new System.Random(seed);
+		}
 
 		// 0..1, both ends included.
 		public static float value { get { return generator.Next(0, 0x1000001) / (float)0x1000000; } }
