@@ -16,6 +16,7 @@ public class BusStopTests
 	Material signMaterial;
 	BusStop otherStop;
 	int seed = 1;
+	List<MonoBehaviour> signs;
 
 	static GameObject At(string name, Transform parent, Vector3 local)
 	{
@@ -94,6 +95,22 @@ public class BusStopTests
 			uvs[i].y = 0.5f;
 		}
 		DrivingScene.Set(sign, "uvs", uvs);
+
+		signs = new List<MonoBehaviour>();
+		for (int i = 0; i < 3; i++)
+		{
+			GameObject go = DrivingScene.Touchable("stopsign" + i, s.panel.transform, new Vector3(DrivingScene.GuiX + 6f + i, 0f, 0f), Vector3.one);
+			BusStopSign kind = go.AddComponent<BusStopSign>();
+			Clips(kind, "stopsign" + i);
+			DrivingScene.Set(kind, "kind", (BusStopSign.Kind)i);
+			DrivingScene.Set(kind, "happyFace", Shown("happy", go.transform, Vector3.zero));
+			DrivingScene.Set(kind, "sadFace", Shown("sad", go.transform, Vector3.zero));
+			DrivingScene.Set(kind, "light", Shown("light", go.transform, Vector3.zero));
+			signs.Add(kind);
+		}
+		NormalStopSign normalSign = Scene.Make("normalsign", s.panel.transform).AddComponent<NormalStopSign>();
+		Clips(normalSign, "normalsign");
+		signs.Add(normalSign);
 
 		patch = Road("patchA");
 		busStop = At("busstop", patch.transform, new Vector3(0f, 0f, 10f)).AddComponent<BusStop>();
@@ -348,5 +365,28 @@ public class BusStopTests
 		Assert.Equal(boarder, left.GetAnimal());
 		Assert.Null(otherStop.GetAnimalSpots()[0].GetAnimal());
 		Assert.Equal(DrivingGameAnimal.State.None, surplus.GetState());
+	}
+
+	[Fact]
+	public void EachSignDropsAtTheZonesItIsMadeForAndLiftsWhenTheBusLeaves()
+	{
+		Build(false, 1);
+		MonoBehaviour all = sign, forStops = signs[0], forOthers = signs[1], forServices = signs[2], normal = signs[3];
+		Dictionary<StopSituation, MonoBehaviour[]> shown = new Dictionary<StopSituation, MonoBehaviour[]>();
+		shown[zone] = new[] { all, forStops };
+		shown[normalZone] = new[] { all, forOthers, normal };
+		shown[serviceZone] = new[] { all, forServices, normal };
+		foreach (KeyValuePair<StopSituation, MonoBehaviour[]> pair in shown)
+		{
+			MoveBus(pair.Key.GetDriveInPosition());
+			foreach (MonoBehaviour each in new[] { all, forStops, forOthers, forServices, normal })
+			{
+				Assert.True(IsIn(each) == System.Array.IndexOf(pair.Value, each) >= 0, pair.Key.name + " " + each.name);
+			}
+			MoveBus(new Vector3(0f, 0f, 18f));
+			s.Run(0.3f);
+			Assert.DoesNotContain(pair.Value, IsIn);
+			Assert.False(sign.collider.enabled);
+		}
 	}
 }
