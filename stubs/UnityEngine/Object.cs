@@ -33,7 +33,7 @@ namespace UnityEngine
 		public override bool Equals(object other)
 		{
 			Object o = other as Object;
-			if (other != null && o == null)
+			if (other != null && ReferenceEquals(o, null))
 			{
 				return false;
 			}
@@ -154,6 +154,7 @@ namespace UnityEngine
 			copy.transform.rotation = rotation;
 			foreach (KeyValuePair<object, object> pair in new List<KeyValuePair<object, object>>(map))
 			{
+				// Transforms keep the hierarchy and places CloneTree gave them: the copy is a root.
 				if (pair.Value is Component && !(pair.Value is Transform))
 				{
 					CopyFields(pair.Key, pair.Value, map);
