@@ -244,7 +244,7 @@ public class Car : MonoBehaviour {
         if (!Physics.Raycast(rightRay, out rightHit, float.MaxValue, this.allButInsideMask)) {
             hasHit = true;
         }
-        isAboveRoad = true;
+        isAboveRoad = !hasHit;
         float distanceToRearHit = Vector3.Distance(rearHit.point, this.rearBottomPoint.position);
 
         bool isOnGround = this.onGround;

@@ -184,9 +184,8 @@ public class ZebraCrossing : MonoBehaviour {
 		int chooseIndex = 0;
 		for (int i = 0; i < howManyAnimals; i++)
 		{	
-			// With int arguments the upper bound is excluded, so the last remaining spot is never
-			// picked; with one left, index 0 is used.
-			chooseIndex = Random.Range(0, copy.Count-1);
+			// With int arguments the upper bound is excluded, so any remaining spot can be picked.
+			chooseIndex = Random.Range(0, copy.Count);
 			
 			ZebraAnimalSpot zebra = copy[chooseIndex];
 			copy.RemoveAt(chooseIndex);
