@@ -105,6 +105,121 @@ public class CrossingTests
 			.Invoke(patch, new object[] { position, forward, entry, null });
 	}
 
+	/// <summary>The animal pool with one animal prefab (kept under an inactive holder, as an asset).</summary>
+	static void AnimalPool()
+	{
+		GameObject animal = Scene.Make("Animal", Scene.Build("Prefabs").transform);
+		Scene.Make("footstep_sound", animal.transform).AddComponent<AudioSource>();
+		Scene.Make("sit_sound", animal.transform).AddComponent<AudioSource>();
+		animal.AddComponent<DrivingGameAnimal>();
+		DrivingGameAnimalGraphic graphic = animal.AddComponent<DrivingGameAnimalGraphic>();
+		Set(graphic, "animation", Scene.Make("graphic", animal.transform).AddComponent<Animation>());
+		foreach (string clip in new[] { "sitClip", "standClip", "walkClip", "sittingClip", "holdClip", "cheerSit", "cheerStand" })
+		{
+			Set(graphic, clip, EngineHost.AnimationClip(clip, 1f));
+		}
+		GameObject pool = Scene.Build("AnimalPool");
+		Set(pool.AddComponent<DrivingGameAnimalPool>(), "prefabs", new GameObject[] { animal });
+		pool.SetActive(true);
+	}
+
+	/// <summary>A stop zone of the given kind at z, its drive-in point 2 before and its stop point 6 after.</summary>
+	static StopSituation Zone(Transform parent, float z, StopSituation.SituationType type)
+	{
+		GameObject go = Box("Zone", parent, new Vector3(0f, 0f, z), new Vector3(6f, 1f, 8f), true);
+		StopSituation zone = go.AddComponent<StopSituation>();
+		zone.SetSituationType(type);
+		Set(zone, "driveInPoint", Point("driveIn", go.transform, new Vector3(0f, 0f, -2f)));
+		Set(zone, "stopPoint", Point("stop", go.transform, new Vector3(0f, 0f, 6f)));
+		zone.dontWaitForStop = true;
+		return zone;
+	}
+
+	/// <summary>
+	/// A patch (entries at z 0 and 60) holding a zebra crossing at z 30 with two spots, each
+	/// crossed to its target, and the stop zone before it.
+	/// </summary>
+	static ZebraCrossing Zebra(out Patch patch)
+	{
+		patch = MakePatch("ZebraPatch", Vector3.zero, Vector3.back, new Vector3(0f, 0f, 60f), Vector3.forward);
+		GameObject go = Scene.Build("Zebra", patch.transform);
+		go.transform.localPosition = new Vector3(0f, 0f, 30f);
+		go.layer = LayerMask.NameToLayer("zebra");
+		go.AddComponent<BoxCollider>().size = new Vector3(12f, 1f, 4f);
+		ZebraCrossing zebra = go.AddComponent<ZebraCrossing>();
+		zebra.patch = patch;
+		zebra.ground = Scene.Make("ground", go.transform).transform;
+		zebra.stopSituations = new List<StopSituation> { Zone(patch.transform, 20f, StopSituation.SituationType.ZebraCrossing) };
+		for (int i = 0; i < 2; i++)
+		{
+			ZebraAnimalSpot spot = Scene.Make("spot" + i, go.transform).AddComponent<ZebraAnimalSpot>();
+			spot.transform.localPosition = new Vector3(-6f, 0f, i * 2f - 1f);
+			Set(spot, "targetSpot", Scene.Make("target", go.transform).transform);
+			spot.GetTargetSpot().localPosition = new Vector3(6f, 0f, i * 2f - 1f);
+			Set(spot, "zebraCrossing", zebra);
+		}
+		go.SetActive(true);
+		return zebra;
+	}
+
+	static List<DrivingGameAnimal> Waiting(ZebraCrossing zebra)
+	{
+		List<DrivingGameAnimal> waiting = new List<DrivingGameAnimal>();
+		foreach (ZebraAnimalSpot spot in zebra.GetComponentsInChildren<ZebraAnimalSpot>())
+		{
+			if (spot.GetAnimal() != null)
+			{
+				waiting.Add(spot.GetAnimal());
+			}
+		}
+		return waiting;
+	}
+
+	/// <summary>A fresh road with the zebra's patch activated at the origin; the animals waiting at its spots.</summary>
+	static ZebraCrossing ZebraActivated(out Patch patch)
+	{
+		Scene.New();
+		BusAt(new Vector3(0f, 1f, -5f));
+		AICar();
+		AnimalPool();
+		ZebraCrossing zebra = Zebra(out patch);
+		Scene.Run(6);
+		Activate(patch, Vector3.zero, Vector3.forward, 0);
+		return zebra;
+	}
+
+	[Fact]
+	public void ZebraAnimalsWaitAtItsSpotsWhenItsPatchActivatesAndGoBackWhenItDeactivates()
+	{
+		Patch patch;
+		ZebraCrossing zebra = ZebraActivated(out patch);
+		List<DrivingGameAnimal> waiting = Waiting(zebra);
+		Assert.InRange(waiting.Count, 1, 2);
+		foreach (DrivingGameAnimal animal in waiting)
+		{
+			Assert.Equal(DrivingGameAnimal.State.WaitingForZebra, animal.GetState());
+			Assert.Equal(6f, Mathf.Abs(animal.transform.position.x), 3);
+		}
+		patch.DeActivate();
+		Assert.Empty(Waiting(zebra));
+		Assert.All(waiting, a => Assert.Equal(DrivingGameAnimal.State.None, a.GetState()));
+	}
+
+	[Fact]
+	public void ZebraCanPutALoneAnimalAtItsLastSpot()
+	{
+		for (int round = 0; round < 60; round++)
+		{
+			Patch patch;
+			List<DrivingGameAnimal> waiting = Waiting(ZebraActivated(out patch));
+			if (waiting.Count == 1 && waiting[0].transform.position.z > 30f)
+			{
+				return;
+			}
+		}
+		Assert.Fail("the last spot never had a lone animal");
+	}
+
 	static Transform Road(float length)
 	{
 		return Box("Road", null, new Vector3(0f, -0.5f, length * 0.5f), new Vector3(40f, 1f, length)).transform;
