@@ -6,19 +6,11 @@ using Xunit;
 /// <summary>The crossings and the AI car, run through the game's own scripts.</summary>
 public class CrossingTests
 {
-	/// <summary>A field as the scene gives it, private serialized ones too.</summary>
+	DrivingScene s;
+
 	static void Set(object target, string field, object value)
 	{
-		for (System.Type t = target.GetType(); t != null; t = t.BaseType)
-		{
-			FieldInfo f = t.GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-			if (f != null)
-			{
-				f.SetValue(target, value);
-				return;
-			}
-		}
-		throw new System.ArgumentException(field);
+		DrivingScene.Set(target, field, value);
 	}
 
 	static GameObject Box(string name, Transform parent, Vector3 position, Vector3 size, bool trigger = false)
@@ -42,44 +34,6 @@ public class CrossingTests
 		t.localPosition = local;
 		t.gameObject.AddComponent<MeshRenderer>();
 		return t;
-	}
-
-	/// <summary>The bus as the AI car and the zones see it: its transform and collider.</summary>
-	static Transform BusAt(Vector3 position)
-	{
-		GameObject go = Box("Bus", null, position, new Vector3(2f, 2f, 4f));
-		go.AddComponent<Rigidbody>().isKinematic = true;
-		go.AddComponent<Bus>().enabled = false;
-		return go.transform;
-	}
-
-	/// <summary>The AI car: the Car with its four bottom points and whiskers, a sound and two graphics.</summary>
-	static AIVehicle AICar()
-	{
-		GameObject go = Scene.Build("AICar");
-		go.AddComponent<Rigidbody>().useGravity = false;
-		go.AddComponent<BoxCollider>().center = new Vector3(0f, 0.5f, 1f);
-		go.layer = LayerMask.NameToLayer("DrivingTouchables");
-		Transform t = go.transform;
-		CarWhiskers whiskers = go.AddComponent<CarWhiskers>();
-		whiskers.whiskerCenterPoint = Point("center", t, new Vector3(0f, 0.5f, 2.5f));
-		whiskers.frontWhiskerPoint = Point("front", t, new Vector3(0f, 0.5f, 8f));
-		whiskers.leftWhiskerPoint = Point("left", t, new Vector3(-1f, 0.5f, 3.5f));
-		whiskers.rightWhiskerPoint = Point("right", t, new Vector3(1f, 0.5f, 3.5f));
-		Car car = go.AddComponent<Car>();
-		car.rearBottomPoint = Scene.Make("rear", t).transform;
-		car.frontBottomPoint = Point("frontBottom", t, new Vector3(0f, 0f, 2f));
-		car.leftBottomPoint = Point("leftBottom", t, new Vector3(-0.5f, 0f, 1f));
-		car.rightBottomPoint = Point("rightBottom", t, new Vector3(0.5f, 0f, 1f));
-		car.accel = 100f;
-		car.steerDegreeSecond = 90f;
-		AIVehicle ai = go.AddComponent<AIVehicle>();
-		ai.minSpeed = 10f;
-		ai.maxSpeed = 40f;
-		Set(ai, "graphics", new Renderer[] { Point("jeep", t, Vector3.zero).renderer, Point("car", t, Vector3.zero).renderer });
-		Scene.Make("sound", t).AddComponent<AudioSource>().clip = EngineHost.AudioClip("engine", 1f);
-		go.SetActive(true);
-		return ai;
 	}
 
 	/// <summary>A patch with an entry at each local point, each facing out along the given direction.</summary>
@@ -123,33 +77,52 @@ public class CrossingTests
 		pool.SetActive(true);
 	}
 
-	/// <summary>A stop zone of the given kind at z, its drive-in point 2 before and its stop point 6 after.</summary>
-	static StopSituation Zone(Transform parent, float z, StopSituation.SituationType type)
+	static TexturePlane Plane(string name, Transform parent)
 	{
-		GameObject go = Box("Zone", parent, new Vector3(0f, 0f, z), new Vector3(6f, 1f, 8f), true);
-		StopSituation zone = go.AddComponent<StopSituation>();
-		zone.SetSituationType(type);
-		Set(zone, "driveInPoint", Point("driveIn", go.transform, new Vector3(0f, 0f, -2f)));
-		Set(zone, "stopPoint", Point("stop", go.transform, new Vector3(0f, 0f, 6f)));
-		zone.dontWaitForStop = true;
-		return zone;
+		TexturePlane plane = Scene.Make(name, parent).AddComponent<TexturePlane>();
+		plane.renderer.sharedMaterial = new Material((Shader)null);
+		return plane;
 	}
 
 	/// <summary>
-	/// A patch (entries at z 0 and 60) holding a zebra crossing at z 30 with two spots, each
-	/// crossed to its target, and the stop zone before it.
+	/// A stop zone of the given kind at a local point, entered along forward: its drive-in point 2
+	/// before, its stop point 6 after, and a stop camera.
 	/// </summary>
-	static ZebraCrossing Zebra(out Patch patch)
+	static StopSituation Zone(Transform parent, Vector3 local, Vector3 forward, bool dontWaitForStop = true)
 	{
-		patch = MakePatch("ZebraPatch", Vector3.zero, Vector3.back, new Vector3(0f, 0f, 60f), Vector3.forward);
-		GameObject go = Scene.Build("Zebra", patch.transform);
-		go.transform.localPosition = new Vector3(0f, 0f, 30f);
+		GameObject go = Box("Zone", parent, parent.TransformPoint(local), new Vector3(6f, 1f, 20f), true);
+		go.transform.forward = forward;
+		go.GetComponent<BoxCollider>().center += new Vector3(0f, 0f, 4f);
+		StopSituation zone = go.AddComponent<StopSituation>();
+		Set(zone, "driveInPoint", Point("driveIn", go.transform, new Vector3(0f, 0f, -2f)));
+		Set(zone, "stopPoint", Point("stop", go.transform, new Vector3(0f, 0f, 6f)));
+		GameObject camera = Scene.Make("stopcamera", go.transform);
+		camera.AddComponent<Camera>();
+		camera.AddComponent<AudioListener>();
+		zone.cameras = new BusStopCamera[] { camera.AddComponent<BusStopCamera>() };
+		zone.dontWaitForStop = dontWaitForStop;
+		return zone;
+	}
+
+	static GameObject Crossing(string name, Transform patch, float z)
+	{
+		GameObject go = Scene.Build(name, patch);
+		go.transform.localPosition = new Vector3(0f, 0f, z);
+		return go;
+	}
+
+	/// <summary>The patch's zebra crossing at z 36 with two spots, each crossed to its target, and the stop zone before it.</summary>
+	static ZebraCrossing Zebra(Transform patch, out StopSituation zone)
+	{
+		GameObject go = Crossing("Zebra", patch, 36f);
 		go.layer = LayerMask.NameToLayer("zebra");
 		go.AddComponent<BoxCollider>().size = new Vector3(12f, 1f, 4f);
 		ZebraCrossing zebra = go.AddComponent<ZebraCrossing>();
-		zebra.patch = patch;
+		zebra.patch = patch.GetComponent<Patch>();
 		zebra.ground = Scene.Make("ground", go.transform).transform;
-		zebra.stopSituations = new List<StopSituation> { Zone(patch.transform, 20f, StopSituation.SituationType.ZebraCrossing) };
+		zone = Zone(patch, new Vector3(0f, 0f, 20f), Vector3.forward);
+		zone.SetSituationType(StopSituation.SituationType.ZebraCrossing);
+		zebra.stopSituations = new List<StopSituation> { zone };
 		for (int i = 0; i < 2; i++)
 		{
 			ZebraAnimalSpot spot = Scene.Make("spot" + i, go.transform).AddComponent<ZebraAnimalSpot>();
@@ -175,24 +148,65 @@ public class CrossingTests
 		return waiting;
 	}
 
-	/// <summary>A fresh road with the zebra's patch activated at the origin; the animals waiting at its spots.</summary>
-	static ZebraCrossing ZebraActivated(out Patch patch)
+	Patch patch;
+
+	/// <summary>
+	/// The driving scene, with the seating camera a release turns off and a body on the AI car,
+	/// and a patch (entries at z 0 and 60) for the crossing the caller builds in it.
+	/// </summary>
+	Transform Build()
 	{
-		Scene.New();
-		BusAt(new Vector3(0f, 1f, -5f));
-		AICar();
+		DrivingScene.New();
+		s = DrivingScene.Build();
+		GameObject seating = Scene.Make("seatingcamera", s.bus.transform);
+		seating.AddComponent<Camera>();
+		seating.AddComponent<AudioListener>();
+		s.busScript.seatingCamera = seating.AddComponent<SeatingCamera>();
+		BoxCollider body = s.ai.AddComponent<BoxCollider>();
+		body.center = new Vector3(0f, 2f, 2f);
+		body.size = new Vector3(2f, 1.6f, 4f);
+		patch = MakePatch("CrossingPatch", Vector3.zero, Vector3.back, new Vector3(0f, 0f, 60f), Vector3.forward);
+		return patch.transform;
+	}
+
+	/// <summary>Lets the scene start and places the patch with its first entry at z -10, behind the bus.</summary>
+	void Start()
+	{
+		s.Start();
+		s.Run(6);
+		Activate(patch, new Vector3(0f, 0f, -10f), Vector3.forward, 0);
+	}
+
+	bool stopped;
+
+	bool Released
+	{
+		get { return s.busScript.IsPlayerControlled(); }
+	}
+
+	/// <summary>Puts the bus into the zone, which drives it in, and runs until it has stopped there.</summary>
+	void StopIn(StopSituation zone)
+	{
+		zone.onBusStopped += z => stopped = true;
+		s.bus.transform.position = zone.transform.position - zone.transform.forward * 3f;
+		Assert.True(Scene.RunUntil(() => stopped, 10f));
+		Assert.False(Released);
+	}
+
+	ZebraCrossing ZebraActivated()
+	{
+		StopSituation zone;
+		Transform road = Build();
 		AnimalPool();
-		ZebraCrossing zebra = Zebra(out patch);
-		Scene.Run(6);
-		Activate(patch, Vector3.zero, Vector3.forward, 0);
+		ZebraCrossing zebra = Zebra(road, out zone);
+		Start();
 		return zebra;
 	}
 
 	[Fact]
 	public void ZebraAnimalsWaitAtItsSpotsWhenItsPatchActivatesAndGoBackWhenItDeactivates()
 	{
-		Patch patch;
-		ZebraCrossing zebra = ZebraActivated(out patch);
+		ZebraCrossing zebra = ZebraActivated();
 		List<DrivingGameAnimal> waiting = Waiting(zebra);
 		Assert.InRange(waiting.Count, 1, 2);
 		foreach (DrivingGameAnimal animal in waiting)
@@ -206,13 +220,38 @@ public class CrossingTests
 	}
 
 	[Fact]
+	public void ZebraAnimalsCrossWhenTheBusStopsWhichGoesOnTwoSecondsAfterTheLastWavesAndTheyGoBackWhenItLeaves()
+	{
+		StopSituation zone;
+		Transform road = Build();
+		AnimalPool();
+		ZebraCrossing zebra = Zebra(road, out zone);
+		Start();
+		List<DrivingGameAnimal> waiting = Waiting(zebra);
+		Assert.NotEmpty(waiting);
+		StopIn(zone);
+		Assert.All(waiting, a => Assert.Equal(DrivingGameAnimal.State.WalkingOnZebra, a.GetState()));
+		Assert.True(Scene.RunUntil(() => waiting.TrueForAll(a => a.GetState() == DrivingGameAnimal.State.WavingToBus), 8f));
+		Assert.All(waiting, a => Assert.Equal(6f, Mathf.Abs(zebra.transform.InverseTransformPoint(a.transform.position).x), 2));
+		Scene.Run(1.8f);
+		Assert.False(Released);
+		Scene.Run(0.3f);
+		Assert.True(Released);
+
+		s.bus.transform.position = new Vector3(0f, 0f, 49f);
+		s.Run(2);
+		Assert.Empty(Waiting(zebra));
+		Assert.All(waiting, a => Assert.Equal(DrivingGameAnimal.State.None, a.GetState()));
+	}
+
+	[Fact]
 	public void ZebraCanPutALoneAnimalAtItsLastSpot()
 	{
 		for (int round = 0; round < 60; round++)
 		{
-			Patch patch;
-			List<DrivingGameAnimal> waiting = Waiting(ZebraActivated(out patch));
-			if (waiting.Count == 1 && waiting[0].transform.position.z > 30f)
+			ZebraCrossing zebra = ZebraActivated();
+			List<DrivingGameAnimal> waiting = Waiting(zebra);
+			if (waiting.Count == 1 && zebra.transform.InverseTransformPoint(waiting[0].transform.position).z > 0f)
 			{
 				return;
 			}
@@ -220,37 +259,99 @@ public class CrossingTests
 		Assert.Fail("the last spot never had a lone animal");
 	}
 
-	static Transform Road(float length)
+	/// <summary>An animation clip that sends one event at 1 s and another at its end, 2 s.</summary>
+	static Animation Clip(GameObject go, string first, string second)
 	{
-		return Box("Road", null, new Vector3(0f, -0.5f, length * 0.5f), new Vector3(40f, 1f, length)).transform;
+		Animation animation = go.AddComponent<Animation>();
+		animation.playAutomatically = false;
+		animation.clip = EngineHost.AnimationClip(first, 2f,
+			new AnimationEvent { time = 1f, functionName = first },
+			new AnimationEvent { time = 2f, functionName = second });
+		return animation;
+	}
+
+	static TrainGate Gate(Transform crossing)
+	{
+		GameObject go = Scene.Build("gate", crossing);
+		Clip(go, "OnLowered", "OnRaised");
+		TrainGate gate = go.AddComponent<TrainGate>();
+		Set(gate, "lightLeft", Plane("left", go.transform));
+		Set(gate, "lightRight", Plane("right", go.transform));
+		go.SetActive(true);
+		return gate;
+	}
+
+	static float Light(TrainGate gate)
+	{
+		return ((TexturePlane)typeof(TrainGate).GetField("lightLeft", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gate)).color.a;
+	}
+
+	[Fact]
+	public void TrainCrossingRingsAndBlinksLowersItsGatesForTheTrainAndReleasesTheBusOnceTheyRise()
+	{
+		Transform road = Build();
+		GameObject go = Crossing("TrainCrossing", road, 40f);
+		AudioSource ding = DrivingScene.Sound("DingSoundContainer", go.transform);
+		ding.loop = true;
+		DrivingScene.Sound("HornSoundContainer", go.transform);
+		GameObject train = Scene.Make("animatedtrain", go.transform);
+		train.AddComponent<Animation>().clip = EngineHost.AnimationClip("train", 5f);
+		DrivingScene.Sound("TrainSoundContainer", train.transform);
+		TrainCrossing crossing = go.AddComponent<TrainCrossing>();
+		TrainGate[] gates = { Gate(go.transform), Gate(go.transform) };
+		Set(crossing, "train", train);
+		Set(crossing, "gateA", gates[0]);
+		Set(crossing, "gateB", gates[1]);
+		crossing.patch = patch;
+		StopSituation zone = Zone(road, new Vector3(0f, 0f, 20f), Vector3.forward);
+		zone.SetSituationType(StopSituation.SituationType.TrainCrossing);
+		crossing.stopSituations = new List<StopSituation> { zone };
+		go.SetActive(true);
+		Start();
+		Assert.False(train.activeSelf);
+
+		StopIn(zone);
+		Assert.True(ding.isPlaying);
+		Assert.Contains(gates, g => Light(g) > 0f);
+		Assert.True(Scene.RunUntil(() => train.activeSelf, 1.1f));
+		Assert.True(train.animation.isPlaying);
+		Assert.All(gates, g => Assert.True(g.animation.isPlaying));
+		Scene.Run(7f);
+		Assert.False(Released);
+		Assert.True(Scene.RunUntil(() => Released, 1f));
+		Assert.All(gates, g => Assert.False(g.animation.isPlaying));
+		Assert.All(gates, g => Assert.Equal(0f, Light(g)));
+		Assert.False(ding.isPlaying);
 	}
 
 	/// <summary>
 	/// The AI car, once the bus enters a patch, waits at another of its entries; it drives off
-	/// ahead of the bus once the bus is near and hides when the bus is far behind.
+	/// ahead of the bus once the bus is near.
 	/// </summary>
-	static AIVehicle AICarAhead(float roadLength, out Transform bus)
+	AIVehicle AICarAhead(float roadEnd)
 	{
-		Scene.New();
-		Road(roadLength);
-		bus = BusAt(new Vector3(0f, 1f, -5f));
-		AIVehicle ai = AICar();
-		Patch patch = MakePatch("PatchA", Vector3.zero, Vector3.back, new Vector3(0f, 0f, 100f), Vector3.forward);
-		MakePatch("PatchB", Vector3.zero, Vector3.back);
-		Scene.Run(10);
-		Activate(patch, Vector3.zero, Vector3.forward, 0);
+		Build();
+		MakePatch("Spare", Vector3.zero, Vector3.back);
+		BoxCollider ground = GameObject.Find("ground").GetComponent<BoxCollider>();
+		ground.center = new Vector3(0f, -0.5f, (roadEnd - 1000f) * 0.5f);
+		ground.size = new Vector3(2000f, 1f, roadEnd + 1000f);
+		AIVehicle ai = s.ai.GetComponent<AIVehicle>();
+		ai.minSpeed = 10f;
+		ai.maxSpeed = 40f;
+		s.ai.GetComponent<Car>().accel = 100f;
+		Start();
 		Assert.Equal(AIVehicle.State.None, ai.GetState());
 		Assert.True(ai.transform.position.y > 4000f);
 
-		bus.position = new Vector3(0f, 1f, 0f);
-		Scene.Run(2);
+		s.bus.transform.position = new Vector3(0f, 0f, -10.5f);
+		s.Run(2);
 		Assert.Equal(AIVehicle.State.WaitingForBus, ai.GetState());
-		Assert.InRange(Vector3.Distance(new Vector3(0f, 0f, 100f), ai.transform.position), 0f, 0.01f);
-		Scene.Run(1f);
+		Assert.InRange(Vector3.Distance(new Vector3(0f, 0f, 50f), ai.transform.position), 0f, 0.01f);
+		s.Run(1f);
 		Assert.Equal(AIVehicle.State.WaitingForBus, ai.GetState());
 
-		bus.position = new Vector3(0f, 1f, 75f);
-		Scene.Run(2);
+		s.bus.transform.position = new Vector3(0f, 0f, 25f);
+		s.Run(2);
 		Assert.Equal(AIVehicle.State.Normal, ai.GetState());
 		return ai;
 	}
@@ -266,19 +367,17 @@ public class CrossingTests
 	[Fact]
 	public void AICarWaitsAtAnotherEntryDrivesAheadAndHidesFarFromTheBus()
 	{
-		Transform bus;
-		AIVehicle ai = AICarAhead(1000f, out bus);
+		AIVehicle ai = AICarAhead(1000f);
 		Scene.Run(1f);
-		Assert.True(ai.transform.position.z > 120f);
+		Assert.True(ai.transform.position.z > 55f);
 		Assert.Equal(0f, ai.transform.position.y, 2);
-		Assert.InRange(ZWhenHidden(ai), 370f, 380f);
+		Assert.InRange(ZWhenHidden(ai), 320f, 330f);
 	}
 
 	[Fact]
 	public void AICarHidesAfterTwoSecondsOffTheRoad()
 	{
-		Transform bus;
-		AIVehicle ai = AICarAhead(150f, out bus);
-		Assert.InRange(ZWhenHidden(ai), 260f, 330f);
+		AIVehicle ai = AICarAhead(100f);
+		Assert.InRange(ZWhenHidden(ai), 150f, 260f);
 	}
 }

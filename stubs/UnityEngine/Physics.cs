@@ -437,12 +437,18 @@ namespace UnityEngine
 			}
 			foreach (KeyValuePair<long, KeyValuePair<Collider, Collider>> pair in touching)
 			{
-				if (!now.ContainsKey(pair.Key) && pair.Value.Key && pair.Value.Value)
+				// As in the engine, a collider disabled, deactivated or destroyed inside another sends no exit.
+				if (!now.ContainsKey(pair.Key) && InSimulation(pair.Value.Key) && InSimulation(pair.Value.Value))
 				{
 					Notify(pair.Value.Key, pair.Value.Value, "Exit");
 				}
 			}
 			touching = now;
+		}
+
+		static bool InSimulation(Collider c)
+		{
+			return c && c.enabled && c.gameObject.activeInHierarchy;
 		}
 
 		static void Notify(Collider a, Collider b, string phase)
