@@ -324,6 +324,137 @@ public class CrossingTests
 		Assert.False(ding.isPlaying);
 	}
 
+	[Fact]
+	public void DrawbridgeRisesForTheBoatAndLowersAfterwardsThenTheBusGoesOn()
+	{
+		Transform road = Build();
+		GameObject go = Crossing("BoatCrossing", road, 40f);
+		foreach (string sound in new[] { "boatPassingSound", "boatHornSound", "bridgeOpenSound", "bridgeCloseSound" })
+		{
+			DrivingScene.Sound(sound, go.transform);
+		}
+		BoatCrossing crossing = go.AddComponent<BoatCrossing>();
+		Animation boat = Scene.Make("boat", go.transform).AddComponent<Animation>();
+		boat.playAutomatically = false;
+		boat.clip = EngineHost.AnimationClip("boat", 6f);
+		Set(crossing, "boatAnimation", boat);
+		ParticleSystem wake = Scene.Make("wake", boat.transform).AddComponent<ParticleSystem>();
+		wake.playOnAwake = false;
+		crossing.boatParticleSystems = new List<ParticleSystem> { wake };
+		Animation[] bridges = new Animation[2];
+		for (int i = 0; i < 2; i++)
+		{
+			GameObject bridge = Scene.Make("bridge" + i, go.transform);
+			bridges[i] = Clip(bridge, "BridgeUp", "BridgeDown");
+			Set(crossing, i == 0 ? "bridgeA" : "bridgeB", bridge.AddComponent<DrawBridge>());
+		}
+		bridges[1].clip = EngineHost.AnimationClip("BridgeUp", 3f,
+			new AnimationEvent { time = 1.5f, functionName = "BridgeUp" },
+			new AnimationEvent { time = 3f, functionName = "BridgeDown" });
+		crossing.patch = patch;
+		StopSituation zone = Zone(road, new Vector3(0f, 0f, 20f), Vector3.forward);
+		zone.SetSituationType(StopSituation.SituationType.BoatCrossing);
+		crossing.stopSituations = new List<StopSituation> { zone };
+		go.SetActive(true);
+		Start();
+
+		StopIn(zone);
+		Scene.Run(1.2f);
+		Assert.False(boat.isPlaying);
+		Assert.True(Scene.RunUntil(() => boat.isPlaying, 0.4f));
+		Assert.True(wake.isPlaying);
+		Scene.Run(6.5f + 1.4f);
+		Assert.False(Released);
+		Assert.True(Scene.RunUntil(() => Released, 0.3f));
+		Assert.All(bridges, b => Assert.False(b.isPlaying));
+		Assert.False(wake.isPlaying);
+	}
+
+	static TrafficLight TrafficLight(Transform parent)
+	{
+		GameObject go = Scene.Build("trafficlight", parent);
+		TrafficLight light = go.AddComponent<TrafficLight>();
+		foreach (TrafficLight.LightColor color in new[] { global::TrafficLight.LightColor.Red, global::TrafficLight.LightColor.Orange, global::TrafficLight.LightColor.Green })
+		{
+			TrafficLightBulb bulb = Plane(color.ToString(), go.transform).gameObject.AddComponent<TrafficLightBulb>();
+			Set(bulb, "color", color);
+			Set(light, color.ToString().ToLower(), bulb);
+		}
+		go.SetActive(true);
+		return light;
+	}
+
+	static bool Lit(TrafficLight light, TrafficLight.LightColor color)
+	{
+		return light.transform.Find(color.ToString()).GetComponent<TrafficLightBulb>().IsOn();
+	}
+
+	/// <summary>Runs frames, with the fingers held, until the condition holds, at most the given seconds.</summary>
+	bool Until(System.Func<bool> condition, float seconds)
+	{
+		for (float t = 0f; t < seconds && !condition(); t += Scene.Frame)
+		{
+			s.Run(1);
+		}
+		return condition();
+	}
+
+	Vector3 Lever(float x, float y)
+	{
+		return s.Screen(s.gui, s.lever.transform.position + new Vector3(x, y, 0f));
+	}
+
+	[Fact]
+	public void CarCrossingHoldsTheBusWhileTheAICarCrossesOnItsGreenThenGivesTheBusGreen()
+	{
+		Transform road = Build();
+		GameObject go = Crossing("CarCrossing", road, 50f);
+		CarCrossing crossing = go.AddComponent<CarCrossing>();
+		AudioSource ding = DrivingScene.Sound("ding", go.transform);
+		Set(crossing, "dingSound", ding);
+		Set(crossing, "patch", patch);
+		List<StopSituation> zones = new List<StopSituation>();
+		List<TrafficLight> lights = new List<TrafficLight>();
+		foreach (Vector3 forward in new[] { Vector3.forward, Vector3.left, Vector3.right })
+		{
+			zones.Add(Zone(go.transform, -16f * forward, forward, false));
+			zones[zones.Count - 1].SetSituationType(StopSituation.SituationType.CarCrossing);
+			lights.Add(TrafficLight(zones[zones.Count - 1].transform));
+		}
+		Set(crossing, "stopSituations", zones);
+		Set(crossing, "trafficLights", lights);
+		go.SetActive(true);
+		Start();
+		AIVehicle ai = s.ai.GetComponent<AIVehicle>();
+		zones[0].onBusStopped += z => stopped = true;
+
+		s.Touch(1, Lever(-1.5f, 0.2f));
+		s.Run(1);
+		s.Touch(1, Lever(0f, 1.5f));
+		Assert.True(Until(() => ding.isPlaying, 5f));
+		Assert.True(lights.TrueForAll(l => !Lit(l, global::TrafficLight.LightColor.Green)));
+		Assert.True(Until(() => lights.TrueForAll(l => Lit(l, global::TrafficLight.LightColor.Orange)), 0.6f));
+
+		s.Touch(1, Lever(-1.5f, -0.5f));
+		s.Run(1);
+		s.Lift(1);
+		s.Run(1);
+		Assert.True(lights.TrueForAll(l => Lit(l, global::TrafficLight.LightColor.Red)));
+		Assert.Equal(AIVehicle.State.WaitingAtCrossing, ai.GetState());
+		Assert.Equal(10f, Mathf.Abs(go.transform.InverseTransformPoint(ai.transform.position).x), 1);
+		TrafficLight carLight = lights[go.transform.InverseTransformPoint(ai.transform.position).x > 0f ? 1 : 2];
+
+		Assert.True(Until(() => stopped, 10f));
+		Assert.Equal(AIVehicle.State.Crossing, ai.GetState());
+		Assert.True(Lit(carLight, global::TrafficLight.LightColor.Green));
+		Assert.False(Released);
+		Assert.True(Until(() => ai.GetState() == AIVehicle.State.Normal, 6f));
+		Assert.True(Lit(carLight, global::TrafficLight.LightColor.Red));
+		Assert.True(Until(() => Released, 1.1f));
+		Assert.False(Lit(lights[0], global::TrafficLight.LightColor.Green));
+		Assert.True(Until(() => Lit(lights[0], global::TrafficLight.LightColor.Green), 1.1f));
+	}
+
 	/// <summary>
 	/// The AI car, once the bus enters a patch, waits at another of its entries; it drives off
 	/// ahead of the bus once the bus is near.
