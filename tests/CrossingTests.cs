@@ -286,27 +286,35 @@ public class CrossingTests
 		return ((TexturePlane)typeof(TrainGate).GetField("lightLeft", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gate)).color.a;
 	}
 
-	[Fact]
-	public void TrainCrossingRingsAndBlinksLowersItsGatesForTheTrainAndReleasesTheBusOnceTheyRise()
+	/// <summary>The rail crossing in the patch at z 40: bell, horn, the train with its sound, two gates, and its zone.</summary>
+	TrainCrossing Train(Transform road, StopSituation zone)
 	{
-		Transform road = Build();
 		GameObject go = Crossing("TrainCrossing", road, 40f);
-		AudioSource ding = DrivingScene.Sound("DingSoundContainer", go.transform);
-		ding.loop = true;
+		DrivingScene.Sound("DingSoundContainer", go.transform).loop = true;
 		DrivingScene.Sound("HornSoundContainer", go.transform);
 		GameObject train = Scene.Make("animatedtrain", go.transform);
 		train.AddComponent<Animation>().clip = EngineHost.AnimationClip("train", 5f);
 		DrivingScene.Sound("TrainSoundContainer", train.transform);
 		TrainCrossing crossing = go.AddComponent<TrainCrossing>();
-		TrainGate[] gates = { Gate(go.transform), Gate(go.transform) };
 		Set(crossing, "train", train);
-		Set(crossing, "gateA", gates[0]);
-		Set(crossing, "gateB", gates[1]);
+		Set(crossing, "gateA", Gate(go.transform));
+		Set(crossing, "gateB", Gate(go.transform));
 		crossing.patch = patch;
-		StopSituation zone = Zone(road, new Vector3(0f, 0f, 20f), Vector3.forward);
 		zone.SetSituationType(StopSituation.SituationType.TrainCrossing);
 		crossing.stopSituations = new List<StopSituation> { zone };
 		go.SetActive(true);
+		return crossing;
+	}
+
+	[Fact]
+	public void TrainCrossingRingsAndBlinksLowersItsGatesForTheTrainAndReleasesTheBusOnceTheyRise()
+	{
+		Transform road = Build();
+		StopSituation zone = Zone(road, new Vector3(0f, 0f, 20f), Vector3.forward);
+		TrainCrossing crossing = Train(road, zone);
+		GameObject train = crossing.transform.Find("animatedtrain").gameObject;
+		AudioSource ding = crossing.transform.Find("DingSoundContainer").audio;
+		TrainGate[] gates = crossing.GetComponentsInChildren<TrainGate>();
 		Start();
 		Assert.False(train.activeSelf);
 
@@ -455,13 +463,33 @@ public class CrossingTests
 		Assert.True(Until(() => Lit(lights[0], global::TrafficLight.LightColor.Green), 1.1f));
 	}
 
+	[Fact]
+	public void TrainCrossingStopsRingingAndBlinkingWhenTheBusLeavesWithoutStopping()
+	{
+		Transform road = Build();
+		StopSituation zone = Zone(road, new Vector3(0f, 0f, 20f), Vector3.forward, false);
+		TrainCrossing crossing = Train(road, zone);
+		Start();
+		s.bus.transform.position = zone.transform.position;
+		s.Run(0.3f);
+		Assert.True(crossing.transform.Find("DingSoundContainer").audio.isPlaying);
+		Assert.Contains(crossing.GetComponentsInChildren<TrainGate>(), g => Light(g) > 0f);
+		s.bus.transform.position = new Vector3(0f, 0f, 40f);
+		s.Run(2);
+		Assert.False(crossing.transform.Find("DingSoundContainer").audio.isPlaying);
+		Assert.All(crossing.GetComponentsInChildren<TrainGate>(), g => Assert.Equal(0f, Light(g)));
+		s.Run(1f);
+		Assert.All(crossing.GetComponentsInChildren<TrainGate>(), g => Assert.Equal(0f, Light(g)));
+		Assert.True(Released);
+	}
+
 	/// <summary>
 	/// The AI car, once the bus enters a patch, waits at another of its entries; it drives off
 	/// ahead of the bus once the bus is near.
 	/// </summary>
 	AIVehicle AICarAhead(float roadEnd)
 	{
-		Build();
+		Zone(Build(), new Vector3(0f, 0f, 90f), Vector3.forward);
 		MakePatch("Spare", Vector3.zero, Vector3.back);
 		BoxCollider ground = GameObject.Find("ground").GetComponent<BoxCollider>();
 		ground.center = new Vector3(0f, -0.5f, (roadEnd - 1000f) * 0.5f);
@@ -503,6 +531,19 @@ public class CrossingTests
 		Assert.True(ai.transform.position.z > 55f);
 		Assert.Equal(0f, ai.transform.position.y, 2);
 		Assert.InRange(ZWhenHidden(ai), 320f, 330f);
+	}
+
+	[Fact]
+	public void AICarHidesWhenTheBusDrivesIntoAStopThatIsNoCarCrossingAndCrossesOnlyWhenPlacedAtOne()
+	{
+		AIVehicle ai = AICarAhead(1000f);
+		s.bus.transform.position = new Vector3(0f, 0f, 77f);
+		s.Run(2);
+		Assert.Equal(AIVehicle.State.None, ai.GetState());
+		Assert.True(ai.transform.position.y > 4000f);
+		ai.StartCrossing();
+		Assert.Equal(AIVehicle.State.None, ai.GetState());
+		Assert.Contains("Error: Need to placed using WaitForCrossing() first", EngineHost.log);
 	}
 
 	[Fact]
