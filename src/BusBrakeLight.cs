@@ -12,9 +12,8 @@ void Start()
 }
 void Update()
 {
-	// The light shows on any frame whose max speed dropped since the last one, not on actual
-	// deceleration.
-	if(car.maxSpeed < lastSpeed)
+	// The light shows on any frame whose speed dropped since the last one.
+	if(car.GetVelocity() < lastSpeed)
 	{
 		plane.color.a = 1;
 	}
@@ -23,6 +22,6 @@ void Update()
 		plane.color.a = 0;
 	}
 	 	
-	lastSpeed = car.maxSpeed;	
+	lastSpeed = car.GetVelocity();	
 }
 }

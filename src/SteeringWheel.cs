@@ -110,9 +110,10 @@ public class SteeringWheel : MonoBehaviour {
 
 		Ray ray = insideCamera.GetCamera().ScreenPointToRay(mousePosition);
 		RaycastHit hit;
-		// If the ray misses, hit.point stays at its default value and the angle is taken from
-		// that.
-		collider.Raycast(ray, out hit, float.MaxValue);
+		// A ray that misses the wheel is taken where it meets the wheel's plane.
+		float distance;
+		if (!collider.Raycast(ray, out hit, float.MaxValue) && new Plane(ownTransform.up, ownTransform.position).Raycast(ray, out distance))
+			hit.point = ray.GetPoint(distance);
 
 		Vector3 localTouchPoint = ownTransform.InverseTransformPoint(hit.point);
 		// Flattened onto the wheel's plane, so only the turn about local y counts.

@@ -94,7 +94,6 @@ class DrivingScene
 		Car c = go.AddComponent<Car>();
 		c.maxSpeed = 10f;
 		c.accel = 5f;
-		c.steerDegreeSecond = 30f;
 		c.doubleSpeedInEditor = false;
 		c.rearBottomPoint = Point("rear", go.transform, Vector3.zero);
 		c.frontBottomPoint = Point("front", go.transform, new Vector3(0f, 0f, 4f));
@@ -168,6 +167,7 @@ class DrivingScene
 			new AnimationEvent { time = 2f, functionName = "OnAnimationAtForward" });
 		s.inside = b.insideCamera = insideObject.AddComponent<BusInsideCamera>();
 		Camera insideCamera = Scene.Make("camera", insideObject.transform).AddComponent<Camera>();
+		insideCamera.transform.localPosition = Vector3.zero;
 		insideCamera.enabled = false;
 		insideCamera.gameObject.AddComponent<FlareLayer>().enabled = false;
 		insideCamera.gameObject.AddComponent<AudioListener>().enabled = false;

@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -6,10 +7,10 @@ public class DrivingTests
 {
 	DrivingScene s;
 
-	void Start(DrivingGame.SteeringMode mode = DrivingGame.SteeringMode.Drag)
+	void Start(DrivingGame.SteeringMode editorMode = DrivingGame.SteeringMode.Drag)
 	{
 		DrivingScene.New();
-		s = DrivingScene.Build(mode).Start();
+		s = DrivingScene.Build(editorMode).Start();
 		s.Run(2);
 	}
 
@@ -18,13 +19,30 @@ public class DrivingTests
 		return s.Screen(s.gui, s.lever.transform.position + new Vector3(x, y, 0f));
 	}
 
+	Vector3 Gui(GameObject button)
+	{
+		return s.Screen(s.gui, button.transform.position);
+	}
+
+	/// <summary>Finger 1 pushes the lever fully forward and holds it.</summary>
+	void Throttle()
+	{
+		s.Touch(1, Lever(-1.5f, 0.2f));
+		s.Run(1);
+		s.Touch(1, Lever(0f, 1.5f));
+		s.Run(1);
+	}
+
+	float Yaw()
+	{
+		return Mathf.DeltaAngle(0f, s.bus.transform.eulerAngles.y);
+	}
+
 	[Fact]
 	public void PushingTheLeverDrivesTheBusForwardAndPullingItBackBrakesToAStop()
 	{
 		Start();
-		s.Touch(1, Lever(-1.5f, 0.2f));
-		s.Run(1);
-		s.Touch(1, Lever(0f, 1.5f));
+		Throttle();
 		s.Run(2f);
 		Assert.Equal(1f, s.lever.GetPercentage(), 3);
 		Assert.True(s.car.GetVelocity() > 5f);
@@ -35,6 +53,124 @@ public class DrivingTests
 		s.Run(1);
 		s.Lift(1);
 		s.Run(1);
+		Assert.Equal(Car.ThrottleInput.Brake, s.car.GetLastUsedThrottleInput());
+		Assert.Equal(1f, s.brakeLight.color.a);
 		Assert.True(Scene.RunUntil(() => s.car.GetVelocity() == 0f, 5f));
+	}
+
+	[Fact]
+	public void DraggingOnTheRearViewTurnsTheMovingBusThatWayAndBlinksThatSide()
+	{
+		Start();
+		Vector3 middle = new Vector3(512f, 300f, 0f);
+		s.Touch(2, middle);
+		s.Run(1);
+		s.Touch(2, middle + new Vector3(300f, 0f, 0f));
+		s.Run(1f);
+		Assert.Equal(0f, Yaw(), 3);
+
+		Throttle();
+		bool blinked = false;
+		for (int i = 0; i < 90; i++)
+		{
+			s.Run(1);
+			blinked |= s.rightBlinker.color.a == 1f;
+		}
+		Assert.True(blinked);
+		Assert.Equal(0f, s.leftBlinker.color.a);
+		Assert.True(Yaw() > 5f);
+
+		s.Lift(2);
+		s.Run(2);
+		Assert.Equal(0f, s.car.GetLastUsedSteerInput());
+		Assert.Equal(1f, s.lever.GetPercentage(), 3);
+	}
+
+	[Fact]
+	public void TurningTheWheelInTheInsideViewSteersAndAFingerOffTheWheelStillTurnsIt()
+	{
+		Start();
+		s.Tap(Gui(s.cameraSwitch), 3);
+		Assert.True(s.inside.IsOn());
+		Assert.False(s.rear.GetCamera().enabled);
+		Assert.Equal(0.5f, s.car.steerDegreeSecond);
+		Throttle();
+
+		Camera view = s.inside.GetCamera();
+		Transform wheel = s.wheel.transform;
+		s.Touch(2, s.Screen(view, wheel.position + wheel.forward * 0.4f));
+		s.Run(1);
+		s.Touch(2, s.Screen(view, wheel.position + wheel.right * 0.4f));
+		s.Run(1f);
+		Assert.Equal(1f, s.car.GetLastUsedSteerInput(), 3);
+		Assert.True(Yaw() > 3f);
+		s.Touch(2, s.Screen(view, wheel.position - wheel.right * 3f));
+		s.Run(2);
+		Assert.Equal(-1f, s.car.GetLastUsedSteerInput(), 3);
+
+		s.Tap(Gui(s.cameraSwitch), 3);
+		Assert.False(s.inside.IsOn());
+		Assert.True(s.rear.GetCamera().enabled);
+		Assert.Equal(1f, s.car.steerDegreeSecond);
+	}
+
+	[Fact]
+	public void TiltingTurnsTheMovingBusAndLandscapeRightOrAFlatDeviceAfterItTurnsTheOtherWay()
+	{
+		DrivingScene.New();
+		EngineHost.deviceModel = "iPhone5,2";
+		s = DrivingScene.Build().Start();
+		s.Run(2);
+		Assert.Equal(DrivingGame.SteeringMode.Tilt, DrivingGame.steeringMode);
+		Throttle();
+		EngineHost.acceleration = new Vector3(0.3f, 0f, 0f);
+		s.Run(1f);
+		Assert.Equal(0.6f, s.car.GetLastUsedSteerInput(), 3);
+		Assert.True(Yaw() > 3f);
+
+		EngineHost.deviceOrientation = DeviceOrientation.LandscapeRight;
+		s.Run(2);
+		Assert.Equal(-0.6f, s.car.GetLastUsedSteerInput(), 3);
+		EngineHost.deviceOrientation = DeviceOrientation.FaceUp;
+		s.Run(2);
+		Assert.Equal(-0.6f, s.car.GetLastUsedSteerInput(), 3);
+	}
+
+	static DrivingGame.SteeringMode ModeOn(RuntimePlatform platform, string deviceModel, bool editor)
+	{
+		DrivingScene.New();
+		EngineHost.platform = platform;
+		EngineHost.deviceModel = deviceModel;
+		EngineHost.isEditor = editor;
+		GameObject go = Scene.Build("DrivingGame");
+		DrivingScene.Set(go.AddComponent<DrivingGame>(), "editorSteeringMode", DrivingGame.SteeringMode.Tilt);
+		go.SetActive(true);
+		return DrivingGame.steeringMode;
+	}
+
+	[Fact]
+	public void SteeringIsTiltOnAnIPhoneDragOnAnyOtherIOSDeviceAndTheFieldsChoiceInTheEditor()
+	{
+		Assert.Equal(DrivingGame.SteeringMode.Tilt, ModeOn(RuntimePlatform.IPhonePlayer, "iPhone5,2", false));
+		Assert.Equal(DrivingGame.SteeringMode.Drag, ModeOn(RuntimePlatform.IPhonePlayer, "iPad3,4", false));
+		Assert.Equal(DrivingGame.SteeringMode.Tilt, ModeOn(RuntimePlatform.OSXEditor, "Host", true));
+	}
+
+	[Fact]
+	public void LeavingTheDrivingGameLeavesTouchesToTheNextScenesOwnObjects()
+	{
+		Start();
+		Recorder button = null;
+		EngineHost.SetSceneBuilder("minigameGas5", () =>
+		{
+			Scene.Camera();
+			button = Scene.Make("button").AddComponent<Recorder>();
+			button.gameObject.AddComponent<BoxCollider>();
+			button.gameObject.AddComponent<UnityInputDetectorBehaviour>();
+		});
+		Application.LoadLevel("minigameGas5");
+		s.Run(1);
+		s.Tap(new Vector3(512f, 384f, 0f));
+		Assert.Contains("OnTouch", button.messages);
 	}
 }
