@@ -58,13 +58,15 @@ class DrivingScene
 		return source;
 	}
 
-	/// <summary>A touchable on the DrivingTouchables layer: a box collider with a detector.</summary>
+	/// <summary>A touchable on the DrivingTouchables layer: a trigger box (so the bus does not collide with its own) with a detector.</summary>
 	public static GameObject Touchable(string name, Transform parent, Vector3 position, Vector3 size)
 	{
 		GameObject go = Scene.Make(name, parent);
 		go.layer = LayerMask.NameToLayer("DrivingTouchables");
 		go.transform.position = position;
-		go.AddComponent<BoxCollider>().size = size;
+		BoxCollider box = go.AddComponent<BoxCollider>();
+		box.size = size;
+		box.isTrigger = true;
 		go.AddComponent<UnityInputDetectorBehaviour>();
 		return go;
 	}
@@ -95,6 +97,8 @@ class DrivingScene
 		c.maxSpeed = 10f;
 		c.accel = 5f;
 		c.doubleSpeedInEditor = false;
+		c.evadeDegreeSecondNormal = 0.5f;
+		c.evadeDegreeSecondUrgent = 1f;
 		c.rearBottomPoint = Point("rear", go.transform, Vector3.zero);
 		c.frontBottomPoint = Point("front", go.transform, new Vector3(0f, 0f, 4f));
 		c.leftBottomPoint = Point("left", go.transform, new Vector3(-1f, 0f, 2f));
@@ -306,6 +310,16 @@ class DrivingScene
 	public void Run(float seconds)
 	{
 		Run((int)System.Math.Ceiling(seconds / Scene.Frame));
+	}
+
+	/// <summary>Runs frames, the fingers held, until the condition holds, at most the given seconds.</summary>
+	public bool RunUntil(System.Func<bool> condition, float seconds)
+	{
+		for (float t = 0f; t < seconds && !condition(); t += Scene.Frame)
+		{
+			Run(1);
+		}
+		return condition();
 	}
 
 	/// <summary>A finger put down on a screen point and lifted a frame later.</summary>

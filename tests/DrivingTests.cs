@@ -55,7 +55,7 @@ public class DrivingTests
 		s.Run(1);
 		Assert.Equal(Car.ThrottleInput.Brake, s.car.GetLastUsedThrottleInput());
 		Assert.Equal(1f, s.brakeLight.color.a);
-		Assert.True(Scene.RunUntil(() => s.car.GetVelocity() == 0f, 5f));
+		Assert.True(s.RunUntil(() => s.car.GetVelocity() == 0f, 5f));
 	}
 
 	[Fact]
@@ -172,5 +172,59 @@ public class DrivingTests
 		s.Run(1);
 		s.Tap(new Vector3(512f, 384f, 0f));
 		Assert.Contains("OnTouch", button.messages);
+	}
+
+	static void Wall(Vector3 position, Vector3 size)
+	{
+		GameObject wall = Scene.Make("wall");
+		wall.transform.position = position;
+		wall.AddComponent<BoxCollider>().size = size;
+	}
+
+	[Fact]
+	public void DrivingIntoAWallBouncesBackReportsTheCrashThenHaltsAndCorrectsAndASideContactSlides()
+	{
+		Start();
+		Wall(new Vector3(0f, 2f, 12f), new Vector3(20f, 4f, 1f));
+		bool crashed = false;
+		s.busScript.onCrash += () => crashed = true;
+		Throttle();
+		Assert.True(s.RunUntil(() => crashed, 5f));
+		Assert.True(s.car.GetVelocity() < 0f);
+		Assert.Equal(Bus.CollisionState.Halting, s.busScript.GetCollisionState());
+		Assert.True(GameObject.Find("crashSound").audio.isPlaying);
+		float z = s.bus.transform.position.z;
+		s.Run(0.2f);
+		Assert.True(s.bus.transform.position.z < z);
+		s.Run(3f);
+		Assert.Equal(Bus.CollisionState.Correcting, s.busScript.GetCollisionState());
+		s.Run(3f);
+		Assert.NotEqual(Bus.CollisionState.Correcting, s.busScript.GetCollisionState());
+
+		Start();
+		Wall(new Vector3(1.3f, 2f, 1f), new Vector3(1f, 4f, 1.6f));
+		s.Run(2);
+		Assert.Equal(Bus.CollisionState.Sliding, s.busScript.GetCollisionState());
+		Assert.Equal(0f, s.car.GetVelocity());
+	}
+
+	[Fact]
+	public void DirtBuildsUpOverTwoMinutesAndTheBusPoseAndDirtComeBackWithTheScene()
+	{
+		Start();
+		EngineHost.SetSceneBuilder("newdriving", () => s = DrivingScene.Build().Start());
+		for (int i = 0; i < 60; i++)
+		{
+			EngineHost.Frame(1f);
+		}
+		Assert.InRange(s.outside.GetFloat("_PercTexB"), 0.49f, 0.51f);
+		s.busScript.SetPosition(new Vector3(5f, 0f, 30f), Vector3.right);
+		Application.LoadLevel("Intro");
+		s.Run(1);
+		Application.LoadLevel("newdriving");
+		s.Run(2);
+		Assert.True(Vector3.Distance(new Vector3(5f, 0f, 30f), s.bus.transform.position) < 0.01f);
+		Assert.Equal(90f, s.bus.transform.eulerAngles.y, 1);
+		Assert.InRange(s.outside.GetFloat("_PercTexB"), 0.5f, 0.52f);
 	}
 }
