@@ -85,8 +85,8 @@ public class CrossingTests
 	}
 
 	/// <summary>
-	/// A stop zone of the given kind at a local point, entered along forward: its drive-in point 2
-	/// before, its stop point 6 after, and a stop camera.
+	/// A stop zone at a local point, entered along forward: its drive-in point 2 before, its stop
+	/// point 6 after, and a stop camera.
 	/// </summary>
 	static StopSituation Zone(Transform parent, Vector3 local, Vector3 forward, bool dontWaitForStop = true)
 	{
@@ -193,9 +193,8 @@ public class CrossingTests
 		Assert.False(Released);
 	}
 
-	ZebraCrossing ZebraActivated()
+	ZebraCrossing ZebraActivated(out StopSituation zone)
 	{
-		StopSituation zone;
 		Transform road = Build();
 		AnimalPool();
 		ZebraCrossing zebra = Zebra(road, out zone);
@@ -206,7 +205,8 @@ public class CrossingTests
 	[Fact]
 	public void ZebraAnimalsWaitAtItsSpotsWhenItsPatchActivatesAndGoBackWhenItDeactivates()
 	{
-		ZebraCrossing zebra = ZebraActivated();
+		StopSituation zone;
+		ZebraCrossing zebra = ZebraActivated(out zone);
 		List<DrivingGameAnimal> waiting = Waiting(zebra);
 		Assert.InRange(waiting.Count, 1, 2);
 		foreach (DrivingGameAnimal animal in waiting)
@@ -223,10 +223,7 @@ public class CrossingTests
 	public void ZebraAnimalsCrossWhenTheBusStopsWhichGoesOnTwoSecondsAfterTheLastWavesAndTheyGoBackWhenItLeaves()
 	{
 		StopSituation zone;
-		Transform road = Build();
-		AnimalPool();
-		ZebraCrossing zebra = Zebra(road, out zone);
-		Start();
+		ZebraCrossing zebra = ZebraActivated(out zone);
 		List<DrivingGameAnimal> waiting = Waiting(zebra);
 		Assert.NotEmpty(waiting);
 		StopIn(zone);
@@ -249,7 +246,8 @@ public class CrossingTests
 	{
 		for (int round = 0; round < 60; round++)
 		{
-			ZebraCrossing zebra = ZebraActivated();
+			StopSituation zone;
+			ZebraCrossing zebra = ZebraActivated(out zone);
 			List<DrivingGameAnimal> waiting = Waiting(zebra);
 			if (waiting.Count == 1 && zebra.transform.InverseTransformPoint(waiting[0].transform.position).z > 0f)
 			{
