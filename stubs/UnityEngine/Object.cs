@@ -154,7 +154,6 @@ namespace UnityEngine
 			copy.transform.rotation = rotation;
 			foreach (KeyValuePair<object, object> pair in new List<KeyValuePair<object, object>>(map))
 			{
-				// A transform's parent and pose come from CloneTree: the copy is a root at the given pose.
 				if (pair.Value is Component && !(pair.Value is Transform))
 				{
 					CopyFields(pair.Key, pair.Value, map);
