@@ -169,6 +169,7 @@ class DrivingScene
 		look.clip = EngineHost.AnimationClip("lookback", 2f,
 			new AnimationEvent { time = 1f, functionName = "OnAnimationAtBack" },
 			new AnimationEvent { time = 2f, functionName = "OnAnimationAtForward" });
+		insideObject.AddComponent<UnityInputDetectorBehaviour>();
 		s.inside = b.insideCamera = insideObject.AddComponent<BusInsideCamera>();
 		Camera insideCamera = Scene.Make("camera", insideObject.transform).AddComponent<Camera>();
 		insideCamera.transform.localPosition = Vector3.zero;
@@ -235,7 +236,7 @@ class DrivingScene
 		WiperButton wiperButton = wiper.AddComponent<WiperButton>();
 		wiperButton.onRenderer = Point("on", wiper.transform, Vector3.zero, true).GetComponent<Renderer>();
 		wiperButton.offRenderer = Point("off", wiper.transform, Vector3.zero, true).GetComponent<Renderer>();
-		wiperButton.audioSource = Sound("wipersound", wiper.transform);
+		wiperButton.audioSource = Sound("wipersound", wiper.transform, 1f);
 		wiperButton.wiperAnimation = Scene.Make("wiper", wiper.transform).AddComponent<Animation>();
 		wiperButton.wiperAnimation.clip = EngineHost.AnimationClip("wipe", 1f);
 		wiperButton.wiperAnimation.playAutomatically = false;

@@ -227,4 +227,194 @@ public class DrivingTests
 		Assert.Equal(90f, s.bus.transform.eulerAngles.y, 1);
 		Assert.InRange(s.outside.GetFloat("_PercTexB"), 0.5f, 0.52f);
 	}
+
+	[Fact]
+	public void HoldingTheBrakeButtonSlowsTheBusWithTheBrakeLightOnAndLettingGoDrivesOn()
+	{
+		Start();
+		Throttle();
+		s.Run(1.5f);
+		float speed = s.car.GetVelocity();
+		s.Touch(3, Gui(s.brake));
+		s.Run(0.5f);
+		Assert.True(s.car.GetVelocity() < speed - 2f);
+		Assert.Equal(1f, s.brakeLight.color.a);
+		s.Lift(3);
+		s.Run(0.5f);
+		Assert.True(s.car.GetVelocity() > speed - 2f);
+		Assert.Equal(0f, s.brakeLight.color.a);
+	}
+
+	static Animation Bird(Vector3 position)
+	{
+		GameObject go = Scene.Build("bird");
+		go.transform.position = position;
+		Animation fly = go.AddComponent<Animation>();
+		fly.clip = EngineHost.AnimationClip("fly", 3f);
+		fly.playAutomatically = false;
+		Bird bird = go.AddComponent<Bird>();
+		DrivingScene.Set(bird, "wingAnimation", Scene.Make("wings", go.transform).AddComponent<Animation>());
+		DrivingScene.Set(bird, "flappingSound", DrivingScene.Sound("flapping", go.transform));
+		go.SetActive(true);
+		return fly;
+	}
+
+	[Fact]
+	public void TheHornSoundsWhileHeldAndBirdsWithinReachFlyOff()
+	{
+		Start();
+		Animation near = Bird(new Vector3(0f, 0f, 15f)), far = Bird(new Vector3(0f, 0f, 40f));
+		s.Run(1);
+		AudioSource horn = GameObject.Find("hornsound").audio;
+		s.Touch(3, Gui(s.horn));
+		s.Run(1f);
+		Assert.True(horn.isPlaying && near.isPlaying);
+		Assert.False(far.isPlaying);
+		s.Lift(3);
+		s.Run(0.6f);
+		Assert.False(horn.isPlaying);
+	}
+
+	[Fact]
+	public void WipersSweepOverAndOverWhileOnAndFinishTheirSweepWhenTurnedOff()
+	{
+		Start();
+		WiperButton button = s.wiper.GetComponent<WiperButton>();
+		s.Tap(Gui(s.wiper));
+		s.Run(1.5f);
+		Assert.True(button.wiperAnimation.isPlaying && button.audioSource.isPlaying && button.onRenderer.enabled);
+		Assert.False(button.offRenderer.enabled);
+		s.Tap(Gui(s.wiper));
+		Assert.True(button.wiperAnimation.isPlaying && button.offRenderer.enabled);
+		s.Run(1f);
+		Assert.False(button.wiperAnimation.isPlaying);
+	}
+
+	static AudioSource Playing(string clip)
+	{
+		foreach (AudioSource source in Object.FindObjectsOfType(typeof(AudioSource)))
+		{
+			if (source.clip != null && source.clip.name == clip && source.isPlaying)
+			{
+				return source;
+			}
+		}
+		return null;
+	}
+
+	[Fact]
+	public void TheRadioPlaysTheNextStationEachTimeItIsSwitchedOnInsteadOfTheDrivingMusic()
+	{
+		Start();
+		s.Run(1f);
+		Assert.NotNull(Playing("driving"));
+		s.Tap(Gui(s.radio));
+		Assert.NotNull(Playing("scansound"));
+		s.Run(1.2f);
+		Assert.NotNull(Playing("station1"));
+		Assert.Null(Playing("driving"));
+		s.Tap(Gui(s.radio));
+		s.Run(1f);
+		Assert.Null(Playing("station1"));
+		Assert.NotNull(Playing("driving"));
+		s.Tap(Gui(s.radio));
+		s.Run(1.2f);
+		Assert.NotNull(Playing("station2"));
+	}
+
+	[Fact]
+	public void TheMirrorLooksBackBrakingWithTheLeverHiddenAndATouchLooksForwardAgain()
+	{
+		Start();
+		s.Tap(Gui(s.cameraSwitch), 3);
+		Throttle();
+		s.Run(1f);
+		float speed = s.car.GetVelocity();
+		s.Tap(s.Screen(s.inside.GetCamera(), s.mirror.transform.position), 3);
+		s.Run(1.2f);
+		Assert.True(s.inside.IsLookingBack());
+		Assert.True(s.lever.transform.position.y > 1000f);
+		Assert.True(s.car.GetVelocity() < speed);
+		s.Tap(new Vector3(100f, 100f, 0f), 3);
+		Assert.False(s.inside.IsLookingBack());
+		s.Run(1.2f);
+		Assert.True(s.lever.transform.position.y < 0f);
+		speed = s.car.GetVelocity();
+		s.Run(0.5f);
+		Assert.True(s.car.GetVelocity() > speed);
+	}
+
+	bool Swipe()
+	{
+		s.Touch(2, new Vector3(512f, 200f, 0f));
+		s.Run(1);
+		s.Touch(2, new Vector3(512f, 500f, 0f));
+		s.Run(1);
+		s.Lift(2);
+		s.Run(1);
+		return s.car.accel > 5f;
+	}
+
+	[Fact]
+	public void AQuickUpwardSwipeBoostsTheBusButNotWithTheAICarNear()
+	{
+		Start();
+		Throttle();
+		s.ai.transform.position = s.bus.transform.position + new Vector3(10f, 0f, 0f);
+		Assert.False(Swipe());
+		s.ai.transform.position += new Vector3(0f, 5000f, 0f);
+		Assert.True(Swipe());
+		s.Run(1f);
+		Assert.Equal(12f, s.car.maxSpeed, 3);
+		s.Run(1.5f);
+		Assert.Equal(5f, s.car.accel);
+	}
+
+	GameObject Tutorial()
+	{
+		DrivingScene.New();
+		s = DrivingScene.Build();
+		GameObject tutorial = Scene.Make("tutorial", s.panel.transform);
+		tutorial.AddComponent<Animation>().clip = EngineHost.AnimationClip("tutorial", 1f);
+		tutorial.animation.playAutomatically = false;
+		tutorial.AddComponent<TutorialAnimation>();
+		s.Start().Run(2);
+		return tutorial;
+	}
+
+	[Fact]
+	public void TheTutorialShowsOncePerRunOnTheFirstThrottleAndGoesAway()
+	{
+		typeof(TutorialAnimation).GetField("alreadyShown", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		GameObject tutorial = Tutorial();
+		Assert.Equal(Vector3.zero, tutorial.transform.localScale);
+		Throttle();
+		s.Run(2.2f);
+		Assert.True(tutorial.animation.isPlaying);
+		Assert.Equal(Vector3.one, tutorial.transform.localScale);
+		s.Run(2f);
+		Assert.True(tutorial == null);
+		Assert.True(Tutorial() == null);
+	}
+
+	[Fact]
+	public void TheDrivingGamesBackButtonLoadsTheTitleOnce()
+	{
+		Scene.New();
+		Scene.LoaderScene();
+		Camera camera = Scene.Camera();
+		GameObject button = Scene.Build("backbutton");
+		button.AddComponent<BoxCollider>();
+		button.AddComponent<UnityInputDetectorBehaviour>();
+		DrivingGameBackButton back = button.AddComponent<DrivingGameBackButton>();
+		DrivingScene.Set(back, "graphic", button.AddComponent<MeshRenderer>());
+		int clicks = 0;
+		back.onClick += () => clicks++;
+		button.SetActive(true);
+		Scene.Tap(camera, Vector3.zero);
+		Scene.Tap(camera, Vector3.zero);
+		Assert.Equal(1, clicks);
+		Assert.True(Scene.FinishLoading());
+		Assert.Equal("Intro", Application.loadedLevelName);
+	}
 }
