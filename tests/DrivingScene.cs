@@ -5,7 +5,8 @@ using UnityEngine;
 /// <summary>
 /// The driving scene ("newdriving") as it holds the bus and its controls: the ground, the bus (Car,
 /// Bus, its rear and inside cameras, steering wheel, mirror, blinkers, sounds), the GUI camera with
-/// the lever and buttons, the AI car and DrivingGame. The road is not built. Fingers are held
+/// the lever and buttons, the AI car and DrivingGame. The road is not built, so DrivingGame's start
+/// stops (logged) at Patch.PlaceFirst after setting the touch filter. Fingers are held
 /// across frames as a device reports them (the platform is an iPhone, so the mouse is not read).
 /// </summary>
 class DrivingScene

@@ -1,7 +1,7 @@
 // Part of the Unity engine stand-in: the one place where the host plays the engine's part. It runs
 // frames, gives the next frame's input, builds a scene's objects when the game loads it, and sets
-// the platform, screen and system language; the engine log and what the game asked of the system
-// (URLs opened, quitting) are read here.
+// the platform, device model, screen and system language; the engine log and what the game asked
+// of the system (URLs opened, quitting) are read here.
 using System;
 using System.Collections.Generic;
 
