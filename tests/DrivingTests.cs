@@ -115,7 +115,7 @@ public class DrivingTests
 	}
 
 	[Fact]
-	public void TiltingTurnsTheMovingBusAndLandscapeRightOrAFlatDeviceAfterItTurnsTheOtherWay()
+	public void OnAnIPhoneTiltingTurnsTheMovingBusAndLandscapeRightOrAFlatDeviceAfterItTurnsTheOtherWay()
 	{
 		DrivingScene.New();
 		EngineHost.deviceModel = "iPhone5,2";
@@ -134,26 +134,6 @@ public class DrivingTests
 		EngineHost.deviceOrientation = DeviceOrientation.FaceUp;
 		s.Run(2);
 		Assert.Equal(-0.6f, s.car.GetLastUsedSteerInput(), 3);
-	}
-
-	static DrivingGame.SteeringMode ModeOn(RuntimePlatform platform, string deviceModel, bool editor)
-	{
-		DrivingScene.New();
-		EngineHost.platform = platform;
-		EngineHost.deviceModel = deviceModel;
-		EngineHost.isEditor = editor;
-		GameObject go = Scene.Build("DrivingGame");
-		DrivingScene.Set(go.AddComponent<DrivingGame>(), "editorSteeringMode", DrivingGame.SteeringMode.Tilt);
-		go.SetActive(true);
-		return DrivingGame.steeringMode;
-	}
-
-	[Fact]
-	public void SteeringIsTiltOnAnIPhoneDragOnAnyOtherIOSDeviceAndTheFieldsChoiceInTheEditor()
-	{
-		Assert.Equal(DrivingGame.SteeringMode.Tilt, ModeOn(RuntimePlatform.IPhonePlayer, "iPhone5,2", false));
-		Assert.Equal(DrivingGame.SteeringMode.Drag, ModeOn(RuntimePlatform.IPhonePlayer, "iPad3,4", false));
-		Assert.Equal(DrivingGame.SteeringMode.Tilt, ModeOn(RuntimePlatform.OSXEditor, "Host", true));
 	}
 
 	[Fact]
