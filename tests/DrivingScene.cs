@@ -5,7 +5,8 @@ using UnityEngine;
 /// <summary>
 /// The driving scene ("newdriving") as it holds the bus and its controls: the ground, the bus (Car,
 /// Bus, its rear and inside cameras, steering wheel, mirror, blinkers, sounds), the GUI camera with
-/// the lever and buttons, the AI car and DrivingGame. The road is not built. Fingers are held
+/// the lever and buttons, the AI car and DrivingGame. The road is not built, so DrivingGame's start
+/// stops (logged) at Patch.PlaceFirst after setting the touch filter. Fingers are held
 /// across frames as a device reports them (the platform is an iPhone, so the mouse is not read).
 /// </summary>
 class DrivingScene
@@ -169,6 +170,7 @@ class DrivingScene
 		look.clip = EngineHost.AnimationClip("lookback", 2f,
 			new AnimationEvent { time = 1f, functionName = "OnAnimationAtBack" },
 			new AnimationEvent { time = 2f, functionName = "OnAnimationAtForward" });
+		insideObject.AddComponent<UnityInputDetectorBehaviour>();
 		s.inside = b.insideCamera = insideObject.AddComponent<BusInsideCamera>();
 		Camera insideCamera = Scene.Make("camera", insideObject.transform).AddComponent<Camera>();
 		insideCamera.transform.localPosition = Vector3.zero;
@@ -235,7 +237,7 @@ class DrivingScene
 		WiperButton wiperButton = wiper.AddComponent<WiperButton>();
 		wiperButton.onRenderer = Point("on", wiper.transform, Vector3.zero, true).GetComponent<Renderer>();
 		wiperButton.offRenderer = Point("off", wiper.transform, Vector3.zero, true).GetComponent<Renderer>();
-		wiperButton.audioSource = Sound("wipersound", wiper.transform);
+		wiperButton.audioSource = Sound("wipersound", wiper.transform, 1f);
 		wiperButton.wiperAnimation = Scene.Make("wiper", wiper.transform).AddComponent<Animation>();
 		wiperButton.wiperAnimation.clip = EngineHost.AnimationClip("wipe", 1f);
 		wiperButton.wiperAnimation.playAutomatically = false;
