@@ -28,7 +28,7 @@ public class RoadTests
 	/// The bus as the road's scripts look it up: Bus, its Car and its shaking body wake but do not
 	/// start (running the bus is its own issue's part); a test moves it by its transform.
 	/// </summary>
-	static Transform Bus()
+	static Transform MakeBus()
 	{
 		GameObject go = Scene.Build("bus");
 		go.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 4f);
@@ -52,7 +52,7 @@ public class RoadTests
 	/// </summary>
 	static Patch[] Road()
 	{
-		Bus();
+		MakeBus();
 		GameObject prefabs = Scene.Build("prefabs");
 		GameObject[] houses = new GameObject[2];
 		for (int i = 0; i < houses.Length; i++)
@@ -255,5 +255,239 @@ public class RoadTests
 		Drive(Entry(current, false));
 		Assert.NotSame(current, Patch.GetCurrentPatch());
 		AssertNoErrors();
+	}
+
+	static GameObject Trigger(string name, Vector3 position, Vector3 size, Transform parent = null)
+	{
+		GameObject go = Scene.Build(name, parent);
+		go.transform.localPosition = position;
+		BoxCollider box = go.AddComponent<BoxCollider>();
+		box.size = size;
+		box.isTrigger = true;
+		go.AddComponent<MeshRenderer>();
+		return go;
+	}
+
+	/// <summary>The bus's rear camera, 10 behind and 4 above it, steering by drags on its collider.</summary>
+	static Transform RearCamera()
+	{
+		GameObject rear = Scene.Build("rear", bus);
+		rear.transform.localPosition = new Vector3(0f, 4f, -10f);
+		Scene.Make("camera", rear.transform).AddComponent<Camera>().gameObject.AddComponent<AudioListener>();
+		rear.AddComponent<BoxCollider>();
+		rear.AddComponent<UnityInputDetectorBehaviour>();
+		Set(rear.AddComponent<BusRearCamera>(), "car", bus.GetComponent<Car>()).gameObject.SetActive(true);
+		return rear.transform;
+	}
+
+	[Fact]
+	public void LeavingTheSceneTheRearCameraHandsTouchesBackToTheNextScenesCameras()
+	{
+		New();
+		MakeBus();
+		RearCamera();
+		Scene.Run(1);
+		Camera camera = null;
+		Recorder target = null;
+		EngineHost.SetSceneBuilder("next", () =>
+		{
+			camera = Scene.Camera();
+			target = Scene.Make("target").AddComponent<Recorder>();
+			target.gameObject.AddComponent<BoxCollider>();
+			target.gameObject.AddComponent<UnityInputDetectorBehaviour>();
+		});
+		Application.LoadLevel("next");
+		Scene.Run(1);
+
+		Scene.Tap(camera, Vector3.zero);
+		Assert.Contains("OnTouch", target.messages);
+	}
+
+	[Fact]
+	public void ATunnelOnAPlacedPatchTellsFlarePollenAndRearCameraWhenTheBusIsInside()
+	{
+		New();
+		Patch[] road = Road();
+		GameObject tunnel = Trigger("tunnel", Vector3.zero, new Vector3(8f, 4f, 4f), road[0].transform);
+		Set(tunnel.AddComponent<TunnelMarker>(), "patch", road[0]).gameObject.SetActive(true);
+		GameObject flare = Scene.Make("flare", bus);
+		LensFlare lensFlare = flare.AddComponent<LensFlare>();
+		flare.AddComponent<DrivingGameFlare>();
+		ParticleSystem pollen = Scene.Make("pollen", bus).AddComponent<ParticleSystem>();
+		pollen.gameObject.AddComponent<PollenParticles>();
+		Transform rear = RearCamera();
+		Scene.Run(1);
+		Patch.PlaceFirst(Start, Vector3.forward);
+		bus.GetComponent<Car>().ImmediateSetSpeed(1f);
+
+		// The start patch runs from z -4 to 16, the tunnel across its middle.
+		bus.position = new Vector3(0f, 0f, 6f);
+		Scene.Run(1f);
+		Assert.True(TunnelMarker.IsBusInTunnel());
+		Assert.False(lensFlare.enabled || pollen.isPlaying);
+		Assert.Equal(5.4f, Vector3.Distance(bus.position, rear.position), 1);
+
+		bus.position = new Vector3(0f, 0f, 12f);
+		Scene.Run(1f);
+		Assert.False(TunnelMarker.IsBusInTunnel());
+		Assert.True(lensFlare.enabled && pollen.isPlaying);
+		Assert.Equal(10.8f, Vector3.Distance(bus.position, rear.position), 1);
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void OnlyTheSpeedBumpAtTheEntryAPatchIsAttachedByShakesTheBus()
+	{
+		Patch[] road = PlacedRoad();
+		int shakes = 0;
+		Bus.GetInstance().onShakeFromBump += () => shakes++;
+		Scene.Run(5);
+
+		// The bus leaves the first patch by the entry it is not attached by.
+		Drive(Entry(road[0], false));
+		Assert.Equal(1, shakes);
+		Assert.True(bus.Find("body").animation.isPlaying);
+	}
+
+	[Fact]
+	public void BridgePlanksSoundEachHalfUnitTheBusDrivesOverThem()
+	{
+		New();
+		MakeBus();
+		GameObject bridge = Trigger("bridge", Vector3.zero, new Vector3(8f, 4f, 10f));
+		AudioPool pool = Scene.Make("planks").AddComponent<AudioPool>();
+		pool.maxPlaying = 100;
+		Set(Set(bridge.AddComponent<BridgeMarker>(), "pool", pool), "audioClip", EngineHost.AudioClip("plank", 10f));
+		bridge.SetActive(true);
+
+		// 40 units at 0.1 a frame, 14 of them over the bridge.
+		for (float z = -20f; z <= 20f; z += 0.1f)
+		{
+			bus.position = new Vector3(0f, 0f, z);
+			Scene.Run(1);
+		}
+		AudioSource[] planks = pool.GetComponentsInChildren<AudioSource>();
+		Assert.InRange(planks.Length, 20, 28);
+		Assert.All(planks, plank => Assert.True(plank.isPlaying && Mathf.Abs(plank.transform.position.z) < 7f));
+	}
+
+	static Bird Bird(Vector3 position)
+	{
+		GameObject go = Trigger("bird", position, Vector3.one);
+		Animation flight = go.AddComponent<Animation>();
+		flight.clip = EngineHost.AnimationClip("fly", 1f, new AnimationEvent { time = 1f, functionName = "OnAnimationComplete" });
+		flight.playAutomatically = false;
+		GameObject wings = Scene.Make("wings", go.transform);
+		wings.AddComponent<Animation>().clip = EngineHost.AnimationClip("flap", 0.2f);
+		wings.animation.playAutomatically = false;
+		Bird bird = Set(Set(go.AddComponent<Bird>(), "wingAnimation", wings.animation), "flappingSound", go.AddComponent<AudioSource>());
+		go.audio.clip = EngineHost.AudioClip("flapping", 1f);
+		go.SetActive(true);
+		return bird;
+	}
+
+	[Fact]
+	public void BirdsFlyOffAtTheHornNearbyOrWhenTouchedAndSitAgainOnceTheBusIsFar()
+	{
+		New();
+		MakeBus();
+		Camera camera = Scene.Camera();
+		GameObject car = Scene.Build("car");
+		car.AddComponent<BoxCollider>();
+		car.AddComponent<Rigidbody>().isKinematic = true;
+		car.AddComponent<AIVehicle>();
+		foreach (MonoBehaviour mb in car.GetComponents<MonoBehaviour>())
+		{
+			mb.enabled = false;
+		}
+		car.SetActive(true);
+		GameObject horn = Trigger("horn", new Vector3(4f, 0f, 0f), Vector3.one);
+		horn.AddComponent<UnityInputDetectorBehaviour>();
+		Set(Set(horn.AddComponent<HornButton>(), "audioSource", horn.AddComponent<AudioSource>()), "buttonTransform", horn.transform);
+		horn.SetActive(true);
+		Bird near = Bird(new Vector3(0f, 5f, 10f));
+		Bird far = Bird(new Vector3(0f, 5f, 40f));
+		Scene.Run(1);
+
+		Scene.Tap(camera, horn.transform.position);
+		Assert.True(near.animation.isPlaying && near.audio.isPlaying && near.transform.Find("wings").animation.isPlaying);
+		Assert.False(far.animation.isPlaying);
+		car.transform.position = far.transform.position;
+		Scene.Run(3);
+		Assert.True(far.animation.isPlaying);
+
+		// Flown off, the bird sits again only once the bus is 200 away.
+		Scene.Run(1f);
+		Assert.False(near.animation.isPlaying);
+		bus.position = near.transform.position;
+		Scene.Run(3);
+		Assert.False(near.animation.isPlaying);
+		bus.position = new Vector3(0f, 0f, -300f);
+		Scene.Run(3);
+		bus.position = near.transform.position;
+		Scene.Run(3);
+		Assert.True(near.animation.isPlaying);
+		AssertNoErrors();
+	}
+
+	[Fact]
+	public void WindmillsAndRotorsTurnAboutTheirAxis()
+	{
+		New();
+		WindMill mill = Scene.Make("mill").AddComponent<WindMill>();
+		mill.rotateSpeed = 10f;
+		mill.rotationAxis = RotationAxis.AlongZ;
+		ConstantRotate rotor = Scene.Make("rotor").AddComponent<ConstantRotate>();
+		rotor.axis = ConstantRotate.RotatingAxis.X;
+		rotor.speed = 30f;
+
+		Scene.Run(1f);
+
+		// A windmill turns at one, two or three times its speed.
+		Vector3 turned = mill.transform.eulerAngles;
+		Assert.Contains(Mathf.Round(turned.z), new[] { 10f, 20f, 30f });
+		Assert.Equal(0f, turned.x + turned.y, 3);
+		Assert.Equal(30f, rotor.transform.eulerAngles.x, 1);
+		Assert.Equal(0.5f, rotor.GetIncrease(), 3);
+	}
+
+	static void AssertColour(Color expected, Color actual)
+	{
+		Assert.True(Mathf.Abs(expected.r - actual.r) + Mathf.Abs(expected.g - actual.g) + Mathf.Abs(expected.b - actual.b) + Mathf.Abs(expected.a - actual.a) < 0.01f, expected + " != " + actual);
+	}
+
+	[Fact]
+	public void RainbowLightsCycleEveryVertexRoundTheHuesFromTheirOwnStart()
+	{
+		New();
+		GameObject go = Scene.Build("rainbow");
+		MeshFilter filter = go.AddComponent<MeshFilter>();
+		filter.mesh = new Mesh();
+		filter.mesh.vertices = new Vector3[3];
+		// Light 3 starts at 60 degrees and turns 360 a second.
+		Set(Set(go.AddComponent<RainbowLight>(), "meshFilter", filter), "id", 3f);
+		go.SetActive(true);
+
+		Scene.Run(10);
+		Assert.Equal(3, filter.mesh.colors.Length);
+		Assert.All(filter.mesh.colors, c => AssertColour(Color.green, c));
+		Scene.Run(20);
+		AssertColour(Color.blue, filter.mesh.colors[2]);
+		Scene.Run(40);
+		AssertColour(Color.green, filter.mesh.colors[0]);
+	}
+
+	[Fact]
+	public void AhsbColoursFollowHueSaturationBrightnessAndAlpha()
+	{
+		AssertColour(new Color(1f, 1f, 0f), HSBColorModel.FromAhsb(255, 60f, 1f, 0.5f));
+		AssertColour(new Color(0f, 1f, 1f), HSBColorModel.FromAhsb(255, 180f, 1f, 0.5f));
+		AssertColour(new Color(1f, 0f, 1f), HSBColorModel.FromAhsb(255, 300f, 1f, 0.5f));
+		AssertColour(Color.red, HSBColorModel.FromAhsb(255, 360f, 1f, 0.5f));
+		AssertColour(new Color(0.3f, 0.3f, 0.3f), HSBColorModel.FromAhsb(255, 200f, 0f, 0.3f));
+		AssertColour(new Color(1f, 0.5f, 0.5f, 0f), HSBColorModel.FromAhsb(0, 0f, 1f, 0.75f));
+		AssertColour(new Color(0.25f, 0f, 0.5f, 0.5f), HSBColorModel.FromAhsb(128, 270f, 1f, 0.25f));
+		AssertColour(Color.black, HSBColorModel.FromAhsb(255, 90f, 1f, 0f));
+		AssertColour(Color.white, HSBColorModel.FromAhsb(255, 90f, 1f, 1f));
 	}
 }

@@ -33,7 +33,8 @@ namespace UnityEngine
 		public override bool Equals(object other)
 		{
 			Object o = other as Object;
-			if (other != null && o == null)
+			// Only a reference of another kind is unequal here: a destroyed object still equals itself.
+			if (other != null && ReferenceEquals(o, null))
 			{
 				return false;
 			}
