@@ -224,7 +224,7 @@ public class RoadTests
 
 	static string Layout(Patch[] road)
 	{
-		string layout = Patch.GetCurrentPatch().name;
+		string layout = Patch.GetCurrentPatch().name + " before " + string.Join(",", Patch.GetWaitingPatches().ConvertAll(p => p.name));
 		foreach (Patch patch in road)
 		{
 			Building b = BuildingAt(patch);
