@@ -17,11 +17,11 @@ public class RoadTests
 		return target;
 	}
 
-	/// <summary>A new engine, and a new run's empty save store for the road.</summary>
+	/// <summary>A new run: a new engine and an empty save store.</summary>
 	static void New()
 	{
 		Scene.New();
-		SaveGame.Save("patchglobal", null);
+		SaveGame.Clear();
 	}
 
 	/// <summary>

@@ -33,7 +33,6 @@ namespace UnityEngine
 		public override bool Equals(object other)
 		{
 			Object o = other as Object;
-			// Only a reference of another kind is unequal here: a destroyed object still equals itself.
 			if (other != null && ReferenceEquals(o, null))
 			{
 				return false;
