@@ -46,7 +46,7 @@ public class RoadTests
 	}
 
 	/// <summary>
-	/// The bus, a pool of two small buildings and three road pieces 20 long (the second turns
+	/// The bus, a pool of two kinds of small building and three road pieces 20 long (the second turns
 	/// right), each with two entries facing out, a speed bump just inside each, and a slot for a
 	/// small building; a bus stop (its own work is the driving issue's) on the first.
 	/// </summary>
@@ -62,7 +62,8 @@ public class RoadTests
 			Set(houses[i].AddComponent<Building>(), "size", Building.BuildingSize.Small);
 		}
 		BuildingPool pool = Scene.Build("pool").AddComponent<BuildingPool>();
-		Set(Set(pool, "smallPrefabs", houses), "largePrefabs", new GameObject[0]).gameObject.SetActive(true);
+		// One group of each prefab at first, so the third small slot makes the pool grow.
+		Set(Set(Set(pool, "smallPrefabs", houses), "largePrefabs", new GameObject[0]), "preAllocateGroups", 1).gameObject.SetActive(true);
 
 		Patch[] road = new Patch[3];
 		for (int i = 0; i < road.Length; i++)
