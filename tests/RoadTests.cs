@@ -53,6 +53,7 @@ public class RoadTests
 	static Patch[] Road()
 	{
 		MakeBus();
+		// The prefabs lie under an inactive holder, as assets that never wake.
 		GameObject prefabs = Scene.Build("prefabs");
 		GameObject[] houses = new GameObject[2];
 		for (int i = 0; i < houses.Length; i++)
@@ -69,8 +70,8 @@ public class RoadTests
 		for (int i = 0; i < road.Length; i++)
 		{
 			GameObject go = Scene.Build("patch" + i);
-			Entry(go.transform, new Vector3(0f, 0f, -10f), Vector3.back);
-			Entry(go.transform, i == 1 ? new Vector3(10f, 0f, 0f) : new Vector3(0f, 0f, 10f), i == 1 ? Vector3.right : Vector3.forward);
+			Marker(go.transform, new Vector3(0f, 0f, -10f), Vector3.back);
+			Marker(go.transform, i == 1 ? new Vector3(10f, 0f, 0f) : new Vector3(0f, 0f, 10f), i == 1 ? Vector3.right : Vector3.forward);
 			GameObject slot = Scene.Make("slot", go.transform);
 			slot.transform.localPosition = new Vector3(6f, 0f, -6f);
 			Set(Set(slot.AddComponent<Placeholder>(), "size", Building.BuildingSize.Small), "markerRenderer", slot.AddComponent<MeshRenderer>());
@@ -86,7 +87,7 @@ public class RoadTests
 		return road;
 	}
 
-	static void Entry(Transform patch, Vector3 position, Vector3 forward)
+	static void Marker(Transform patch, Vector3 position, Vector3 forward)
 	{
 		GameObject go = Scene.Make("entry", patch);
 		go.transform.localPosition = position;
