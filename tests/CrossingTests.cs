@@ -13,45 +13,6 @@ public class CrossingTests
 		DrivingScene.Set(target, field, value);
 	}
 
-	static GameObject Box(string name, Transform parent, Vector3 position, Vector3 size, bool trigger = false)
-	{
-		GameObject go = Scene.Make(name, parent);
-		go.transform.position = position;
-		BoxCollider box = go.AddComponent<BoxCollider>();
-		box.size = size;
-		box.isTrigger = trigger;
-		if (trigger)
-		{
-			// Zones float above the wheels' ground rays, which would land on them.
-			box.center = new Vector3(0f, 1.2f + size.y * 0.5f, 0f);
-		}
-		return go;
-	}
-
-	static Transform Point(string name, Transform parent, Vector3 local)
-	{
-		Transform t = Scene.Make(name, parent).transform;
-		t.localPosition = local;
-		t.gameObject.AddComponent<MeshRenderer>();
-		return t;
-	}
-
-	/// <summary>A patch with an entry at each local point, each facing out along the given direction.</summary>
-	static Patch MakePatch(string name, params Vector3[] entries)
-	{
-		GameObject go = Scene.Build(name);
-		for (int i = 0; i < entries.Length; i += 2)
-		{
-			GameObject entry = Box("entry", go.transform, entries[i], new Vector3(4f, 2f, 1f), true);
-			entry.transform.forward = entries[i + 1];
-			entry.AddComponent<MeshRenderer>();
-			Set(entry.AddComponent<EntryMarker>(), "speedBump", Scene.Make("bump", entry.transform).AddComponent<SpeedBump>());
-		}
-		Patch patch = go.AddComponent<Patch>();
-		go.SetActive(true);
-		return patch;
-	}
-
 	/// <summary>Places and activates a started patch by one of its entries, as the road does.</summary>
 	static void Activate(Patch patch, Vector3 position, Vector3 forward, int entry)
 	{
@@ -59,80 +20,11 @@ public class CrossingTests
 			.Invoke(patch, new object[] { position, forward, entry, null });
 	}
 
-	/// <summary>The animal pool with one animal prefab (kept under an inactive holder, as an asset).</summary>
-	static void AnimalPool()
-	{
-		GameObject animal = Scene.Make("Animal", Scene.Build("Prefabs").transform);
-		Scene.Make("footstep_sound", animal.transform).AddComponent<AudioSource>();
-		Scene.Make("sit_sound", animal.transform).AddComponent<AudioSource>();
-		animal.AddComponent<DrivingGameAnimal>();
-		DrivingGameAnimalGraphic graphic = animal.AddComponent<DrivingGameAnimalGraphic>();
-		Set(graphic, "animation", Scene.Make("graphic", animal.transform).AddComponent<Animation>());
-		foreach (string clip in new[] { "sitClip", "standClip", "walkClip", "sittingClip", "holdClip", "cheerSit", "cheerStand" })
-		{
-			Set(graphic, clip, EngineHost.AnimationClip(clip, 1f));
-		}
-		GameObject pool = Scene.Build("AnimalPool");
-		Set(pool.AddComponent<DrivingGameAnimalPool>(), "prefabs", new GameObject[] { animal });
-		pool.SetActive(true);
-	}
-
 	static TexturePlane Plane(string name, Transform parent)
 	{
 		TexturePlane plane = Scene.Make(name, parent).AddComponent<TexturePlane>();
 		plane.renderer.sharedMaterial = new Material((Shader)null);
 		return plane;
-	}
-
-	/// <summary>
-	/// A stop zone at a local point, entered along forward: its drive-in point 2 before, its stop
-	/// point 6 after, and a stop camera.
-	/// </summary>
-	static StopSituation Zone(Transform parent, Vector3 local, Vector3 forward, bool dontWaitForStop = true)
-	{
-		GameObject go = Box("Zone", parent, parent.TransformPoint(local), new Vector3(6f, 1f, 20f), true);
-		go.transform.forward = forward;
-		go.GetComponent<BoxCollider>().center += new Vector3(0f, 0f, 4f);
-		StopSituation zone = go.AddComponent<StopSituation>();
-		Set(zone, "driveInPoint", Point("driveIn", go.transform, new Vector3(0f, 0f, -2f)));
-		Set(zone, "stopPoint", Point("stop", go.transform, new Vector3(0f, 0f, 6f)));
-		GameObject camera = Scene.Make("stopcamera", go.transform);
-		camera.AddComponent<Camera>();
-		camera.AddComponent<AudioListener>();
-		zone.cameras = new BusStopCamera[] { camera.AddComponent<BusStopCamera>() };
-		zone.dontWaitForStop = dontWaitForStop;
-		return zone;
-	}
-
-	static GameObject Crossing(string name, Transform patch, float z)
-	{
-		GameObject go = Scene.Build(name, patch);
-		go.transform.localPosition = new Vector3(0f, 0f, z);
-		return go;
-	}
-
-	/// <summary>The patch's zebra crossing at z 36 with two spots, each crossed to its target, and the stop zone before it.</summary>
-	static ZebraCrossing Zebra(Transform patch, out StopSituation zone)
-	{
-		GameObject go = Crossing("Zebra", patch, 36f);
-		go.layer = LayerMask.NameToLayer("zebra");
-		go.AddComponent<BoxCollider>().size = new Vector3(12f, 1f, 4f);
-		ZebraCrossing zebra = go.AddComponent<ZebraCrossing>();
-		zebra.patch = patch.GetComponent<Patch>();
-		zebra.ground = Scene.Make("ground", go.transform).transform;
-		zone = Zone(patch, new Vector3(0f, 0f, 20f), Vector3.forward);
-		zone.SetSituationType(StopSituation.SituationType.ZebraCrossing);
-		zebra.stopSituations = new List<StopSituation> { zone };
-		for (int i = 0; i < 2; i++)
-		{
-			ZebraAnimalSpot spot = Scene.Make("spot" + i, go.transform).AddComponent<ZebraAnimalSpot>();
-			spot.transform.localPosition = new Vector3(-6f, 0f, i * 2f - 1f);
-			Set(spot, "targetSpot", Scene.Make("target", go.transform).transform);
-			spot.GetTargetSpot().localPosition = new Vector3(6f, 0f, i * 2f - 1f);
-			Set(spot, "zebraCrossing", zebra);
-		}
-		go.SetActive(true);
-		return zebra;
 	}
 
 	static List<DrivingGameAnimal> Waiting(ZebraCrossing zebra)
@@ -165,7 +57,7 @@ public class CrossingTests
 		BoxCollider body = s.ai.AddComponent<BoxCollider>();
 		body.center = new Vector3(0f, 2f, 2f);
 		body.size = new Vector3(2f, 1.6f, 4f);
-		patch = MakePatch("CrossingPatch", Vector3.zero, Vector3.back, new Vector3(0f, 0f, 60f), Vector3.forward);
+		patch = DrivingScene.MakePatch("CrossingPatch", Vector3.zero, Vector3.back, new Vector3(0f, 0f, 60f), Vector3.forward);
 		return patch.transform;
 	}
 
@@ -196,8 +88,8 @@ public class CrossingTests
 	ZebraCrossing ZebraActivated(out StopSituation zone)
 	{
 		Transform road = Build();
-		AnimalPool();
-		ZebraCrossing zebra = Zebra(road, out zone);
+		DrivingScene.AnimalPool();
+		ZebraCrossing zebra = DrivingScene.Zebra(road, out zone);
 		Start();
 		return zebra;
 	}
@@ -287,7 +179,7 @@ public class CrossingTests
 	/// <summary>The rail crossing in the patch at z 40: bell, horn, the train with its sound, two gates, and its zone.</summary>
 	TrainCrossing Train(Transform road, StopSituation zone)
 	{
-		GameObject go = Crossing("TrainCrossing", road, 40f);
+		GameObject go = DrivingScene.Crossing("TrainCrossing", road, 40f);
 		DrivingScene.Sound("DingSoundContainer", go.transform).loop = true;
 		DrivingScene.Sound("HornSoundContainer", go.transform);
 		GameObject train = Scene.Make("animatedtrain", go.transform);
@@ -308,7 +200,7 @@ public class CrossingTests
 	public void TrainCrossingRingsAndBlinksLowersItsGatesForTheTrainAndReleasesTheBusOnceTheyRise()
 	{
 		Transform road = Build();
-		StopSituation zone = Zone(road, new Vector3(0f, 0f, 20f), Vector3.forward);
+		StopSituation zone = DrivingScene.Zone(road, new Vector3(0f, 0f, 20f), Vector3.forward);
 		TrainCrossing crossing = Train(road, zone);
 		GameObject train = crossing.transform.Find("animatedtrain").gameObject;
 		AudioSource ding = crossing.transform.Find("DingSoundContainer").audio;
@@ -334,7 +226,7 @@ public class CrossingTests
 	public void DrawbridgeRisesForTheBoatAndLowersAfterwardsThenTheBusGoesOn()
 	{
 		Transform road = Build();
-		GameObject go = Crossing("BoatCrossing", road, 40f);
+		GameObject go = DrivingScene.Crossing("BoatCrossing", road, 40f);
 		foreach (string sound in new[] { "boatPassingSound", "boatHornSound", "bridgeOpenSound", "bridgeCloseSound" })
 		{
 			DrivingScene.Sound(sound, go.transform);
@@ -358,7 +250,7 @@ public class CrossingTests
 			new AnimationEvent { time = 1.5f, functionName = "BridgeUp" },
 			new AnimationEvent { time = 3f, functionName = "BridgeDown" });
 		crossing.patch = patch;
-		StopSituation zone = Zone(road, new Vector3(0f, 0f, 20f), Vector3.forward);
+		StopSituation zone = DrivingScene.Zone(road, new Vector3(0f, 0f, 20f), Vector3.forward);
 		zone.SetSituationType(StopSituation.SituationType.BoatCrossing);
 		crossing.stopSituations = new List<StopSituation> { zone };
 		go.SetActive(true);
@@ -414,7 +306,7 @@ public class CrossingTests
 	public void CarCrossingHoldsTheBusWhileTheAICarCrossesOnItsGreenThenGivesTheBusGreen()
 	{
 		Transform road = Build();
-		GameObject go = Crossing("CarCrossing", road, 50f);
+		GameObject go = DrivingScene.Crossing("CarCrossing", road, 50f);
 		CarCrossing crossing = go.AddComponent<CarCrossing>();
 		AudioSource ding = DrivingScene.Sound("ding", go.transform);
 		Set(crossing, "dingSound", ding);
@@ -423,7 +315,7 @@ public class CrossingTests
 		List<TrafficLight> lights = new List<TrafficLight>();
 		foreach (Vector3 forward in new[] { Vector3.forward, Vector3.left, Vector3.right })
 		{
-			zones.Add(Zone(go.transform, -16f * forward, forward, false));
+			zones.Add(DrivingScene.Zone(go.transform, -16f * forward, forward, false));
 			zones[zones.Count - 1].SetSituationType(StopSituation.SituationType.CarCrossing);
 			lights.Add(TrafficLight(zones[zones.Count - 1].transform));
 		}
@@ -465,7 +357,7 @@ public class CrossingTests
 	public void TrainCrossingStopsRingingAndBlinkingWhenTheBusLeavesWithoutStopping()
 	{
 		Transform road = Build();
-		StopSituation zone = Zone(road, new Vector3(0f, 0f, 20f), Vector3.forward, false);
+		StopSituation zone = DrivingScene.Zone(road, new Vector3(0f, 0f, 20f), Vector3.forward, false);
 		TrainCrossing crossing = Train(road, zone);
 		Start();
 		s.bus.transform.position = zone.transform.position;
@@ -487,8 +379,8 @@ public class CrossingTests
 	/// </summary>
 	AIVehicle AICarAhead(float roadEnd)
 	{
-		Zone(Build(), new Vector3(0f, 0f, 90f), Vector3.forward);
-		MakePatch("Spare", Vector3.zero, Vector3.back);
+		DrivingScene.Zone(Build(), new Vector3(0f, 0f, 90f), Vector3.forward);
+		DrivingScene.MakePatch("Spare", Vector3.zero, Vector3.back);
 		BoxCollider ground = GameObject.Find("ground").GetComponent<BoxCollider>();
 		ground.center = new Vector3(0f, -0.5f, (roadEnd - 1000f) * 0.5f);
 		ground.size = new Vector3(2000f, 1f, roadEnd + 1000f);

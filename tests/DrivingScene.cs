@@ -6,7 +6,8 @@ using UnityEngine;
 /// The driving scene ("newdriving") as it holds the bus and its controls: the ground, the bus (Car,
 /// Bus, its rear and inside cameras, steering wheel, mirror, blinkers, sounds), the GUI camera with
 /// the lever and buttons, the AI car and DrivingGame. The road is not built, so DrivingGame's start
-/// stops (logged) at Patch.PlaceFirst after setting the touch filter. Fingers are held
+/// stops (logged) at Patch.PlaceFirst after setting the touch filter; the road's pieces (patches,
+/// stop zones, crossings, the animal pool) are built by the tests that need them. Fingers are held
 /// across frames as a device reports them (the platform is an iPhone, so the mouse is not read).
 /// </summary>
 class DrivingScene
@@ -110,6 +111,107 @@ class DrivingScene
 		w.leftWhiskerPoint = Point("whiskerleft", go.transform, new Vector3(-3f, 1f, 5.5f), true);
 		w.rightWhiskerPoint = Point("whiskerright", go.transform, new Vector3(3f, 1f, 5.5f), true);
 		return c;
+	}
+
+	public static GameObject Box(string name, Transform parent, Vector3 position, Vector3 size, bool trigger = false)
+	{
+		GameObject go = Scene.Make(name, parent);
+		go.transform.position = position;
+		BoxCollider box = go.AddComponent<BoxCollider>();
+		box.size = size;
+		box.isTrigger = trigger;
+		if (trigger)
+		{
+			// Zones float above the wheels' ground rays, which would land on them.
+			box.center = new Vector3(0f, 1.2f + size.y * 0.5f, 0f);
+		}
+		return go;
+	}
+
+	/// <summary>A patch with an entry at each local point, each facing out along the given direction.</summary>
+	public static Patch MakePatch(string name, params Vector3[] entries)
+	{
+		GameObject go = Scene.Build(name);
+		for (int i = 0; i < entries.Length; i += 2)
+		{
+			GameObject entry = Box("entry", go.transform, entries[i], new Vector3(4f, 2f, 1f), true);
+			entry.transform.forward = entries[i + 1];
+			entry.AddComponent<MeshRenderer>();
+			Set(entry.AddComponent<EntryMarker>(), "speedBump", Scene.Make("bump", entry.transform).AddComponent<SpeedBump>());
+		}
+		Patch patch = go.AddComponent<Patch>();
+		go.SetActive(true);
+		return patch;
+	}
+
+	/// <summary>The animal pool with one animal prefab (kept under an inactive holder, as an asset).</summary>
+	public static DrivingGameAnimalPool AnimalPool()
+	{
+		GameObject animal = Scene.Make("Animal", Scene.Build("Prefabs").transform);
+		Scene.Make("footstep_sound", animal.transform).AddComponent<AudioSource>();
+		Scene.Make("sit_sound", animal.transform).AddComponent<AudioSource>();
+		animal.AddComponent<DrivingGameAnimal>();
+		DrivingGameAnimalGraphic graphic = animal.AddComponent<DrivingGameAnimalGraphic>();
+		Set(graphic, "animation", Scene.Make("graphic", animal.transform).AddComponent<Animation>());
+		foreach (string clip in new[] { "sitClip", "standClip", "walkClip", "sittingClip", "holdClip", "cheerSit", "cheerStand" })
+		{
+			Set(graphic, clip, EngineHost.AnimationClip(clip, 1f));
+		}
+		GameObject pool = Scene.Build("AnimalPool");
+		Set(pool.AddComponent<DrivingGameAnimalPool>(), "prefabs", new GameObject[] { animal });
+		pool.SetActive(true);
+		return pool.GetComponent<DrivingGameAnimalPool>();
+	}
+
+	/// <summary>
+	/// A stop zone at a local point, entered along forward: its drive-in point 2 before, its stop
+	/// point 6 after, and a stop camera.
+	/// </summary>
+	public static StopSituation Zone(Transform parent, Vector3 local, Vector3 forward, bool dontWaitForStop = true)
+	{
+		GameObject go = Box("Zone", parent, parent.TransformPoint(local), new Vector3(6f, 1f, 20f), true);
+		go.transform.forward = forward;
+		go.GetComponent<BoxCollider>().center += new Vector3(0f, 0f, 4f);
+		StopSituation zone = go.AddComponent<StopSituation>();
+		Set(zone, "driveInPoint", Point("driveIn", go.transform, new Vector3(0f, 0f, -2f), true));
+		Set(zone, "stopPoint", Point("stop", go.transform, new Vector3(0f, 0f, 6f), true));
+		GameObject camera = Scene.Make("stopcamera", go.transform);
+		camera.AddComponent<Camera>();
+		camera.AddComponent<AudioListener>();
+		zone.cameras = new BusStopCamera[] { camera.AddComponent<BusStopCamera>() };
+		zone.dontWaitForStop = dontWaitForStop;
+		return zone;
+	}
+
+	public static GameObject Crossing(string name, Transform patch, float z)
+	{
+		GameObject go = Scene.Build(name, patch);
+		go.transform.localPosition = new Vector3(0f, 0f, z);
+		return go;
+	}
+
+	/// <summary>The patch's zebra crossing at z 36 with two spots, each crossed to its target, and the stop zone before it.</summary>
+	public static ZebraCrossing Zebra(Transform patch, out StopSituation zone)
+	{
+		GameObject go = Crossing("Zebra", patch, 36f);
+		go.layer = LayerMask.NameToLayer("zebra");
+		go.AddComponent<BoxCollider>().size = new Vector3(12f, 1f, 4f);
+		ZebraCrossing zebra = go.AddComponent<ZebraCrossing>();
+		zebra.patch = patch.GetComponent<Patch>();
+		zebra.ground = Scene.Make("ground", go.transform).transform;
+		zone = Zone(patch, new Vector3(0f, 0f, 20f), Vector3.forward);
+		zone.SetSituationType(StopSituation.SituationType.ZebraCrossing);
+		zebra.stopSituations = new List<StopSituation> { zone };
+		for (int i = 0; i < 2; i++)
+		{
+			ZebraAnimalSpot spot = Scene.Make("spot" + i, go.transform).AddComponent<ZebraAnimalSpot>();
+			spot.transform.localPosition = new Vector3(-6f, 0f, i * 2f - 1f);
+			Set(spot, "targetSpot", Scene.Make("target", go.transform).transform);
+			spot.GetTargetSpot().localPosition = new Vector3(6f, 0f, i * 2f - 1f);
+			Set(spot, "zebraCrossing", zebra);
+		}
+		go.SetActive(true);
+		return zebra;
 	}
 
 	/// <summary>Builds the scene's objects, inactive, with their fields set; Start lets them wake.</summary>
