@@ -50,10 +50,7 @@ public class CrossingTests
 	{
 		DrivingScene.New();
 		s = DrivingScene.Build();
-		GameObject seating = Scene.Make("seatingcamera", s.bus.transform);
-		seating.AddComponent<Camera>();
-		seating.AddComponent<AudioListener>();
-		s.busScript.seatingCamera = seating.AddComponent<SeatingCamera>();
+		s.SeatingCamera();
 		BoxCollider body = s.ai.AddComponent<BoxCollider>();
 		body.center = new Vector3(0f, 2f, 2f);
 		body.size = new Vector3(2f, 1.6f, 4f);

@@ -190,7 +190,7 @@ class DrivingScene
 		return go;
 	}
 
-	/// <summary>The patch's zebra crossing at z 36 with two spots, each crossed to its target, and the stop zone before it.</summary>
+	/// <summary>The patch's zebra crossing at z 36 with two spots, each crossed to its target, and under it its stop zone 16 before it.</summary>
 	public static ZebraCrossing Zebra(Transform patch, out StopSituation zone)
 	{
 		GameObject go = Crossing("Zebra", patch, 36f);
@@ -199,7 +199,7 @@ class DrivingScene
 		ZebraCrossing zebra = go.AddComponent<ZebraCrossing>();
 		zebra.patch = patch.GetComponent<Patch>();
 		zebra.ground = Scene.Make("ground", go.transform).transform;
-		zone = Zone(patch, new Vector3(0f, 0f, 20f), Vector3.forward);
+		zone = Zone(go.transform, new Vector3(0f, 0f, -16f), Vector3.forward);
 		zone.SetSituationType(StopSituation.SituationType.ZebraCrossing);
 		zebra.stopSituations = new List<StopSituation> { zone };
 		for (int i = 0; i < 2; i++)
@@ -359,6 +359,15 @@ class DrivingScene
 		Set(switchButton, "rearCamera", rear);
 		Set(switchButton, "insideCamera", inside);
 		Set(switchButton, "clickSound", Sound("clicksound", cameraSwitch.transform));
+	}
+
+	/// <summary>The seating camera on the bus, which a stop's release turns off.</summary>
+	public void SeatingCamera()
+	{
+		GameObject seating = Scene.Make("seatingcamera", bus.transform);
+		seating.AddComponent<Camera>();
+		seating.AddComponent<AudioListener>();
+		busScript.seatingCamera = seating.AddComponent<SeatingCamera>();
 	}
 
 	/// <summary>Lets every object of the scene wake, as loading the scene does.</summary>
