@@ -88,6 +88,8 @@ public class Depot : MonoBehaviour {
     }
 
     void OnAutoDriveComplete() {
+        bus.onAutoDriveComplete -= OnAutoDriveComplete;
+        bus.TogglePlayerControl(true);
         roadColliderToDisable.enabled = true;
         driveOutCamera.enabled = false;
 
@@ -189,5 +191,9 @@ public class Depot : MonoBehaviour {
 
     // called by animation event
     void OnDoorClosed() {
+    }
+
+    void OnDestroy() {
+        UnityInputDetectorBehaviour.RemoveExclusiveCamera(situation.cameras[0].GetCamera());
     }
 }

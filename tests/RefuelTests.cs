@@ -4,10 +4,10 @@ using Xunit;
 /// <summary>The refuel minigame: the bus drives to the pump, a fuel is chosen and held until the tank is full.</summary>
 public class RefuelTests
 {
-	Camera camera;
+	internal Camera camera;
 	Transform bus;
 	BusFace face;
-	LevelBar bar;
+	internal LevelBar bar;
 	Transform gas;
 	Animation pipe;
 	Transform root;
@@ -32,7 +32,7 @@ public class RefuelTests
 	}
 
 	/// <summary>Builds "minigameGas5" as the scene holds it: the bus, the gauge, the pump with its pipe and three buttons.</summary>
-	void Build()
+	internal void Build()
 	{
 		camera = Scene.Camera();
 		root = Scene.Build("Minigame5").transform;
@@ -92,7 +92,7 @@ public class RefuelTests
 		Assert.True(Scene.RunUntil(() => Button("red").collider.enabled, 5f));
 	}
 
-	Transform Button(string colour)
+	internal Transform Button(string colour)
 	{
 		return root.Find("GasPump/" + colour);
 	}

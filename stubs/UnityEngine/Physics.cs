@@ -106,11 +106,11 @@ namespace UnityEngine
 			float local;
 			distance = 0f;
 			normal = Vector3.zero;
-			if (!box.IntersectRay(new Ray(origin, direction), out local))
+			// A ray that starts inside the box does not hit it, as in the engine.
+			if (!box.IntersectRay(new Ray(origin, direction), out local) || local < 0f)
 			{
 				return false;
 			}
-			local = Mathf.Max(local, 0f);
 			Vector3 localHit = origin + direction.normalized * local;
 			Vector3 worldHit = transform.TransformPoint(localHit);
 			distance = Vector3.Distance(ray.origin, worldHit);
@@ -172,7 +172,7 @@ namespace UnityEngine
 			float k = Vector3.Dot(m, m) - r * r;
 			distance = 0f;
 			normal = Vector3.zero;
-			if (k > 0f && b > 0f)
+			if (k <= 0f || b > 0f)
 			{
 				return false;
 			}
