@@ -106,8 +106,12 @@ namespace UnityEngine
 			float local;
 			distance = 0f;
 			normal = Vector3.zero;
-			// A ray that starts inside the box does not hit it, as in the engine.
-			if (!box.IntersectRay(new Ray(origin, direction), out local) || local < 0f)
+			if (!box.IntersectRay(new Ray(origin, direction), out local))
+			{
+				return false;
+			}
+			// As in the engine, a ray that starts inside the box does not detect it.
+			if (local < 0f)
 			{
 				return false;
 			}
@@ -172,7 +176,7 @@ namespace UnityEngine
 			float k = Vector3.Dot(m, m) - r * r;
 			distance = 0f;
 			normal = Vector3.zero;
-			if (k <= 0f || b > 0f)
+			if (k > 0f && b > 0f)
 			{
 				return false;
 			}
