@@ -135,7 +135,7 @@ public class BusStopTests
 	}
 
 	/// <summary>A patch, parked by its own Start, with one entry facing back at local z -4.</summary>
-	static Patch Road(string name)
+	internal static Patch Road(string name)
 	{
 		GameObject go = Scene.Build(name);
 		GameObject entry = At("entry", go.transform, new Vector3(0f, 0f, -4f));
@@ -147,7 +147,7 @@ public class BusStopTests
 	}
 
 	/// <summary>A stop zone 8 long (out of raycasts' way): drive-in point 3 before its centre, stop point 3 after it, a stop camera.</summary>
-	static StopSituation Zone(GameObject go, StopSituation.SituationType type)
+	internal static StopSituation Zone(GameObject go, StopSituation.SituationType type)
 	{
 		go.layer = 2;
 		BoxCollider box = go.AddComponent<BoxCollider>();
@@ -165,7 +165,7 @@ public class BusStopTests
 	}
 
 	/// <summary>An animal prefab (active under a holder that never wakes), as the pool clones it.</summary>
-	static GameObject Animal(Transform holder)
+	internal static GameObject Animal(Transform holder)
 	{
 		GameObject go = At("animal", holder, Vector3.zero);
 		go.layer = LayerMask.NameToLayer("DrivingTouchables");

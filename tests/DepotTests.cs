@@ -17,52 +17,55 @@ public class DepotTests
 	Camera stopCamera;
 	Renderer[] houses, signs;
 	DepotAnimal animal;
+	Seat[] seats;
+	StopSituation nextZone;
 
 	/// <summary>
-	/// One patch holding an entry behind the bus and a stop zone ahead of it (drive-in point at
-	/// z 20, stop point at z 30, a fixed stop camera off the road), restored in place by the
-	/// "patchglobal" save as DrivingGame's first Update does when the scene comes back.
+	/// The driving scene with two seats, the seating game and a pool of animals, and one patch
+	/// holding a stop zone ahead of the bus (drive-in point at z 22, stop point at z 28, a fixed
+	/// stop camera off the road; the depot's patch has a second zone behind the start, facing
+	/// back), restored in place by the "patchglobal" save as DrivingGame's first Update does when
+	/// the scene comes back.
 	/// </summary>
 	void Road(string name, bool isDepot)
 	{
-		s = DrivingScene.Build().Start();
-		// No passengers are built yet: the list they register in is made empty, as their Awake makes it.
-		typeof(SeatingGameDrag).GetField("instances", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new List<SeatingGameDrag>());
-		Transform p = Scene.Build(name).transform;
-		patch = p.gameObject.AddComponent<Patch>();
-		Transform entry = Scene.Make("entry", p).transform;
-		entry.position = new Vector3(0f, 0f, -10f);
-		entry.rotation = Quaternion.Euler(0f, 180f, 0f);
-		entry.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-		Scene.Make("marker", entry).AddComponent<MeshRenderer>();
-		DrivingScene.Set(entry.gameObject.AddComponent<EntryMarker>(), "speedBump", Scene.Make("bump", entry).AddComponent<SpeedBump>());
-
-		GameObject zone = Scene.Make("stop", p);
-		zone.transform.position = new Vector3(0f, 1f, 25f);
-		BoxCollider box = zone.AddComponent<BoxCollider>();
-		box.isTrigger = true;
-		box.size = new Vector3(6f, 4f, 10f);
-		GameObject cameraObject = Scene.Make("stopcamera", zone.transform);
-		cameraObject.transform.position = new Vector3(50f, 0f, -10f);
-		stopCamera = cameraObject.AddComponent<Camera>();
-		stopCamera.orthographic = true;
-		cameraObject.AddComponent<AudioListener>();
-		BusStopCamera busStopCamera = cameraObject.AddComponent<BusStopCamera>();
-		busStopCamera.lookAtBus = false;
-		situation = zone.AddComponent<StopSituation>();
-		DrivingScene.Set(situation, "driveInPoint", Scene.Make("drivein", p).transform);
-		DrivingScene.Set(situation, "stopPoint", Scene.Make("stoppoint", p).transform);
-		foreach (string point in new[] { "drivein", "stoppoint" })
+		s = DrivingScene.Build();
+		seats = new Seat[2];
+		for (int i = 0; i < 2; i++)
 		{
-			p.Find(point).gameObject.AddComponent<MeshRenderer>();
+			GameObject seat = Scene.Make("seat" + i, s.bus.transform);
+			seats[i] = seat.AddComponent<Seat>();
+			DrivingScene.Set(seats[i], "id", i);
+			DrivingScene.Set(seats[i], "seatingPoint", Scene.Make("point", seat.transform).transform);
+			seats[i].clickArea = seat.AddComponent<UnityInputDetectorBehaviour>();
 		}
-		p.Find("drivein").position = new Vector3(0f, 0f, 20f);
-		p.Find("stoppoint").position = new Vector3(0f, 0f, 30f);
-		situation.cameras = new[] { busStopCamera };
-		situation.dontWaitForStop = true;
+		Camera seating = Scene.Make("seatingcamera", s.bus.transform).AddComponent<Camera>();
+		seating.gameObject.AddComponent<AudioListener>();
+		s.busScript.seatingCamera = seating.gameObject.AddComponent<SeatingCamera>();
+		BoxCollider dragArea = Scene.Make("dragarea", s.bus.transform).AddComponent<BoxCollider>();
+		dragArea.gameObject.layer = LayerMask.NameToLayer("insideitems");
+		DrivingScene.Set(s.busScript, "seatingGameDragArea", dragArea);
+		Scene.Make("seatinggame").AddComponent<Minigame1Seating>();
+		DrivingGameAnimalPool pool = Scene.Make("animalpool").AddComponent<DrivingGameAnimalPool>();
+		DrivingScene.Set(pool, "prefabs", new[] { BusStopTests.Animal(Scene.Build("prefabs").transform) });
+		DrivingScene.Set(pool, "preAllocate", 1);
+		s.Start();
+		patch = BusStopTests.Road(name);
+		Transform p = patch.transform;
+		GameObject zone = Scene.Make("stop", p);
+		zone.transform.position = new Vector3(0f, 0f, 25f);
+		situation = BusStopTests.Zone(zone, StopSituation.SituationType.Normal);
+		situation.cameras[0].lookAtBus = false;
+		stopCamera = situation.cameras[0].camera;
+		stopCamera.transform.position = new Vector3(50f, 0f, -10f);
+		stopCamera.orthographic = true;
 		situation.keepCameraOn = isDepot;
 		if (isDepot)
 		{
+			GameObject back = Scene.Make("next", p);
+			back.transform.position = new Vector3(0f, 0f, -15f);
+			back.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+			nextZone = BusStopTests.Zone(back, StopSituation.SituationType.Normal);
 			DepotObjects(p);
 		}
 		else
@@ -71,7 +74,7 @@ public class DepotTests
 		}
 		Hashtable data = new Hashtable();
 		data["currentpatch"] = data["activepatch0"] = name;
-		data["activepatch0position"] = new Vector3(0f, 0f, -10f);
+		data["activepatch0position"] = new Vector3(0f, 0f, -4f);
 		data["activepatch0forward"] = Vector3.forward;
 		data["activepatch0entry"] = 0;
 		SaveGame.Save("patchglobal", data);
@@ -114,8 +117,8 @@ public class DepotTests
 
 	void DepotObjects(Transform p)
 	{
-		Scene.Make("backbutton").AddComponent<DrivingGameBackButton>();
-		DrivingScene.Set(GameObject.Find("backbutton").GetComponent<DrivingGameBackButton>(), "graphic", GameObject.Find("backbutton").AddComponent<MeshRenderer>());
+		GameObject backButton = Scene.Make("backbutton");
+		DrivingScene.Set(backButton.AddComponent<DrivingGameBackButton>(), "graphic", backButton.AddComponent<MeshRenderer>());
 		GameObject go = Scene.Make("depot", p);
 		Camera driveOut = Scene.Make("driveoutcamera", go.transform).AddComponent<Camera>();
 		driveOut.gameObject.AddComponent<AudioListener>();
@@ -128,26 +131,55 @@ public class DepotTests
 		DrivingScene.Set(depot, "paintingButton", DrivingScene.Touchable("fuel", go.transform, new Vector3(52f, 0f, 0f), Vector3.one).GetComponent<UnityInputDetectorBehaviour>());
 	}
 
-	/// <summary>Moves the bus into the stop zone and runs until it has stopped there.</summary>
-	void DriveIn()
+	/// <summary>Grabs the lever and pushes it all the way.</summary>
+	void Push()
 	{
-		s.Run(6);
-		s.bus.transform.position = new Vector3(0f, 0f, 22f);
+		Vector3 lever = s.lever.transform.position;
+		s.Touch(1, s.Screen(s.gui, lever + new Vector3(-1.5f, 0.2f, 0f)));
+		s.Run(1);
+		s.Touch(1, s.Screen(s.gui, lever + new Vector3(0f, 1.5f, 0f)));
+		s.Run(1);
+	}
+
+	/// <summary>Drives into the zone with the lever, pulls it back and runs until the bus has stopped there.</summary>
+	void DriveIn(StopSituation zone)
+	{
+		bool stopped = false;
+		zone.onBusStopped += z => stopped = true;
+		Vector3 lever = s.lever.transform.position;
+		Push();
+		for (int i = 0; i < 600 && !(StopSituation.BusIsInsideAny() && StopSituation.GetWhereBusIs() == zone); i++)
+		{
+			s.Run(1);
+		}
+		s.Touch(1, s.Screen(s.gui, lever + new Vector3(-1.5f, -0.5f, 0f)));
+		s.Run(1);
+		s.Lift(1);
 		s.Run(1);
 		Assert.False(s.busScript.IsPlayerControlled());
-		Assert.True(Scene.RunUntil(() => !s.busScript.IsAutoDriving(), 10f));
-		Assert.InRange(s.bus.transform.position.z, 26f, 31f);
-		s.Run(1.1f);
+		Assert.True(Scene.RunUntil(() => stopped, 10f));
+		Assert.True(Vector3.Distance(zone.GetStopPosition(), s.bus.transform.position) < 1f);
 	}
 
 	/// <summary>
-	/// A new run (which forgets a drive-out asked for before) with the loader, the road built
-	/// whenever "newdriving" loads, and that scene loaded.
+	/// A new run (which forgets a drive-out asked for before, and the games drawn from) with the
+	/// loader, the road built whenever "newdriving" loads, and that scene loaded. The trip's run
+	/// draws the refuel game only and starts with a passenger in seat 1.
 	/// </summary>
-	void Start(string name, bool isDepot)
+	void Start(string name, bool isDepot, bool trip = false)
 	{
 		DrivingScene.New();
 		typeof(Depot).GetField("driveOutOnLoad", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		typeof(ServiceBuilding).GetField("randomList", BindingFlags.NonPublic | BindingFlags.Static)
+			.SetValue(null, trip ? new RandomList<MinigameType>(new List<MinigameType> { MinigameType.Gas5 }) : null);
+		if (trip)
+		{
+			Hashtable passenger = new Hashtable();
+			passenger["seat"] = 1;
+			passenger["type"] = 0;
+			passenger["group"] = 0;
+			SaveGame.Save("animal0", passenger);
+		}
 		Scene.LoaderScene();
 		EngineHost.SetSceneBuilder("newdriving", () => Road(name, isDepot));
 		Application.LoadLevel("newdriving");
@@ -182,11 +214,11 @@ public class DepotTests
 		Assert.Equal(types[shown], situation.GetSituationType());
 		Assert.True(animal.animation.IsPlaying("waving"));
 
-		DriveIn();
+		DriveIn(situation);
 		Assert.Equal("servicepatch", SaveGame.Load("entered_servicedepot")["name"]);
 		s.Run(0.3f);
 		Assert.False(Loader.IsLoading());
-		s.Run(0.2f);
+		s.Run(0.25f);
 		Assert.True(Loader.IsLoading());
 		Assert.True(Scene.FinishLoading());
 		Assert.Equal(PandaBusLoader.GetMinigameScene(games[shown]), Application.loadedLevelName);
@@ -209,7 +241,7 @@ public class DepotTests
 	public void TheDepotsWashingButtonLoadsWashingAndWhenTheRoadComesBackTheBusDrivesOutAndDrivesOn()
 	{
 		Start("depotpatch", true);
-		DriveIn();
+		DriveIn(situation);
 		Assert.True(GameObject.Find("backbutton").renderer.enabled);
 		Press("washing");
 		Assert.Equal("minigameWashing4", Loader.GetCurrentScene());
@@ -224,29 +256,27 @@ public class DepotTests
 		Assert.True(depot.transform.Find("driveoutcamera").camera.enabled);
 		Assert.False(s.rear.GetCamera().enabled);
 		Assert.True(Scene.RunUntil(() => !s.busScript.IsAutoDriving(), 10f));
-		Assert.InRange(s.bus.transform.position.z, 18f, 22f);
+		Vector3 driven = s.bus.transform.position;
+		Assert.InRange(driven.z, 20f, 24f);
 		Assert.False(depot.transform.Find("driveoutcamera").camera.enabled);
 		Assert.True(s.rear.GetCamera().enabled);
 		Assert.True(s.lever.transform.position.y < 100f);
 
 		Assert.True(Scene.FinishLoading());
-		s.Touch(1, s.Screen(s.gui, s.lever.transform.position + new Vector3(-1.5f, 0.2f, 0f)));
-		s.Run(1);
-		s.Touch(1, s.Screen(s.gui, s.lever.transform.position + new Vector3(0f, 1.5f, 0f)));
+		Push();
 		s.Run(1f);
-		Assert.True(s.bus.transform.position.z < 18f);
+		Assert.True(s.bus.transform.position.z < driven.z - 1f);
 	}
 
 	[Fact]
 	public void AfterADriveOutTheNextStopKeepsTheBusAndItsCamera()
 	{
 		Start("depotpatch", true);
-		DriveIn();
+		DriveIn(situation);
 		Press("washing");
 		ComeBack();
-		s.bus.transform.position = new Vector3(0f, 0f, 10f);
-		s.bus.transform.rotation = Quaternion.identity;
-		DriveIn();
+		s.bus.transform.position = new Vector3(0f, 0f, -8f);
+		DriveIn(nextZone);
 		Assert.False(s.busScript.IsPlayerControlled());
 		Assert.False(s.rear.GetCamera().enabled);
 		Assert.True(s.lever.transform.position.y > 100f);
@@ -258,7 +288,7 @@ public class DepotTests
 		Start("depotpatch", true);
 		RefuelTests refuel = new RefuelTests();
 		EngineHost.SetSceneBuilder("minigameGas5", refuel.Build);
-		DriveIn();
+		DriveIn(situation);
 		Press("fuel");
 		Assert.True(Scene.FinishLoading());
 		Assert.Equal("minigameGas5", Application.loadedLevelName);
@@ -266,5 +296,36 @@ public class DepotTests
 		s.Touch(0, s.Screen(refuel.camera, refuel.Button("red").position));
 		s.Run(1f);
 		Assert.True(refuel.bar.transform.Find("Gas").localScale.y > 0.2f);
+	}
+
+	[Fact]
+	public void TheTripFromAServiceBuildingThroughTheRefuelGameComesBackToTheSameRoadBusAndPassenger()
+	{
+		Start("servicepatch", false, true);
+		RefuelTests refuel = new RefuelTests();
+		EngineHost.SetSceneBuilder("minigameGas5", refuel.Build);
+		Assert.NotNull(seats[1].GetAnimal());
+		Vector3 road = patch.transform.position;
+		DriveIn(situation);
+		Vector3 stopped = s.bus.transform.position;
+		Assert.True(Scene.RunUntil(() => Loader.IsLoading(), 1f));
+		Assert.True(Scene.FinishLoading());
+		Assert.Equal("minigameGas5", Application.loadedLevelName);
+		Assert.True(Scene.RunUntil(() => refuel.Button("red").collider.enabled, 5f));
+		s.Touch(0, s.Screen(refuel.camera, refuel.Button("red").position));
+		s.Run(2.5f);
+		Assert.True(refuel.bar.IsFull);
+		s.Lift(0);
+		s.Run(1);
+
+		Assert.True(Scene.RunUntil(() => Application.loadedLevelName == "newdriving" && patch.IsActivated(), 8f));
+		Assert.True(Scene.FinishLoading());
+		Assert.Equal(road, patch.transform.position);
+		Assert.True(Vector3.Distance(stopped, s.bus.transform.position) < 0.1f);
+		Assert.NotNull(seats[1].GetAnimal());
+		Assert.Equal(DrivingGameAnimal.State.InBus, seats[1].GetAnimal().GetState());
+		Push();
+		s.Run(1f);
+		Assert.True(s.bus.transform.position.z > stopped.z + 1f);
 	}
 }

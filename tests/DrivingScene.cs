@@ -90,7 +90,8 @@ class DrivingScene
 	/// <summary>A vehicle 4 long with its pivot at the rear bottom point, on the ground rays and whiskers.</summary>
 	static Car Vehicle(GameObject go)
 	{
-		go.AddComponent<Rigidbody>();
+		// The car keeps to the ground and falls by its own rays, so the body has no gravity of its own.
+		go.AddComponent<Rigidbody>().useGravity = false;
 		Car c = go.AddComponent<Car>();
 		c.maxSpeed = 10f;
 		c.accel = 5f;
