@@ -5,7 +5,8 @@ using UnityEngine;
 /// <summary>
 /// The driving scene ("newdriving") as it holds the bus and its controls: the ground, the bus (Car,
 /// Bus, its rear and inside cameras, steering wheel, mirror, blinkers, sounds), the GUI camera with
-/// the lever and buttons, the AI car and DrivingGame. The road is not built. Fingers are held
+/// the lever and buttons, the AI car and DrivingGame. The road is not built, so DrivingGame's start
+/// stops (logged) at Patch.PlaceFirst after setting the touch filter. Fingers are held
 /// across frames as a device reports them (the platform is an iPhone, so the mouse is not read).
 /// </summary>
 class DrivingScene
@@ -58,13 +59,15 @@ class DrivingScene
 		return source;
 	}
 
-	/// <summary>A touchable on the DrivingTouchables layer: a box collider with a detector.</summary>
+	/// <summary>A touchable on the DrivingTouchables layer: a trigger box (so the bus does not collide with its own) with a detector.</summary>
 	public static GameObject Touchable(string name, Transform parent, Vector3 position, Vector3 size)
 	{
 		GameObject go = Scene.Make(name, parent);
 		go.layer = LayerMask.NameToLayer("DrivingTouchables");
 		go.transform.position = position;
-		go.AddComponent<BoxCollider>().size = size;
+		BoxCollider box = go.AddComponent<BoxCollider>();
+		box.size = size;
+		box.isTrigger = true;
 		go.AddComponent<UnityInputDetectorBehaviour>();
 		return go;
 	}
@@ -95,8 +98,9 @@ class DrivingScene
 		Car c = go.AddComponent<Car>();
 		c.maxSpeed = 10f;
 		c.accel = 5f;
-		c.steerDegreeSecond = 30f;
 		c.doubleSpeedInEditor = false;
+		c.evadeDegreeSecondNormal = 0.5f;
+		c.evadeDegreeSecondUrgent = 1f;
 		c.rearBottomPoint = Point("rear", go.transform, Vector3.zero);
 		c.frontBottomPoint = Point("front", go.transform, new Vector3(0f, 0f, 4f));
 		c.leftBottomPoint = Point("left", go.transform, new Vector3(-1f, 0f, 2f));
@@ -167,8 +171,10 @@ class DrivingScene
 		look.clip = EngineHost.AnimationClip("lookback", 2f,
 			new AnimationEvent { time = 1f, functionName = "OnAnimationAtBack" },
 			new AnimationEvent { time = 2f, functionName = "OnAnimationAtForward" });
+		insideObject.AddComponent<UnityInputDetectorBehaviour>();
 		s.inside = b.insideCamera = insideObject.AddComponent<BusInsideCamera>();
 		Camera insideCamera = Scene.Make("camera", insideObject.transform).AddComponent<Camera>();
+		insideCamera.transform.localPosition = Vector3.zero;
 		insideCamera.enabled = false;
 		insideCamera.gameObject.AddComponent<FlareLayer>().enabled = false;
 		insideCamera.gameObject.AddComponent<AudioListener>().enabled = false;
@@ -232,7 +238,7 @@ class DrivingScene
 		WiperButton wiperButton = wiper.AddComponent<WiperButton>();
 		wiperButton.onRenderer = Point("on", wiper.transform, Vector3.zero, true).GetComponent<Renderer>();
 		wiperButton.offRenderer = Point("off", wiper.transform, Vector3.zero, true).GetComponent<Renderer>();
-		wiperButton.audioSource = Sound("wipersound", wiper.transform);
+		wiperButton.audioSource = Sound("wipersound", wiper.transform, 1f);
 		wiperButton.wiperAnimation = Scene.Make("wiper", wiper.transform).AddComponent<Animation>();
 		wiperButton.wiperAnimation.clip = EngineHost.AnimationClip("wipe", 1f);
 		wiperButton.wiperAnimation.playAutomatically = false;
@@ -307,6 +313,16 @@ class DrivingScene
 	public void Run(float seconds)
 	{
 		Run((int)System.Math.Ceiling(seconds / Scene.Frame));
+	}
+
+	/// <summary>Runs frames, the fingers held, until the condition holds, at most the given seconds.</summary>
+	public bool RunUntil(System.Func<bool> condition, float seconds)
+	{
+		for (float t = 0f; t < seconds && !condition(); t += Scene.Frame)
+		{
+			Run(1);
+		}
+		return condition();
 	}
 
 	/// <summary>A finger put down on a screen point and lifted a frame later.</summary>
