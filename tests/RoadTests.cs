@@ -17,11 +17,11 @@ public class RoadTests
 		return target;
 	}
 
-	/// <summary>A new engine, and a new run's empty save store for the road.</summary>
+	/// <summary>A new run: a new engine and an empty save store.</summary>
 	static void New()
 	{
 		Scene.New();
-		SaveGame.Save("patchglobal", null);
+		SaveGame.Clear();
 	}
 
 	/// <summary>
@@ -46,13 +46,14 @@ public class RoadTests
 	}
 
 	/// <summary>
-	/// The bus, a pool of two small buildings and three road pieces 20 long (the second turns
+	/// The bus, a pool of two kinds of small building and three road pieces 20 long (the second turns
 	/// right), each with two entries facing out, a speed bump just inside each, and a slot for a
 	/// small building; a bus stop (its own work is the driving issue's) on the first.
 	/// </summary>
 	static Patch[] Road()
 	{
 		MakeBus();
+		// The prefabs lie under an inactive holder, as assets that never wake.
 		GameObject prefabs = Scene.Build("prefabs");
 		GameObject[] houses = new GameObject[2];
 		for (int i = 0; i < houses.Length; i++)
@@ -62,14 +63,15 @@ public class RoadTests
 			Set(houses[i].AddComponent<Building>(), "size", Building.BuildingSize.Small);
 		}
 		BuildingPool pool = Scene.Build("pool").AddComponent<BuildingPool>();
-		Set(Set(pool, "smallPrefabs", houses), "largePrefabs", new GameObject[0]).gameObject.SetActive(true);
+		// One group of each prefab at first, so the third small slot makes the pool grow.
+		Set(Set(Set(pool, "smallPrefabs", houses), "largePrefabs", new GameObject[0]), "preAllocateGroups", 1).gameObject.SetActive(true);
 
 		Patch[] road = new Patch[3];
 		for (int i = 0; i < road.Length; i++)
 		{
 			GameObject go = Scene.Build("patch" + i);
-			Entry(go.transform, new Vector3(0f, 0f, -10f), Vector3.back);
-			Entry(go.transform, i == 1 ? new Vector3(10f, 0f, 0f) : new Vector3(0f, 0f, 10f), i == 1 ? Vector3.right : Vector3.forward);
+			Marker(go.transform, new Vector3(0f, 0f, -10f), Vector3.back);
+			Marker(go.transform, i == 1 ? new Vector3(10f, 0f, 0f) : new Vector3(0f, 0f, 10f), i == 1 ? Vector3.right : Vector3.forward);
 			GameObject slot = Scene.Make("slot", go.transform);
 			slot.transform.localPosition = new Vector3(6f, 0f, -6f);
 			Set(Set(slot.AddComponent<Placeholder>(), "size", Building.BuildingSize.Small), "markerRenderer", slot.AddComponent<MeshRenderer>());
@@ -85,7 +87,7 @@ public class RoadTests
 		return road;
 	}
 
-	static void Entry(Transform patch, Vector3 position, Vector3 forward)
+	static void Marker(Transform patch, Vector3 position, Vector3 forward)
 	{
 		GameObject go = Scene.Make("entry", patch);
 		go.transform.localPosition = position;
@@ -224,7 +226,7 @@ public class RoadTests
 
 	static string Layout(Patch[] road)
 	{
-		string layout = Patch.GetCurrentPatch().name;
+		string layout = Patch.GetCurrentPatch().name + " before " + string.Join(",", Patch.GetWaitingPatches().ConvertAll(p => p.name));
 		foreach (Patch patch in road)
 		{
 			Building b = BuildingAt(patch);
