@@ -14,6 +14,9 @@ public class BusStopTests
 	StopSituation zone, normalZone, serviceZone;
 	NewBusStopSign sign;
 	Material signMaterial;
+	BusStop otherStop;
+	int seed = 1;
+	List<MonoBehaviour> signs;
 
 	static GameObject At(string name, Transform parent, Vector3 local)
 	{
@@ -31,12 +34,14 @@ public class BusStopTests
 	/// The scene with the bus's inside (two seats under a camera looking down, the drag area, a
 	/// waiting spot 3 from the door, the exit), the seating game, a pool of one animal a group,
 	/// the stop sign on the GUI and patch A: a bus stop zone at z 10 with two animal spots, a
-	/// normal zone at 30 and a service zone at 50; patch B behind it. The earlier save seats
+	/// normal zone at 30 and a service zone at 50; patch B behind it, with a stop of one spot that
+	/// registers first. Draws repeat by the seed. The earlier save seats
 	/// animals of groups 1, 2… Without driveIn the editor forces patch A, so no stop is driven into.
 	/// </summary>
 	void Build(bool driveIn, int animals, params int[] seated)
 	{
 		DrivingScene.New();
+		EngineHost.randomSeed = seed;
 		EngineHost.platform = RuntimePlatform.OSXPlayer;
 		EngineHost.isEditor = !driveIn;
 		for (int i = 0; i < seated.Length; i++)
@@ -91,6 +96,22 @@ public class BusStopTests
 		}
 		DrivingScene.Set(sign, "uvs", uvs);
 
+		signs = new List<MonoBehaviour>();
+		for (int i = 0; i < 3; i++)
+		{
+			GameObject go = DrivingScene.Touchable("stopsign" + i, s.panel.transform, new Vector3(DrivingScene.GuiX + 6f + i, 0f, 0f), Vector3.one);
+			BusStopSign kind = go.AddComponent<BusStopSign>();
+			Clips(kind, "stopsign" + i);
+			DrivingScene.Set(kind, "kind", (BusStopSign.Kind)i);
+			DrivingScene.Set(kind, "happyFace", Shown("happy", go.transform, Vector3.zero));
+			DrivingScene.Set(kind, "sadFace", Shown("sad", go.transform, Vector3.zero));
+			DrivingScene.Set(kind, "light", Shown("light", go.transform, Vector3.zero));
+			signs.Add(kind);
+		}
+		NormalStopSign normalSign = Scene.Make("normalsign", s.panel.transform).AddComponent<NormalStopSign>();
+		Clips(normalSign, "normalsign");
+		signs.Add(normalSign);
+
 		patch = Road("patchA");
 		busStop = At("busstop", patch.transform, new Vector3(0f, 0f, 10f)).AddComponent<BusStop>();
 		zone = Zone(busStop.gameObject, StopSituation.SituationType.BusStop);
@@ -103,6 +124,10 @@ public class BusStopTests
 		normalZone = Zone(At("normal", patch.transform, new Vector3(0f, 0f, 30f)), StopSituation.SituationType.Normal);
 		serviceZone = Zone(At("service", patch.transform, new Vector3(0f, 0f, 50f)), StopSituation.SituationType.ServiceBuilding);
 		Patch other = Road("patchB");
+		otherStop = At("otherstop", other.transform, new Vector3(6f, 0f, 0f)).AddComponent<BusStop>();
+		otherStop.patch = other;
+		DrivingScene.Set(otherStop, "situations", new StopSituation[0]);
+		DrivingScene.Set(At("spot", otherStop.transform, Vector3.zero).AddComponent<BusStopAnimalSpot>(), "busStop", otherStop);
 		DrivingScene.Set(s.game.GetComponent<DrivingGame>(), "editorForceStartPatch", patch);
 
 		GameObject seatingGame = Scene.Build("seatinggame");
@@ -110,7 +135,7 @@ public class BusStopTests
 		DrivingGameAnimalPool pool = Scene.Build("animalpool").AddComponent<DrivingGameAnimalPool>();
 		DrivingScene.Set(pool, "prefabs", new[] { Animal(Scene.Build("prefabs").transform) });
 		DrivingScene.Set(pool, "preAllocate", animals);
-		foreach (GameObject go in new[] { patch.gameObject, other.gameObject, seatingGame, pool.gameObject })
+		foreach (GameObject go in new[] { other.gameObject, patch.gameObject, seatingGame, pool.gameObject })
 		{
 			go.SetActive(true);
 		}
@@ -239,12 +264,12 @@ public class BusStopTests
 		Assert.False(normalZone.cameras[0].GetCamera().enabled);
 	}
 
-	/// <summary>Runs until the animal reaches the state, noting when its footsteps sound.</summary>
-	List<float> RunUntil(DrivingGameAnimal animal, DrivingGameAnimal.State state, float seconds)
+	/// <summary>Runs until the animal reaches the state (or for the seconds, with none), noting when its footsteps sound.</summary>
+	List<float> RunUntil(DrivingGameAnimal animal, DrivingGameAnimal.State? state, float seconds)
 	{
 		AudioSource steps = animal.transform.Find("footstep_sound").audio;
 		List<float> heard = new List<float>();
-		Assert.True(Scene.RunUntil(() =>
+		Assert.Equal(state != null, Scene.RunUntil(() =>
 		{
 			if (steps.isPlaying)
 			{
@@ -266,9 +291,9 @@ public class BusStopTests
 		Assert.True(Vector3.Distance(zone.GetStopPosition(), s.bus.transform.position) < 0.5f);
 		Assert.True(seating.enabled);
 		List<float> steps = RunUntil(animal, DrivingGameAnimal.State.WaitingForSeat, 10f);
-		float arrived = Time.time;
 		Assert.True(steps[0] >= walk + 1f);
-		Assert.True(steps[steps.Count - 1] <= arrived);
+		float arrived = Time.time;
+		Assert.DoesNotContain(RunUntil(animal, null, 2f), t => t > arrived + 0.5f);
 
 		Tap(seating, seats[1].transform.position);
 		Assert.True(Scene.RunUntil(() => s.busScript.IsPlayerControlled(), 3f));
@@ -285,5 +310,83 @@ public class BusStopTests
 		s.Touch(1, s.Screen(s.gui, lever + new Vector3(0f, 1.5f, 0f)));
 		s.Run(1f);
 		Assert.True(s.bus.transform.position.z > at.z + 1f);
+	}
+
+	[Fact]
+	public void TheStopsAnimalWaitsAtAnyOfItsSpotsAndGoesBackToThePoolWhenItsPatchIsLeft()
+	{
+		seed = 2;
+		Build(false, 2);
+		BusStopAnimalSpot spot = busStop.GetAnimalSpots()[1];
+		DrivingGameAnimal animal = spot.GetAnimal();
+		Assert.Equal(DrivingGameAnimal.State.WaitingForBus, animal.GetState());
+		Assert.Equal(spot.transform.position, animal.transform.position);
+
+		patch.DeActivate();
+		Assert.Null(spot.GetAnimal());
+		Assert.Equal(DrivingGameAnimal.State.None, animal.GetState());
+		Assert.Equal(-5000f, animal.transform.position.y);
+	}
+
+	[Fact]
+	public void AFullBusLetsOneOffTheBoarderIsRefusedAnOccupiedSeatAndSurplusAnimalsElsewhereGoBack()
+	{
+		seed = 5;
+		Build(false, 2, 0, 1);
+		Assert.NotNull(seats[0].GetAnimal());
+		Assert.NotNull(seats[1].GetAnimal());
+		DrivingGameAnimal boarder = Waiting();
+		DrivingGameAnimal surplus = otherStop.GetAnimalSpots()[0].GetAnimal();
+		Assert.Equal(DrivingGameAnimal.State.WaitingForBus, surplus.GetState());
+		zone.dontWaitForStop = true;
+		MoveBus(zone.GetDriveInPosition());
+		Assert.True(Scene.RunUntil(() => boarder.GetState() == DrivingGameAnimal.State.WalkingIntoBus, 10f));
+		Seat left = seats.Find(seat => seat.GetAnimal() == null);
+		Seat taken = seats.Find(seat => seat.GetAnimal() != null);
+		Assert.NotNull(left);
+		Assert.NotNull(taken);
+		SeatingGameDrag.Save();
+		Assert.Equal(taken.GetId(), (int)SaveGame.Load("animal0")["seat"]);
+		Assert.Null(SaveGame.Load("animal1"));
+
+		RunUntil(boarder, DrivingGameAnimal.State.WaitingForSeat, 10f);
+		Vector3 from = seating.WorldToScreenPoint(boarder.transform.position + Vector3.up);
+		EngineHost.SetMouse(from, true);
+		s.Run(1);
+		EngineHost.SetMouse(seating.WorldToScreenPoint(taken.transform.position + Vector3.up), true);
+		s.Run(10);
+		EngineHost.SetMouse(seating.WorldToScreenPoint(taken.transform.position + Vector3.up), false);
+		s.Run(2);
+		Assert.Equal(DrivingGameAnimal.State.Floating, boarder.GetState());
+		Assert.NotEqual(boarder, taken.GetAnimal());
+
+		Tap(seating, left.transform.position);
+		Assert.True(Scene.RunUntil(() => s.busScript.IsPlayerControlled(), 3f));
+		Assert.Equal(boarder, left.GetAnimal());
+		Assert.Null(otherStop.GetAnimalSpots()[0].GetAnimal());
+		Assert.Equal(DrivingGameAnimal.State.None, surplus.GetState());
+	}
+
+	[Fact]
+	public void EachSignDropsAtTheZonesItIsMadeForAndLiftsWhenTheBusLeaves()
+	{
+		Build(false, 1);
+		MonoBehaviour all = sign, forStops = signs[0], forOthers = signs[1], forServices = signs[2], normal = signs[3];
+		Dictionary<StopSituation, MonoBehaviour[]> shown = new Dictionary<StopSituation, MonoBehaviour[]>();
+		shown[zone] = new[] { all, forStops };
+		shown[normalZone] = new[] { all, forOthers, normal };
+		shown[serviceZone] = new[] { all, forServices, normal };
+		foreach (KeyValuePair<StopSituation, MonoBehaviour[]> pair in shown)
+		{
+			MoveBus(pair.Key.GetDriveInPosition());
+			foreach (MonoBehaviour each in new[] { all, forStops, forOthers, forServices, normal })
+			{
+				Assert.True(IsIn(each) == System.Array.IndexOf(pair.Value, each) >= 0, pair.Key.name + " " + each.name);
+			}
+			MoveBus(new Vector3(0f, 0f, 18f));
+			s.Run(0.3f);
+			Assert.DoesNotContain(pair.Value, IsIn);
+			Assert.False(sign.collider.enabled);
+		}
 	}
 }
