@@ -53,9 +53,7 @@ class DrivingScene
 
 	public static AudioSource Sound(string name, Transform parent, float length = 0.5f)
 	{
-		AudioSource source = Scene.Make(name, parent).AddComponent<AudioSource>();
-		source.playOnAwake = false;
-		source.clip = EngineHost.AudioClip(name, length);
+		AudioSource source = Scene.Sound(name, parent, length);
 		source.gameObject.AddComponent<AudioVolumeControl>();
 		return source;
 	}

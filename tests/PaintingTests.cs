@@ -36,14 +36,6 @@ public class PaintingTests
 		return texture;
 	}
 
-	static AudioSource Sound(string name, Transform parent)
-	{
-		AudioSource source = Scene.Make(name, parent).AddComponent<AudioSource>();
-		source.playOnAwake = false;
-		source.clip = EngineHost.AudioClip(name, 0.5f);
-		return source;
-	}
-
 	static GameObject Touchable(string name, Transform parent, Vector3 position, float size = 1f)
 	{
 		GameObject go = Scene.Make(name, parent);
@@ -59,7 +51,7 @@ public class PaintingTests
 		ColorPot colorPot = pot.AddComponent<ColorPot>();
 		colorPot.brush = brush;
 		colorPot.erase = erase;
-		Sound("sound", pot.transform);
+		Scene.Sound("sound", pot.transform);
 	}
 
 	/// <summary>
@@ -80,7 +72,7 @@ public class PaintingTests
 		tear.AddClip(EngineHost.AnimationClip("tear_idle", 1f), "tear_idle");
 		tear.clip = tear.GetClip("tear_idle");
 		poster.gameObject.AddComponent<PosterAnimationHandler>();
-		Sound("SoundPaper", poster);
+		Scene.Sound("SoundPaper", poster);
 		GameObject canvasObject = Touchable("canvas", poster, new Vector3(-1f, -1f, 0f));
 		float side = Size * 2f * 10f / 768f;
 		canvasObject.GetComponent<BoxCollider>().size = new Vector3(side, side, 0.1f);
@@ -109,7 +101,7 @@ public class PaintingTests
 		Scene.Make("particles", Scene.Make("FX", root.transform).transform).AddComponent<ParticleSystem>().playOnAwake = false;
 		foreach (string name in new[] { "SoundApplaud", "SoundBoom", "SoundBusAlive" })
 		{
-			Sound(name, root.transform);
+			Scene.Sound(name, root.transform);
 		}
 		bus = Scene.Make("3D_ani_bus", root.transform).transform;
 		bus.gameObject.AddComponent<BusFace>();

@@ -12,32 +12,13 @@ public class RefuelTests
 	Animation pipe;
 	Transform root;
 
-	static AudioSource Sound(string name, Transform parent)
-	{
-		AudioSource source = Scene.Make(name, parent).AddComponent<AudioSource>();
-		source.playOnAwake = false;
-		source.clip = EngineHost.AudioClip(name, 1f);
-		return source;
-	}
-
-	static Animation Clips(GameObject go, params string[] names)
-	{
-		Animation animation = go.AddComponent<Animation>();
-		animation.playAutomatically = false;
-		foreach (string name in names)
-		{
-			animation.AddClip(EngineHost.AnimationClip(name, 1f), name);
-		}
-		return animation;
-	}
-
 	/// <summary>Builds "minigameGas5" as the scene holds it: the bus, the gauge, the pump with its pipe and three buttons.</summary>
 	internal void Build()
 	{
 		camera = Scene.Camera();
 		root = Scene.Build("Minigame5").transform;
 		Scene.Make("pump_point", root).transform.position = new Vector3(3f, 0f, 0f);
-		Sound("SoundApplaud", root);
+		Scene.Sound("SoundApplaud", root, 1f);
 		Transform confetti = Scene.Make("Confitti", Scene.Make("FX", root).transform).transform;
 		Scene.Make("left", confetti).AddComponent<ParticleSystem>();
 		Scene.Make("right", confetti).AddComponent<ParticleSystem>();
@@ -46,7 +27,7 @@ public class RefuelTests
 		bus.position = new Vector3(-10f, 0f, 0f);
 		Scene.Make("3D_bus_outside", bus).AddComponent<MeshRenderer>();
 		GameObject faceObject = Scene.Make("3D_ani_bus", bus);
-		Clips(faceObject, "idle", "happy", "sad");
+		Scene.Clips(faceObject, "idle", "happy", "sad");
 		face = faceObject.AddComponent<BusFace>();
 		bus.gameObject.AddComponent<EmptyBus>();
 
@@ -54,17 +35,17 @@ public class RefuelTests
 		gas = Scene.Make("Gas", barObject.transform).transform;
 		gas.localScale = new Vector3(1f, 0f, 1f);
 		Scene.Make("3D_ani_gas_add", barObject.transform);
-		Sound("SoundFill", barObject.transform);
+		Scene.Sound("SoundFill", barObject.transform, 1f);
 		Scene.Make("Bubbles", barObject.transform).AddComponent<ParticleSystem>();
 		bar = barObject.AddComponent<LevelBar>();
 		bar.timeToFill = 2f;
 
 		Transform pump = Scene.Make("GasPump", root).transform;
 		pump.position = new Vector3(0f, 0f, 2f);
-		pipe = Clips(Scene.Make("Pipe", pump).gameObject, "pipe_in", "gasoline", "pipe_open", "pipe_close", "pipe_out");
+		pipe = Scene.Clips(Scene.Make("Pipe", pump).gameObject, "pipe_in", "gasoline", "pipe_open", "pipe_close", "pipe_out");
 		pipe.gameObject.AddComponent<Pipe>();
-		Sound("SoundPlug", pump);
-		Sound("SoundUnplug", pump);
+		Scene.Sound("SoundPlug", pump, 1f);
+		Scene.Sound("SoundUnplug", pump, 1f);
 		GasButton.ColorID[] colours = { GasButton.ColorID.red, GasButton.ColorID.yellow, GasButton.ColorID.green };
 		for (int i = 0; i < colours.Length; i++)
 		{
@@ -73,7 +54,7 @@ public class RefuelTests
 			button.AddComponent<BoxCollider>();
 			button.AddComponent<MeshRenderer>();
 			button.AddComponent<UnityInputDetectorBehaviour>().detectMove = true;
-			Sound("SoundButton", button.transform);
+			Scene.Sound("SoundButton", button.transform, 1f);
 			GasButton gasButton = button.AddComponent<GasButton>();
 			gasButton.colorID = colours[i];
 			gasButton.brightColor = Color.white;

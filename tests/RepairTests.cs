@@ -27,15 +27,6 @@ public class RepairTests
 		return camera;
 	}
 
-	static GameObject Touchable(string name, Transform parent, Vector3 position)
-	{
-		GameObject go = Scene.Make(name, parent);
-		go.transform.position = position;
-		go.AddComponent<BoxCollider>();
-		go.AddComponent<UnityInputDetectorBehaviour>();
-		return go;
-	}
-
 	/// <summary>The tire scene: the bandage lies on the hole, the hand waits left, the pump above.</summary>
 	static Minigame2Game TireScene(float airByPush, out Camera camera)
 	{
@@ -51,12 +42,12 @@ public class RepairTests
 		hand.transform.position = new Vector3(-3f, 0f, 0f);
 		Clips(hand, "come_in:1", "go_away:1");
 		hand.AddComponent<PandaHand>();
-		GameObject bandage = Touchable("bandage", root.transform, hole.transform.position);
+		GameObject bandage = Scene.Button("bandage", root.transform, hole.transform.position);
 		bandage.AddComponent<Rigidbody>().isKinematic = true;
 		bandage.AddComponent<ParticleSystem>().playOnAwake = false;
 		bandage.AddComponent<Drag>();
 		bandage.AddComponent<Bandage>();
-		GameObject pump = Touchable("pump", root.transform, new Vector3(3f, 3f, 0f));
+		GameObject pump = Scene.Button("pump", root.transform, new Vector3(3f, 3f, 0f));
 		pump.GetComponent<Collider>().enabled = false;
 		pump.AddComponent<Pump>().airByPush = airByPush;
 		return root.AddComponent<Minigame2Game>();
@@ -99,7 +90,7 @@ public class RepairTests
 
 	static void PartAndSlot(Transform root, string name, Vector3 position, Vector3 slot)
 	{
-		GameObject part = Touchable(name, root, position);
+		GameObject part = Scene.Button(name, root, position);
 		part.layer = LayerMask.NameToLayer("EnginePart");
 		part.AddComponent<Rigidbody>().isKinematic = true;
 		part.AddComponent<PhysDrag>().distanceFromCamera = 10f;
@@ -177,7 +168,7 @@ public class RepairTests
 	{
 		Scene.New();
 		Camera camera = ChildCamera(null, false);
-		GameObject part = Touchable("part", null, new Vector3(-2f, 0f, 0f));
+		GameObject part = Scene.Button("part", null, new Vector3(-2f, 0f, 0f));
 		part.AddComponent<Rigidbody>().isKinematic = true;
 		part.AddComponent<PhysDrag>().distanceFromCamera = 10f;
 		GameObject bus = Scene.Make("bus");
@@ -210,10 +201,10 @@ public class RepairTests
 	{
 		Scene.New();
 		Camera camera = Scene.Camera();
-		GameObject body = Touchable("body", null, new Vector3(-2f, 0f, 0f));
+		GameObject body = Scene.Button("body", null, new Vector3(-2f, 0f, 0f));
 		body.AddComponent<Rigidbody>().isKinematic = true;
 		body.AddComponent<PhysicDrag>();
-		GameObject dial = Touchable("dial", null, new Vector3(2f, 0f, 0f));
+		GameObject dial = Scene.Button("dial", null, new Vector3(2f, 0f, 0f));
 		dial.AddComponent<DragRotate>();
 		Scene.Run(1);
 

@@ -47,6 +47,38 @@ static class Scene
 		return go;
 	}
 
+	/// <summary>A sound that waits to be played, with a blank clip of its own name.</summary>
+	public static AudioSource Sound(string name, Transform parent, float length = 0.5f)
+	{
+		AudioSource source = Make(name, parent).AddComponent<AudioSource>();
+		source.playOnAwake = false;
+		source.clip = EngineHost.AudioClip(name, length);
+		return source;
+	}
+
+	/// <summary>Named one-second clips, the first the default, none playing by itself.</summary>
+	public static Animation Clips(GameObject go, params string[] names)
+	{
+		Animation animation = go.GetComponent<Animation>() ?? go.AddComponent<Animation>();
+		animation.playAutomatically = false;
+		foreach (string name in names)
+		{
+			animation.AddClip(EngineHost.AnimationClip(name, 1f), name);
+		}
+		animation.clip = animation.GetClip(names[0]);
+		return animation;
+	}
+
+	/// <summary>A touchable box with its detector.</summary>
+	public static GameObject Button(string name, Transform parent, Vector3 position)
+	{
+		GameObject button = Make(name, parent);
+		button.transform.position = position;
+		button.AddComponent<BoxCollider>();
+		button.AddComponent<UnityInputDetectorBehaviour>();
+		return button;
+	}
+
 	public static void Run(int frames)
 	{
 		for (int i = 0; i < frames; i++)

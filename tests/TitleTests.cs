@@ -13,66 +13,37 @@ public class TitleTests
 	GameObject promotionScene;
 	Transform lockWindow;
 
-	static AudioSource Sound(string name, Transform parent)
-	{
-		AudioSource source = Scene.Make(name, parent).AddComponent<AudioSource>();
-		source.playOnAwake = false;
-		source.clip = EngineHost.AudioClip(name, 0.5f);
-		return source;
-	}
-
-	static GameObject Button(string name, Transform parent, Vector3 position)
-	{
-		GameObject button = Scene.Make(name, parent);
-		button.transform.position = position;
-		button.AddComponent<BoxCollider>();
-		button.AddComponent<UnityInputDetectorBehaviour>();
-		return button;
-	}
-
-	static Animation Clips(GameObject go, params string[] names)
-	{
-		Animation animation = go.GetComponent<Animation>() ?? go.AddComponent<Animation>();
-		animation.playAutomatically = false;
-		foreach (string name in names)
-		{
-			animation.AddClip(EngineHost.AnimationClip(name, 1f), name);
-		}
-		animation.clip = animation.GetClip(names[0]);
-		return animation;
-	}
-
 	/// <summary>Builds "Intro" as the scene holds it, then lets it wake.</summary>
 	void BuildTitle(bool withPromotionData = true)
 	{
 		camera = Scene.Camera();
 
 		bus = Scene.Build("3D_ani_bus");
-		Clips(bus, "idle", "happy", "itch", "sad", "thirsty")["idle"].wrapMode = WrapMode.Loop;
+		Scene.Clips(bus, "idle", "happy", "itch", "sad", "thirsty")["idle"].wrapMode = WrapMode.Loop;
 		bus.AddComponent<BusFace>();
 		SplashBus splashBus = bus.AddComponent<SplashBus>();
 		splashBus.targetPos = Scene.Make("busTarget").transform;
 		splashBus.targetPos.position = new Vector3(2f, 0f, 0f);
-		Sound("SoundBusBrake", bus.transform).gameObject.AddComponent<AudioVolumeControl>();
+		Scene.Sound("SoundBusBrake", bus.transform).gameObject.AddComponent<AudioVolumeControl>();
 
 		GameObject ui = Scene.Build("SplashUI");
 		ui.AddComponent<SplashUI>();
-		Sound("SoundLogo", ui.transform);
-		Sound("SoundShowButton", ui.transform);
+		Scene.Sound("SoundLogo", ui.transform);
+		Scene.Sound("SoundShowButton", ui.transform);
 		logo = Scene.Make("LogoSprite", ui.transform).transform;
 		logo.localScale = new Vector3(2f, 2f, 1f);
-		playButton = Button("backbutton", ui.transform, new Vector3(0f, -2f, 0f)).transform;
-		Sound("SoundStartButton", playButton);
+		playButton = Scene.Button("backbutton", ui.transform, new Vector3(0f, -2f, 0f)).transform;
+		Scene.Sound("SoundStartButton", playButton);
 		playButton.gameObject.AddComponent<StartButton>();
 
 		GameObject overlayObject = Scene.Build("MainScreenOverlay");
-		Clips(overlayObject, "overlay");
+		Scene.Clips(overlayObject, "overlay");
 		overlay = overlayObject.AddComponent<MainScreenOverlay>();
-		Sound("PopUpSound", Button("parentsbutton", overlayObject.transform, new Vector3(-5f, 3f, 0f)).transform);
-		Button("Screen", overlayObject.transform, new Vector3(5f, 3f, 0f));
+		Scene.Sound("PopUpSound", Scene.Button("parentsbutton", overlayObject.transform, new Vector3(-5f, 3f, 0f)).transform);
+		Scene.Button("Screen", overlayObject.transform, new Vector3(5f, 3f, 0f));
 
 		GameObject screenObject = Scene.Build("PromotionScreen");
-		Clips(screenObject, "screen");
+		Scene.Clips(screenObject, "screen");
 		screen = screenObject.AddComponent<ScreenPromotionScript2>();
 		Scene.Make("PromotionalImage", screenObject.transform).AddComponent<TexturePlane>().renderer.enabled = false;
 		GameObject loading = Scene.Make("LoadingImage", screenObject.transform);
@@ -80,16 +51,16 @@ public class TitleTests
 		tk2dSpriteAnimation spinner = new tk2dSpriteAnimation();
 		spinner.clips = new[] { new tk2dSpriteAnimationClip("spin", 10f, tk2dSpriteAnimationClip.WrapMode.Loop, 0, 1) };
 		loading.AddComponent<tk2dAnimatedSprite>().anim = spinner;
-		Sound("PopUpSound", screenObject.transform);
+		Scene.Sound("PopUpSound", screenObject.transform);
 		Scene.Make("text", screenObject.transform).AddComponent<tk2dTextMesh>();
 
 		promotionScene = Scene.Build("PromotionScene");
 		promotionScene.AddComponent<PromotionScene>();
-		Clips(promotionScene, "crosspromotionslidein");
+		Scene.Clips(promotionScene, "crosspromotionslidein");
 
 		GameObject parentLock = Scene.Build("ParentLock");
 		lockWindow = Scene.Make("window", parentLock.transform).transform;
-		Button("lock", lockWindow, new Vector3(0f, 2f, -1f));
+		Scene.Button("lock", lockWindow, new Vector3(0f, 2f, -1f));
 		Scene.Make("title", lockWindow).AddComponent<tk2dTextMesh>();
 		Scene.Make("hint", lockWindow).AddComponent<tk2dTextMesh>();
 		parentLock.AddComponent<ParentLock>();
@@ -204,7 +175,7 @@ public class TitleTests
 		Scene.New();
 		Scene.LoaderScene();
 		BuildTitle();
-		Transform button = Button("forparents", null, new Vector3(5f, -3f, 0f)).transform;
+		Transform button = Scene.Button("forparents", null, new Vector3(5f, -3f, 0f)).transform;
 		button.gameObject.AddComponent<ForParentsButton>();
 		Scene.Run(3.5f);
 

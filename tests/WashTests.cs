@@ -19,14 +19,6 @@ public class WashTests
 	Transform[] splashers = new Transform[2];
 	Transform[] brushControllers = new Transform[2];
 
-	static AudioSource Sound(string name, Transform parent)
-	{
-		AudioSource source = Scene.Make(name, parent).AddComponent<AudioSource>();
-		source.playOnAwake = false;
-		source.clip = EngineHost.AudioClip(name, 0.5f);
-		return source;
-	}
-
 	static ParticleSystem Particles(GameObject go)
 	{
 		ParticleSystem particles = go.AddComponent<ParticleSystem>();
@@ -61,7 +53,7 @@ public class WashTests
 	{
 		GameObject root = Scene.Build("Minigame4");
 		GameObject prefabs = Scene.Build("Prefabs");
-		Sound("SoundApplaud", root.transform);
+		Scene.Sound("SoundApplaud", root.transform);
 
 		GameObject busObject = Box("Bus", root.transform, Vector3.zero, new Vector3(6f, 3f, 0.2f));
 		GameObject face = Scene.Make("3D_ani_bus", busObject.transform);
@@ -73,19 +65,19 @@ public class WashTests
 		}
 		face.AddComponent<BusFace>();
 		Scene.Make("3D_bus_outside", face.transform).AddComponent<MeshRenderer>();
-		Sound("SoundContainer", busObject.transform);
-		Sound("SoundClean", busObject.transform);
+		Scene.Sound("SoundContainer", busObject.transform);
+		Scene.Sound("SoundClean", busObject.transform);
 		Particles(Scene.Make("Shinny", busObject.transform));
 		Scene.Make("car2", Scene.Make("car", busObject.transform).transform).AddComponent<MeshRenderer>();
 		bus = busObject.AddComponent<DirtyBus>();
 		busObject.transform.position = new Vector3(-100f, 0f, 0f);
 
 		litter = Station<JunksManager>(root.transform, "Litter", 0f);
-		Sound("Sound", litter.transform);
+		Scene.Sound("Sound", litter.transform);
 		GameObject bin = Box("Trashbin", litter.transform, new Vector3(0f, 0f, 5f), new Vector3(4f, 4f, 2f));
 		bin.collider.isTrigger = true;
 		Particles(Scene.Make("Burst", bin.transform));
-		Sound("SoundBin", bin.transform);
+		Scene.Sound("SoundBin", bin.transform);
 		bin.AddComponent<Trashbin>();
 		Box("Table", litter.transform, new Vector3(0f, -0.5f, 1.5f), new Vector3(10f, 1f, 1f));
 		Box("respawn_zone", litter.transform, new Vector3(8f, 0f, 0f), new Vector3(2f, 10f, 20f)).collider.isTrigger = true;
@@ -101,16 +93,16 @@ public class WashTests
 		ObjectThrower thrower = can.AddComponent<ObjectThrower>();
 		thrower.speed = 10f;
 		thrower.peak = 1f;
-		Sound("Sound", can.transform);
+		Scene.Sound("Sound", can.transform);
 		litter.junksPrefab = new[] { can.AddComponent<Junk>() };
 
 		foam = Station<BubbleManager>(root.transform, "Foam", 100f);
-		Sound("Sound", foam.transform);
+		Scene.Sound("Sound", foam.transform);
 		Scene.Make("Pool", foam.transform).AddComponent<AudioPool>();
 		GameObject sponge = Box("Sponge", foam.transform, new Vector3(97f, -3.5f, -1f), Vector3.one);
 		sponge.AddComponent<MeshRenderer>();
 		Particles(sponge);
-		Sound("Sound", sponge.transform);
+		Scene.Sound("Sound", sponge.transform);
 		sponge.AddComponent<Drag>();
 		Spounge spounge = sponge.AddComponent<Spounge>();
 		GameObject detector = Box("Detector", foam.transform, new Vector3(100f, 10f, 0f), Vector3.one * 0.45f);
@@ -135,7 +127,7 @@ public class WashTests
 			ParticleSystem spray = Particles(splasher);
 			spray.emissionRate = 40f;
 			spray.startLifetime = 1f;
-			Sound("Sound", splasher.transform);
+			Scene.Sound("Sound", splasher.transform);
 			Box("Zone", splasher.transform, new Vector3(198.5f + 3f * i, 0f, 0f), new Vector3(3.2f, 3.4f, 1f));
 			splashers[i] = splasher.AddComponent<Splasher>().transform;
 		}
@@ -151,7 +143,7 @@ public class WashTests
 			Animation spin = brush.AddComponent<Animation>();
 			spin.playAutomatically = false;
 			spin.AddClip(EngineHost.AnimationClip("spinning", 1f), "spinning");
-			Sound("Sound", brush.transform);
+			Scene.Sound("Sound", brush.transform);
 			brush.AddComponent<Brush>();
 			brushControllers[i] = controller.AddComponent<BrushController>().transform;
 		}
