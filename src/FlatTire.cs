@@ -30,8 +30,9 @@ public class FlatTire : DispatchingMonoBehaviour
 		float duration = animState.clip.length * Mathf.Clamp01(fraction);
 		StartCoroutine("InflateCoroutine",duration);
 		
-		// The unclamped fraction is used here. Returning true tells the pump to stop.
-		if (animState.normalizedTime + fraction >= 1)
+		// The unclamped fraction is used here, within float rounding as in InflateCoroutine.
+		// Returning true tells the pump to stop.
+		if (animState.normalizedTime + fraction >= 1 - 0.0001f)
 			// Stop pump usage
 			return true;
 		else

@@ -217,7 +217,9 @@ public class NewGearShifter : MonoBehaviour {
             }
 
 
-            lastPercentage = percentage;
+            // Unless a stop raised above has dropped the finger and zeroed the lever.
+            if (fingerId != -1)
+                lastPercentage = percentage;
             
         }  
 

@@ -3,21 +3,25 @@ using UnityEngine;
 /// <summary>
 /// Paints into the main texture of this object's material, which is read at each call: MoveTo
 /// starts a stroke, LineTo stamps the stamp along the segment from the stroke's last point, and
-/// RestoreLineTo puts the texture's original pixels back under the stamp instead. World points are
-/// seen from the main camera onto the plane of this object's mesh, whose bounds span the whole
-/// texture. The first pixels a texture is found with are kept as its original.
+/// RestoreLineTo puts the texture's original pixels back under the stamp instead. A stroke keeps the
+/// stamp it began with: after the stamp has changed, a line moves the point only and goes on from
+/// there with the new stamp. World points are seen from the main camera onto the plane of this
+/// object's mesh, whose bounds span the whole texture. The first pixels a texture is found with are
+/// kept as its original.
 /// </summary>
 public class Painting3D : MonoBehaviour {
 	
 	public Texture2D stamp;
 	
 	Vector3 lastTexel;
+	Texture2D strokeStamp;
 	
 	Texture2D texture;
 	Color[] originalPixels;
 	
 	public void MoveTo( Vector3 position ){
 		lastTexel = WorldToTexel( position );
+		strokeStamp = stamp;
 	}
 	
 	public void LineTo( Vector3 position ){
@@ -44,7 +48,7 @@ public class Painting3D : MonoBehaviour {
 	void StampLine( Vector3 position, bool restore ){
 		Texture2D target = GetTexture();
 		Vector3 texel = WorldToTexel( position );
-		if( stamp != null ){
+		if( stamp != null && stamp == strokeStamp ){
 			float spacing = Mathf.Max( 1, stamp.width / 4 );
 			int steps = Mathf.Max( 1, (int)Mathf.Ceil( Vector3.Distance( lastTexel, texel ) / spacing ) );
 			for( int i = 1; i <= steps; ++i ){
@@ -54,6 +58,7 @@ public class Painting3D : MonoBehaviour {
 			target.Apply();
 		}
 		lastTexel = texel;
+		strokeStamp = stamp;
 	}
 	
 	/// <summary>

@@ -264,6 +264,30 @@ public class BusStopTests
 		Assert.False(normalZone.cameras[0].GetCamera().enabled);
 	}
 
+	[Fact]
+	public void ALeverPulledBackInAZoneDrivesTheBusInAndLeavesItStillAfterTheRelease()
+	{
+		Build(false, 1);
+		bool stopped = false;
+		normalZone.onBusStopped += z => stopped = true;
+		MoveBus(normalZone.GetDriveInPosition());
+		Vector3 lever = s.lever.transform.position;
+		Vector3 low = new Vector3(-1.5f, 0.2f, 0f);
+		foreach (Vector3 at in new[] { low, new Vector3(0f, 1.5f, 0f), low })
+		{
+			EngineHost.SetMouse(s.Screen(s.gui, lever + at), true);
+			s.Run(1);
+		}
+		EngineHost.SetMouse(s.Screen(s.gui, lever), false);
+		Assert.True(Scene.RunUntil(() => stopped, 10f));
+
+		normalZone.Release();
+		Vector3 stop = s.bus.transform.position;
+		Scene.Run(2f);
+		Assert.True(s.busScript.IsPlayerControlled());
+		Assert.Equal(0f, Vector3.Distance(stop, s.bus.transform.position), 2);
+	}
+
 	/// <summary>Runs until the animal reaches the state (or for the seconds, with none), noting when its footsteps sound.</summary>
 	List<float> RunUntil(DrivingGameAnimal animal, DrivingGameAnimal.State? state, float seconds)
 	{

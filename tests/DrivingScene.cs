@@ -8,7 +8,7 @@ using UnityEngine;
 /// the lever and buttons, the AI car and DrivingGame. The road is not built, so DrivingGame's start
 /// stops (logged) at Patch.PlaceFirst after setting the touch filter; the road's pieces (patches,
 /// stop zones, crossings, the animal pool) are built by the tests that need them. Fingers are held
-/// across frames as a device reports them (the platform is an iPhone, so the mouse is not read).
+/// across frames as a device reports them (the platform is an iPhone, where touch input skips the mouse).
 /// </summary>
 class DrivingScene
 {

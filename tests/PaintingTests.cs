@@ -216,10 +216,33 @@ public class PaintingTests
 		Drag(AtTexel(10, 20), AtTexel(50, 20));
 		Assert.Equal(Red, Pixel(30, 20));
 		Scene.Tap(camera, root.transform.Find("pots/eraser").position);
+		Assert.Equal(Original(44, 29), Pixel(44, 29));
 		Drag(AtTexel(10, 20), AtTexel(50, 20));
 		Assert.Equal(Original(30, 20), Pixel(30, 20));
 		Assert.Equal(Original(12, 22), Pixel(12, 22));
 		Assert.DoesNotContain(EngineHost.log, line => line.StartsWith("Exception"));
+	}
+
+	[Fact]
+	public void OnAndroidAFingerStrokePaintsAlongTheFingersPathOnly()
+	{
+		Scene.New();
+		EngineHost.platform = RuntimePlatform.Android;
+		BuildPainting();
+		Scene.Run(1f);
+		Vector3 red = root.transform.Find("pots/red").position;
+		Finger.Drag(camera, red, red, 1);
+		Finger.Drag(camera, AtTexel(10, 20), AtTexel(50, 20));
+		Assert.Equal(Red, Pixel(30, 20));
+		int off = 0;
+		for (int y = 0; y < Size; y++)
+		{
+			for (int x = 0; x < Size; x++)
+			{
+				off += Mathf.Abs(y - 20) > 4 && !Pixel(x, y).Equals(Original(x, y)) ? 1 : 0;
+			}
+		}
+		Assert.Equal(0, off);
 	}
 
 	[Fact]

@@ -28,10 +28,10 @@ public class RepairTests
 	}
 
 	/// <summary>The tire scene: the bandage lies on the hole, the hand waits left, the pump above.</summary>
-	static Minigame2Game TireScene(float airByPush, out Camera camera)
+	static Minigame2Game TireScene(float airByPush, float rise, out Camera camera)
 	{
 		GameObject root = Scene.Build("minigame2");
-		Clips(root, "paste_bandage:1", "come_to_tire:1", "pump_leave:1", "pumpup:0.5", "pump_inflate:0.5", "bus_rise:2");
+		Clips(root, "paste_bandage:1", "come_to_tire:1", "pump_leave:1", "pumpup:0.5", "pump_inflate:0.5", "bus_rise:" + rise);
 		camera = ChildCamera(root.transform, true);
 		Scene.Make("tire", root.transform).AddComponent<FlatTire>();
 		GameObject hole = Scene.Make("hole", root.transform);
@@ -53,13 +53,16 @@ public class RepairTests
 		return root.AddComponent<Minigame2Game>();
 	}
 
-	[Fact]
-	public void TireRepairPastesTheBandageThenPumpsTheTireFullAndLoadsTheDrivingGame()
+	/// <summary>Pushes that pass the clip's end, and pushes whose sum meets it only within float rounding.</summary>
+	[Theory]
+	[InlineData(0.3f, 2f, 4)]
+	[InlineData(0.1f, 1.5f, 10)]
+	public void TireRepairPastesTheBandageThenPumpsTheTireFullAndLoadsTheDrivingGame(float airByPush, float rise, int expectedPushes)
 	{
 		Scene.New();
 		Scene.LoaderScene();
 		Camera camera;
-		Minigame2Game game = TireScene(0.3f, out camera);
+		Minigame2Game game = TireScene(airByPush, rise, out camera);
 		game.gameObject.SetActive(true);
 		Scene.Run(1);
 		Transform root = game.transform;
@@ -83,7 +86,7 @@ public class RepairTests
 			Scene.Tap(camera, handle.transform.position);
 			pushes++;
 		}
-		Assert.Equal(4, pushes);
+		Assert.Equal(expectedPushes, pushes);
 		Assert.True(Scene.RunUntil(() => root.animation.IsPlaying("pump_leave"), 1f));
 		Assert.True(Scene.RunUntil(() => Loader.GetCurrentScene() == "newdriving", 6f));
 	}

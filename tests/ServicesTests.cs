@@ -129,13 +129,18 @@ public class ServicesTests
 		Scene.New();
 		BusOverlayConnector connector = new BusOverlayConnector();
 
+		string[] keys = { "musicEnabled", "soundEnabled", "showPromotion" };
 		connector.SetMusicEnabled(false);
-		Assert.Equal(0, PlayerPrefs.GetInt("musicEnabled", 1));
+		connector.SetSoundEnabled(false);
+		connector.SetShowPromotion(false);
+		Assert.All(keys, key => Assert.Equal(0, PlayerPrefs.GetInt(key, 1)));
 		Assert.False(PersistentData.Get().musicEnabled);
-		Assert.False(connector.GetMusicEnabled());
+		Assert.False(connector.GetMusicEnabled() || connector.GetSoundEnabled() || connector.GetShowPromotion());
 
 		connector.SetMusicEnabled(true);
-		Assert.Equal(1, PlayerPrefs.GetInt("musicEnabled", 0));
+		connector.SetSoundEnabled(true);
+		connector.SetShowPromotion(true);
+		Assert.All(keys, key => Assert.Equal(1, PlayerPrefs.GetInt(key, 0)));
 		Assert.True(connector.GetMusicEnabled() && connector.GetSoundEnabled() && connector.GetShowPromotion());
 
 		// A new run, with what the last one saved on the device.

@@ -325,6 +325,29 @@ public class WashTests
 	}
 
 	[Fact]
+	public void LitterLetGoWithoutAThrowStaysWhereItWasLetGo()
+	{
+		Scene.New();
+		Build(0);
+		Scene.Run(4.1f);
+		Junk junk = Junks()[0];
+		Vector3 start = junk.transform.position;
+		Touch(0, start, TouchPhase.Began);
+		Scene.Run(1);
+		for (int i = 1; i <= 5; i++)
+		{
+			Touch(0, start + new Vector3(0.1f * i, 0f, 0f), TouchPhase.Moved);
+			Scene.Run(1);
+		}
+		// The finger lifts on a frame with no physics step (one in six), while the piece still moves.
+		Touch(0, start + Vector3.right, TouchPhase.Ended);
+		Scene.Run(1);
+		float x = junk.transform.position.x;
+		Scene.Run(1f);
+		Assert.Equal(x, junk.transform.position.x, 2);
+	}
+
+	[Fact]
 	public void TheSpongeLeavesOnePatchWhereItPassesUntilThereAreEnough()
 	{
 		Scene.New();

@@ -119,14 +119,20 @@ namespace UnityEngine
 			buttons = (bool[])nextButtons.Clone();
 			Vector3 previous = mousePosition;
 			mousePosition = nextMouse;
+			touchArray = nextTouches.ToArray();
+			nextTouches.Clear();
+			// On a device the mouse follows the frame's first touch, button 0 held while it lasts.
+			if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android)
+			{
+				mousePosition = touchArray.Length > 0 ? (Vector3)touchArray[0].position : previous;
+				buttons[0] = touchArray.Length > 0 && touchArray[0].phase != TouchPhase.Ended && touchArray[0].phase != TouchPhase.Canceled;
+			}
 			axes = new Dictionary<string, float>(nextAxes);
 			if (!axes.ContainsKey("Mouse X") && !axes.ContainsKey("Mouse Y"))
 			{
 				axes["Mouse X"] = (mousePosition.x - previous.x) * 0.1f;
 				axes["Mouse Y"] = (mousePosition.y - previous.y) * 0.1f;
 			}
-			touchArray = nextTouches.ToArray();
-			nextTouches.Clear();
 		}
 
 		internal static void Reset()
