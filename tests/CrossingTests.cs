@@ -13,13 +13,6 @@ public class CrossingTests
 		DrivingScene.Set(target, field, value);
 	}
 
-	/// <summary>Places and activates a started patch by one of its entries, as the road does.</summary>
-	static void Activate(Patch patch, Vector3 position, Vector3 forward, int entry)
-	{
-		typeof(Patch).GetMethod("AttachAndActivate", BindingFlags.NonPublic | BindingFlags.Instance)
-			.Invoke(patch, new object[] { position, forward, entry, null });
-	}
-
 	static TexturePlane Plane(string name, Transform parent)
 	{
 		TexturePlane plane = Scene.Make(name, parent).AddComponent<TexturePlane>();
@@ -43,27 +36,36 @@ public class CrossingTests
 	Patch patch;
 
 	/// <summary>
-	/// The driving scene, with the seating camera a release turns off and a body on the AI car,
-	/// and a patch (entries at z 0 and 60) for the crossing the caller builds in it.
+	/// The driving scene in the editor (the mouse is the finger), with the seating camera a release
+	/// turns off, a body on the AI car, the seating game, an animal pool, a bus stop's patch and a
+	/// spare one, and a patch (entries at z 0 and 60) for the crossing the caller builds in it,
+	/// forced as the start by its first entry.
 	/// </summary>
 	Transform Build()
 	{
 		DrivingScene.New();
+		EngineHost.platform = RuntimePlatform.OSXPlayer;
+		EngineHost.isEditor = true;
 		s = DrivingScene.Build();
 		s.SeatingCamera();
+		Scene.Make("seatinggame").AddComponent<Minigame1Seating>();
+		DrivingScene.AnimalPool();
 		BoxCollider body = s.ai.AddComponent<BoxCollider>();
 		body.center = new Vector3(0f, 2f, 2f);
 		body.size = new Vector3(2f, 1.6f, 4f);
+		DrivingScene.BusStopPatch("Stop");
+		DrivingScene.MakePatch("Spare", Vector3.zero, Vector3.back);
 		patch = DrivingScene.MakePatch("CrossingPatch", Vector3.zero, Vector3.back, new Vector3(0f, 0f, 60f), Vector3.forward);
+		Set(s.game.GetComponent<DrivingGame>(), "editorForceStartPatch", patch);
+		Set(s.game.GetComponent<DrivingGame>(), "editorForceEntryPoint", 0);
 		return patch.transform;
 	}
 
-	/// <summary>Lets the scene start and places the patch with its first entry at z -10, behind the bus.</summary>
+	/// <summary>Lets the scene start: DrivingGame's first Update places the patch with its first entry at z -4, behind the bus.</summary>
 	void Start()
 	{
 		s.Start();
 		s.Run(6);
-		Activate(patch, new Vector3(0f, 0f, -10f), Vector3.forward, 0);
 	}
 
 	bool stopped;
@@ -85,7 +87,6 @@ public class CrossingTests
 	ZebraCrossing ZebraActivated(out StopSituation zone)
 	{
 		Transform road = Build();
-		DrivingScene.AnimalPool();
 		ZebraCrossing zebra = DrivingScene.Zebra(road, out zone);
 		Start();
 		return zebra;
@@ -124,7 +125,7 @@ public class CrossingTests
 		Scene.Run(0.3f);
 		Assert.True(Released);
 
-		s.bus.transform.position = new Vector3(0f, 0f, 49f);
+		s.bus.transform.position = new Vector3(0f, 0f, 55f);
 		s.Run(2);
 		Assert.Empty(Waiting(zebra));
 		Assert.All(waiting, a => Assert.Equal(DrivingGameAnimal.State.None, a.GetState()));
@@ -284,19 +285,10 @@ public class CrossingTests
 		return light.transform.Find(color.ToString()).GetComponent<TrafficLightBulb>().IsOn();
 	}
 
-	/// <summary>Runs frames, with the fingers held, until the condition holds, at most the given seconds.</summary>
-	bool Until(System.Func<bool> condition, float seconds)
+	/// <summary>Holds the mouse, or lets it go, at a point beside the lever from the next frame on.</summary>
+	void Lever(float x, float y, bool pressed = true)
 	{
-		for (float t = 0f; t < seconds && !condition(); t += Scene.Frame)
-		{
-			s.Run(1);
-		}
-		return condition();
-	}
-
-	Vector3 Lever(float x, float y)
-	{
-		return s.Screen(s.gui, s.lever.transform.position + new Vector3(x, y, 0f));
+		EngineHost.SetMouse(s.Screen(s.gui, s.lever.transform.position + new Vector3(x, y, 0f)), pressed);
 	}
 
 	[Fact]
@@ -323,31 +315,31 @@ public class CrossingTests
 		AIVehicle ai = s.ai.GetComponent<AIVehicle>();
 		zones[0].onBusStopped += z => stopped = true;
 
-		s.Touch(1, Lever(-1.5f, 0.2f));
+		Lever(-1.5f, 0.2f);
 		s.Run(1);
-		s.Touch(1, Lever(0f, 1.5f));
-		Assert.True(Until(() => ding.isPlaying, 5f));
+		Lever(0f, 1.5f);
+		Assert.True(Scene.RunUntil(() => ding.isPlaying, 5f));
 		Assert.True(lights.TrueForAll(l => !Lit(l, global::TrafficLight.LightColor.Green)));
-		Assert.True(Until(() => lights.TrueForAll(l => Lit(l, global::TrafficLight.LightColor.Orange)), 0.6f));
+		Assert.True(Scene.RunUntil(() => lights.TrueForAll(l => Lit(l, global::TrafficLight.LightColor.Orange)), 0.6f));
 
-		s.Touch(1, Lever(-1.5f, -0.5f));
+		Lever(-1.5f, -0.5f);
 		s.Run(1);
-		s.Lift(1);
+		Lever(-1.5f, -0.5f, false);
 		s.Run(1);
 		Assert.True(lights.TrueForAll(l => Lit(l, global::TrafficLight.LightColor.Red)));
 		Assert.Equal(AIVehicle.State.WaitingAtCrossing, ai.GetState());
 		Assert.Equal(10f, Mathf.Abs(go.transform.InverseTransformPoint(ai.transform.position).x), 1);
 		TrafficLight carLight = lights[go.transform.InverseTransformPoint(ai.transform.position).x > 0f ? 1 : 2];
 
-		Assert.True(Until(() => stopped, 10f));
+		Assert.True(Scene.RunUntil(() => stopped, 10f));
 		Assert.Equal(AIVehicle.State.Crossing, ai.GetState());
 		Assert.True(Lit(carLight, global::TrafficLight.LightColor.Green));
 		Assert.False(Released);
-		Assert.True(Until(() => ai.GetState() == AIVehicle.State.Normal, 6f));
+		Assert.True(Scene.RunUntil(() => ai.GetState() == AIVehicle.State.Normal, 6f));
 		Assert.True(Lit(carLight, global::TrafficLight.LightColor.Red));
-		Assert.True(Until(() => Released, 1.1f));
+		Assert.True(Scene.RunUntil(() => Released, 1.1f));
 		Assert.False(Lit(lights[0], global::TrafficLight.LightColor.Green));
-		Assert.True(Until(() => Lit(lights[0], global::TrafficLight.LightColor.Green), 1.1f));
+		Assert.True(Scene.RunUntil(() => Lit(lights[0], global::TrafficLight.LightColor.Green), 1.1f));
 	}
 
 	[Fact]
@@ -377,7 +369,6 @@ public class CrossingTests
 	AIVehicle AICarAhead(float roadEnd)
 	{
 		DrivingScene.Zone(Build(), new Vector3(0f, 0f, 90f), Vector3.forward);
-		DrivingScene.MakePatch("Spare", Vector3.zero, Vector3.back);
 		BoxCollider ground = GameObject.Find("ground").GetComponent<BoxCollider>();
 		ground.center = new Vector3(0f, -0.5f, (roadEnd - 1000f) * 0.5f);
 		ground.size = new Vector3(2000f, 1f, roadEnd + 1000f);
@@ -389,14 +380,14 @@ public class CrossingTests
 		Assert.Equal(AIVehicle.State.None, ai.GetState());
 		Assert.True(ai.transform.position.y > 4000f);
 
-		s.bus.transform.position = new Vector3(0f, 0f, -10.5f);
+		s.bus.transform.position = new Vector3(0f, 0f, -4.5f);
 		s.Run(2);
 		Assert.Equal(AIVehicle.State.WaitingForBus, ai.GetState());
-		Assert.InRange(Vector3.Distance(new Vector3(0f, 0f, 50f), ai.transform.position), 0f, 0.01f);
+		Assert.InRange(Vector3.Distance(new Vector3(0f, 0f, 56f), ai.transform.position), 0f, 0.01f);
 		s.Run(1f);
 		Assert.Equal(AIVehicle.State.WaitingForBus, ai.GetState());
 
-		s.bus.transform.position = new Vector3(0f, 0f, 25f);
+		s.bus.transform.position = new Vector3(0f, 0f, 31f);
 		s.Run(2);
 		Assert.Equal(AIVehicle.State.Normal, ai.GetState());
 		return ai;
@@ -415,16 +406,16 @@ public class CrossingTests
 	{
 		AIVehicle ai = AICarAhead(1000f);
 		Scene.Run(1f);
-		Assert.True(ai.transform.position.z > 55f);
+		Assert.True(ai.transform.position.z > 61f);
 		Assert.Equal(0f, ai.transform.position.y, 2);
-		Assert.InRange(ZWhenHidden(ai), 320f, 330f);
+		Assert.InRange(ZWhenHidden(ai), 326f, 336f);
 	}
 
 	[Fact]
 	public void AICarHidesWhenTheBusDrivesIntoAStopThatIsNoCarCrossingAndCrossesOnlyWhenPlacedAtOne()
 	{
 		AIVehicle ai = AICarAhead(1000f);
-		s.bus.transform.position = new Vector3(0f, 0f, 77f);
+		s.bus.transform.position = new Vector3(0f, 0f, 83f);
 		s.Run(2);
 		Assert.Equal(AIVehicle.State.None, ai.GetState());
 		Assert.True(ai.transform.position.y > 4000f);

@@ -162,18 +162,17 @@ public class DepotTests
 	}
 
 	/// <summary>
-	/// A new run (which forgets a drive-out asked for before, and the games drawn from) with the
+	/// A new run (which forgets a drive-out asked for before) with the
 	/// loader, the road built whenever "newdriving" loads, and that scene loaded. The trip's run
-	/// draws the refuel game only and starts with a passenger in seat 1.
+	/// has the seed with which the building draws the refuel game, and a passenger in seat 1.
 	/// </summary>
 	void Start(string name, bool isDepot, bool trip = false)
 	{
 		DrivingScene.New();
 		typeof(Depot).GetField("driveOutOnLoad", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-		typeof(ServiceBuilding).GetField("randomList", BindingFlags.NonPublic | BindingFlags.Static)
-			.SetValue(null, trip ? new RandomList<MinigameType>(new List<MinigameType> { MinigameType.Gas5 }) : null);
 		if (trip)
 		{
+			EngineHost.randomSeed = 1;
 			Hashtable passenger = new Hashtable();
 			passenger["seat"] = 1;
 			passenger["type"] = 0;

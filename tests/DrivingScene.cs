@@ -143,6 +143,21 @@ class DrivingScene
 		return patch;
 	}
 
+	/// <summary>A patch 60 long holding a bus stop (its zone at z 44, one animal spot).</summary>
+	public static Patch BusStopPatch(string name)
+	{
+		Patch patch = MakePatch(name, Vector3.zero, Vector3.back, new Vector3(0f, 0f, 60f), Vector3.forward);
+		GameObject go = Crossing("busstop", patch.transform, 44f);
+		BusStop stop = go.AddComponent<BusStop>();
+		stop.patch = patch;
+		StopSituation zone = Zone(go.transform, Vector3.zero, Vector3.forward, false);
+		zone.SetSituationType(StopSituation.SituationType.BusStop);
+		Set(stop, "situations", new[] { zone });
+		Set(Scene.Make("spot", go.transform).AddComponent<BusStopAnimalSpot>(), "busStop", stop);
+		go.SetActive(true);
+		return patch;
+	}
+
 	/// <summary>The animal pool with one animal prefab (kept under an inactive holder, as an asset).</summary>
 	public static DrivingGameAnimalPool AnimalPool()
 	{

@@ -23,18 +23,10 @@ public class PatchTesterTests
 		Patch[] road = new Patch[3];
 		for (int i = 0; i < road.Length; i++)
 		{
-			road[i] = DrivingScene.MakePatch("patch" + i, Vector3.zero, Vector3.back, new Vector3(0f, 0f, 60f), Vector3.forward);
+			road[i] = DrivingScene.BusStopPatch("patch" + i);
 			StopSituation zone;
 			DrivingScene.Zebra(road[i].transform, out zone);
 			zone.dontWaitForStop = false;
-			GameObject go = DrivingScene.Crossing("busstop", road[i].transform, 44f);
-			BusStop stop = go.AddComponent<BusStop>();
-			stop.patch = road[i];
-			zone = DrivingScene.Zone(go.transform, Vector3.zero, Vector3.forward, false);
-			zone.SetSituationType(StopSituation.SituationType.BusStop);
-			DrivingScene.Set(stop, "situations", new[] { zone });
-			DrivingScene.Set(Scene.Make("spot", go.transform).AddComponent<BusStopAnimalSpot>(), "busStop", stop);
-			go.SetActive(true);
 		}
 		DrivingScene.Set(s.game.GetComponent<DrivingGame>(), "editorForceStartPatch", road[0]);
 		DrivingScene.Set(s.game.AddComponent<PatchTester>(), "execute", true);
