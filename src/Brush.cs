@@ -85,7 +85,7 @@ public class Brush : DispatchingMonoBehaviour
         // Clamped to +/-1000 deg/s while keeping the direction.
         float bounded = Mathf.Min(Mathf.Abs(speed),MAX_SPIN_SPEED);
         currentSpeed = bounded * Mathf.Sign(speed);
-        sound.volume = Mathf.Clamp01(Mathf.Abs(currentSpeed) - WASH_SPEED_THRESHOLD);
+        sound.volume = Mathf.Clamp01(Mathf.Abs(currentSpeed)/WASH_SPEED_THRESHOLD);
         if (Mathf.Abs(currentSpeed) > WASH_SPEED_THRESHOLD && !washing)
         {
 			DispatchMessage("OnCleanStart");
@@ -116,6 +116,10 @@ public class Brush : DispatchingMonoBehaviour
 			timeLeft = animation["spinning"].length - currentTime;
 		}
 		yield return new WaitForSeconds(timeLeft);
-        animation.Stop("spinning");
+		// Washing that started again meanwhile keeps its animation.
+		if (!washing)
+		{
+			animation.Stop("spinning");
+		}
     }
 }

@@ -74,9 +74,8 @@ public class BubbleManager : StepStateDispatcher
 	{
 		
 		bubblesCount++;
-		// Completion runs from 1 down toward 0 as patches are wiped, e.g. 10 of 40 wiped gives
-		// 0.75.
-		float completion = 1f - ((float)bubblesCount/BUBBLES_LIMIT);
+		// Completion runs from 1 down to 0 as patches are wiped, e.g. 10 of 40 wiped gives 0.75.
+		float completion = 1f - ((float)bubblesCount/foam.Count);
 		bus.SetCleaningCompletion(completion);
 		if(bubblesCount == foam.Count)
 		{

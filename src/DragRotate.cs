@@ -64,9 +64,9 @@ public class DragRotate : MonoBehaviour {
 	
 	void OnTouch (UnityInputDetectorTouch touch)
 	{
-		// Euler z is always 0..360, so with negative limits a positive angle is mapped below zero,
-		// e.g. 350 becomes -10, so clamping works.
-		if (minAngle < 0f && currentAngle > 0f)
+		// Euler z is always 0..360, so with negative limits an angle past 180 is mapped below zero,
+		// e.g. 350 becomes -10, so clamping works; one up to 180 stays as it is.
+		if (minAngle < 0f && transform.rotation.eulerAngles.z > 180f)
 		{
 			currentAngle = 0f -360f + transform.rotation.eulerAngles.z;
 		}

@@ -6,6 +6,7 @@ public class GameStepManager : DispatchingMonoBehaviour
 	List<GameStepInfo> steps;
 	bool initialized;
 	GameStepInfo currentStep;
+	bool stepStarted;
 	float stepWidth;
 	int startAtStep = -1;
 		
@@ -98,26 +99,26 @@ public class GameStepManager : DispatchingMonoBehaviour
 	
 	void PrepareCameras()
 	{
-		// Without a camera here the manager builds its own trio at depths 0, 1 and 2 matching
-		// GameStepInfo.
+		// The manager's own camera, added here if it has none, and two new ones make its trio at
+		// depths 0, 1 and 2 matching GameStepInfo.
 		if (camera == null)
 		{
 			this.gameObject.AddComponent<Camera>();
 			this.gameObject.AddComponent<AudioListener>();
-			GameObject newCamera = new GameObject();
-			frontCamera = newCamera.AddComponent<Camera>();
-			
-			frontCamera.clearFlags = CameraClearFlags.Depth;
-			frontCamera.depth = 2;
-			
-			camera.depth = 1;
-			camera.clearFlags = CameraClearFlags.Depth;
-			camera.tag = "MainCamera";
-	
-			newCamera = new GameObject();
-			behindCamera = newCamera.AddComponent<Camera>();
-			behindCamera.depth = 0;
 		}
+		GameObject newCamera = new GameObject();
+		frontCamera = newCamera.AddComponent<Camera>();
+		
+		frontCamera.clearFlags = CameraClearFlags.Depth;
+		frontCamera.depth = 2;
+		
+		camera.depth = 1;
+		camera.clearFlags = CameraClearFlags.Depth;
+		camera.tag = "MainCamera";
+	
+		newCamera = new GameObject();
+		behindCamera = newCamera.AddComponent<Camera>();
+		behindCamera.depth = 0;
 		// Throws if the scene holds no GameStepInfo.
 		GameStepInfo firstStep = steps[0];
 		CopyCameraViewSettings(firstStep.frontCamera, frontCamera);
@@ -163,6 +164,7 @@ public class GameStepManager : DispatchingMonoBehaviour
 		if (steps.Count > 0)
 		{
 			currentStep = steps[0];
+			stepStarted = false;
 			steps.RemoveAt(0);
 			currentStep.gameObject.SendMessage ("PrepareStep");
 			
@@ -202,8 +204,8 @@ public class GameStepManager : DispatchingMonoBehaviour
 				tweenParams.rotation = target.transform.eulerAngles;
 				tweenParams.time = 1;
 				tweenParams.onCompleteTarget = this.gameObject;
-				// Each tweened camera sends OnTween when it ends, so StartStep can arrive more
-				// than once per step.
+				// Each tweened camera's move and turn send OnTween when they end; only the first
+				// starts the step.
 				tweenParams.onComplete = "OnTween";
 				
 				iTween.MoveTo(own.gameObject, tweenParams.ToHash());
@@ -246,6 +248,11 @@ public class GameStepManager : DispatchingMonoBehaviour
 	
 	void OnTween()
 	{
+		if (stepStarted)
+		{
+			return;
+		}
+		stepStarted = true;
 		currentStep.gameObject.SendMessage ("StartStep");
 	}
 	

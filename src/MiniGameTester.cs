@@ -9,12 +9,16 @@ public class MiniGameTester : DispatchingMonoBehaviour {
 	
 	void Awake()
 	{
-		// Only one tester may run in a scene; extra copies destroy themselves.
+		// Only one tester may run in a scene; copies that wake after one is running destroy
+		// themselves.
 		MiniGameTester[] testers = FindObjectsOfType(typeof(MiniGameTester)) as MiniGameTester[];
-		if (testers.Length > 1)
+		foreach (MiniGameTester tester in testers)
 		{
-			Destroy(gameObject);
-			return;
+			if (tester.active)
+			{
+				Destroy(gameObject);
+				return;
+			}
 		}
 		if (MiniGameTester.allowTesters)
 		{

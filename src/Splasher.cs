@@ -148,7 +148,9 @@ public class Splasher : DispatchingMonoBehaviour
 		fingerid = touch.fingerId;
 
 		// Starts the repeating ActivateSquirt chain; each call schedules the next one, so it runs
-		// until ForceStop cancels it.
+		// until ForceStop cancels it. A chain still running for an earlier finger is cancelled
+		// first, so the last finger owns the one chain.
+		CancelInvoke("ActivateSquirt");
 		Invoke("ActivateSquirt", WASHING_SPEED);
 		deactivated = false;
 		particleSystem.emissionRate = initialEmissionRate;

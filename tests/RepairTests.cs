@@ -208,7 +208,7 @@ public class RepairTests
 		body.AddComponent<Rigidbody>().isKinematic = true;
 		body.AddComponent<PhysicDrag>();
 		GameObject dial = Scene.Button("dial", null, new Vector3(2f, 0f, 0f));
-		dial.AddComponent<DragRotate>();
+		dial.AddComponent<DragRotate>().minAngle = -90f;
 		Scene.Run(1);
 
 		// One unit right over half a second; the body follows at up to maxPower, 3 units a second.
@@ -232,6 +232,11 @@ public class RepairTests
 		Assert.Equal(90f, dial.transform.eulerAngles.z, 3);
 		EngineHost.SetMouse(Vector3.zero, false);
 		Scene.Run(1f);
+		Assert.InRange(dial.transform.eulerAngles.z, 86.5f, 87.5f);
+
+		// Touched again and held still, it keeps its angle within the limits of -90 to 90.
+		EngineHost.SetMouse(camera.WorldToScreenPoint(dial.transform.position + new Vector3(0f, 0.4f, 0f)), true);
+		Scene.Run(5);
 		Assert.InRange(dial.transform.eulerAngles.z, 86.5f, 87.5f);
 	}
 

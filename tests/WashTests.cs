@@ -384,7 +384,7 @@ public class WashTests
 		int gone = foam.Foam.FindAll(patch => patch == null).Count;
 		Assert.Equal(23, gone);
 		Assert.True(foam.Foam.TrueForAll(patch => patch == null || patch.transform.position.x > 200f));
-		Assert.Equal(1f - gone / 40f, Dirt());
+		Assert.Equal(1f - (float)gone / foam.Foam.Count, Dirt());
 		Scene.Run(2f);
 		Assert.Equal(0, spray.particleCount);
 		Assert.False(brushControllers[0].collider.enabled);
@@ -425,10 +425,9 @@ public class WashTests
 		Assert.Equal(0f, (float)SaveGame.Load("busevents")["dirtpercentage"]);
 	}
 
-	[Fact]
-	public void TheTesterStepsThroughTheScenesStepsInIdOrderWithTheirCameras()
+	/// <summary>Steps 2, 0 and 1, each with a main camera; the front and behind ones too where all is asked.</summary>
+	static Recorder[] Steps(bool all)
 	{
-		Scene.New();
 		Recorder[] steps = new Recorder[3];
 		foreach (int id in new[] { 2, 0, 1 })
 		{
@@ -440,10 +439,30 @@ public class WashTests
 			info.camera.transform.position = new Vector3(id * 10f, 0f, -10f);
 			info.camera.fieldOfView = 30f + id * 10f;
 			info.camera.tag = "MainCamera";
+			if (all)
+			{
+				info.frontCamera = Scene.Make("Front", step.transform).AddComponent<Camera>();
+				info.frontCamera.transform.position = new Vector3(id * 10f, 1f, -10f);
+				info.behindCamera = Scene.Make("Behind", step.transform).AddComponent<Camera>();
+				info.behindCamera.transform.position = new Vector3(id * 10f, -1f, -10f);
+			}
 			steps[id] = step.AddComponent<Recorder>();
 		}
-		Scene.Make("Tester").AddComponent<MiniGameTester>();
+		return steps;
+	}
+
+	[Fact]
+	public void TheTesterStepsThroughTheScenesStepsInIdOrderWithTheirCameras()
+	{
+		Scene.New();
+		Recorder[] steps = Steps(false);
+		GameObject testers = Scene.Build("Testers");
+		Scene.Make("Tester", testers.transform).AddComponent<MiniGameTester>();
+		Scene.Make("Tester", testers.transform).AddComponent<MiniGameTester>();
+		testers.SetActive(true);
 		Scene.Run(2);
+		Assert.Single(Object.FindObjectsOfType(typeof(MiniGameTester)));
+		Assert.Single(Object.FindObjectsOfType(typeof(GameStepManager)));
 		GameStepManager manager = Object.FindObjectOfType<GameStepManager>();
 		Assert.Equal(new[] { "PrepareStep" }, steps[0].messages);
 		Assert.Same(manager.camera, Camera.main);
@@ -451,7 +470,7 @@ public class WashTests
 
 		Scene.Run(1f);
 		Assert.Equal(new Vector3(0f, 0f, -10f), manager.transform.position);
-		Assert.Contains("StartStep", steps[0].messages);
+		Assert.Equal(new[] { "PrepareStep", "StartStep" }, steps[0].messages);
 		Assert.Empty(steps[1].messages);
 
 		manager.StepComplete();
@@ -462,5 +481,25 @@ public class WashTests
 		manager.StepComplete();
 		Assert.Equal("PrepareStep", steps[2].messages[0]);
 		Assert.True(manager.IsAtLastStep());
+	}
+
+	[Fact]
+	public void AManagerOnACameraMovesItAndTwoOfItsOwnToEachStepsThreeCameras()
+	{
+		Scene.New();
+		Recorder[] steps = Steps(true);
+		GameObject eye = Scene.Make("Eye");
+		eye.AddComponent<Camera>();
+		GameStepManager manager = eye.AddComponent<GameStepManager>();
+		Scene.Run(1);
+		manager.Initialize(0);
+		Scene.Run(1.1f);
+
+		Assert.Equal(new[] { "PrepareStep", "StartStep" }, steps[0].messages);
+		Assert.Equal(3, Camera.allCameras.Length);
+		float[] heights = System.Array.ConvertAll(Camera.allCameras, c => c.transform.position.y);
+		System.Array.Sort(heights);
+		Assert.Equal(new[] { -1f, 0f, 1f }, heights);
+		Assert.Same(eye.camera, Camera.main);
 	}
 }
