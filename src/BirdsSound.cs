@@ -59,8 +59,9 @@ public class BirdsSound : MonoBehaviour
 
     public void StopRandomLoop()
     {
-        // Only cancels the pending Invoke; a coroutine that is waiting still runs and schedules
-        // the next sound.
+        // Stops the coroutine that waits between sounds as well as the pending Invoke, so no
+        // further sound is scheduled.
+        StopAllCoroutines();
         CancelInvoke();
     }
 

@@ -100,9 +100,9 @@ public class BusEyes : MonoBehaviour {
 
     private void ReduceAngleOffsetToRotation(ref Transform forehead)
     {   
-        // Both values are 0 to 360, so turning across zero gives a large difference; for example
-        // 350 minus 10 is 340, not -20.
-        float foreheadAngleSub= forehead.rotation.eulerAngles.y-iniForeheadRotation.eulerAngles.y;
+        // The shortest signed difference, so turning across zero gives a small one; for example
+        // 350 against 10 is -20, not 340.
+        float foreheadAngleSub= Mathf.DeltaAngle(iniForeheadRotation.eulerAngles.y,forehead.rotation.eulerAngles.y);
         
         if(Mathf.Abs(foreheadAngleSub) <= ANGLE_OFFSET)//If the difference is inferior to angle offset, then the rotation is 0
         {

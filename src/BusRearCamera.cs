@@ -154,5 +154,7 @@ public class BusRearCamera : MonoBehaviour {
 
     void OnDestroy() {
         UnityInputDetectorBehaviour.RemoveExclusiveCamera(ownCamera);
+        TunnelMarker.onTunnelExit -= OnTunnelExit;
+        TunnelMarker.onTunnelEnter -= OnTunnelEnter;
     }
 }

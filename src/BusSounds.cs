@@ -59,6 +59,10 @@ public class BusSounds : MonoBehaviour {
         crashSound.Play();
     }
 
+    void OnDestroy() {
+        StopSituation.onBusStoppedAny -= OnBusStoppedAny;
+    }
+
     void Update() {
         // Speed as a fraction of the bus's max speed; it can go above 1 when the car runs faster
         // than that max.

@@ -256,6 +256,52 @@ public class DrivingTests
 	}
 
 	[Fact]
+	public void TheBirdsSingAtOnceAndNoMoreOnceTheirLoopIsStoppedBetweenSongs()
+	{
+		Scene.New();
+		GameObject go = Scene.Build("birds");
+		AudioSource[] songs = { DrivingScene.Sound("song1", go.transform), DrivingScene.Sound("song2", go.transform) };
+		BirdsSound birds = go.AddComponent<BirdsSound>();
+		go.SetActive(true);
+		Assert.True(songs[0].isPlaying || songs[1].isPlaying);
+		Scene.Run(1f);
+		birds.StopRandomLoop();
+		Assert.False(Scene.RunUntil(() => songs[0].isPlaying || songs[1].isPlaying, 15f));
+	}
+
+	/// <summary>A bus facing +z towards the main camera, its eyes limited to 30 degrees, and the mouse at a screen x.</summary>
+	static Transform Eyes(float mouseX)
+	{
+		Scene.New();
+		Camera camera = Scene.Make("camera").AddComponent<Camera>();
+		camera.tag = "MainCamera";
+		camera.transform.position = new Vector3(0f, 1f, 10f);
+		camera.transform.forward = Vector3.back;
+		GameObject go = Scene.Build("bus");
+		go.transform.position = new Vector3(0f, 1f, 0f);
+		BusEyes eyes = go.AddComponent<BusEyes>();
+		DrivingScene.Set(eyes, "forehead", Scene.Make("forehead", go.transform).transform);
+		DrivingScene.Set(eyes, "rightOrbitCenter", Scene.Make("right", go.transform).transform);
+		DrivingScene.Set(eyes, "leftOrbitCenter", Scene.Make("left", go.transform).transform);
+		DrivingScene.Set(eyes, "rightPupilla", Scene.Make("rightpupil", go.transform).AddComponent<SkinnedMeshRenderer>());
+		DrivingScene.Set(eyes, "leftPupilla", Scene.Make("leftpupil", go.transform).AddComponent<SkinnedMeshRenderer>());
+		DrivingScene.Set(eyes, "eyesAngleLimit", 30f);
+		go.SetActive(true);
+		EngineHost.SetMouse(new Vector3(mouseX, 384f, 0f), false);
+		Scene.Run(1);
+		eyes.EyeballsFollowCursor();
+		return go.transform.Find("right");
+	}
+
+	[Fact]
+	public void TheBusEyesLookAheadForAPointerNearTheMiddleOnEitherSideAndFollowOneFarther()
+	{
+		Assert.Equal(0f, Mathf.DeltaAngle(0f, Eyes(490f).eulerAngles.y), 1);
+		Assert.Equal(0f, Mathf.DeltaAngle(0f, Eyes(560f).eulerAngles.y), 1);
+		Assert.Equal(-27f, Mathf.DeltaAngle(0f, Eyes(1024f).eulerAngles.y), 0);
+	}
+
+	[Fact]
 	public void WipersSweepOverAndOverWhileOnAndFinishTheirSweepWhenTurnedOff()
 	{
 		Start();
