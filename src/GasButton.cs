@@ -51,7 +51,7 @@ public class GasButton : DispatchingMonoBehaviour
 			fingerId = -1;
 			// A touch that is still pending is cancelled without sending a release; otherwise
 			// listeners are told the button was released.
-			if (IsInvoking())
+			if (IsInvoking("GasButtonPressed"))
 			{
 				CancelInvoke("GasButtonPressed");
 			}

@@ -53,8 +53,9 @@ public class Minigame1Seating : MonoBehaviour {
 
 	private void OnAnimalStateChanged(DrivingGameAnimal animal) {
 		if (animal.GetState() == DrivingGameAnimal.State.InBus) {
-			// Every animal reaching InBus schedules another End, so several may run.
-			Invoke("End", endDelay);
+			// The first animal reaching InBus schedules End; others within the delay add none.
+			if (!IsInvoking("End"))
+				Invoke("End", endDelay);
 		}
 	}
 

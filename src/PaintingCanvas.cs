@@ -123,7 +123,7 @@ public class PaintingCanvas : DispatchingMonoBehaviour {
 		painting.LineTo(position);
 
 		// Holding paint for over SPAWN_PAINTING_TIME (2 s) also marks the canvas as edited. The
-		// time adds up across strokes and is not reset here.
+		// time adds up across strokes and is reset only by ResetCanvas.
 		if( !isEdited ){
 			timePainting += Time.deltaTime;
 			if( timePainting > SPAWN_PAINTING_TIME ){
@@ -164,13 +164,19 @@ public class PaintingCanvas : DispatchingMonoBehaviour {
 	
 	public void ResetCanvas(){
 		// Each reset makes a fresh RGBA32 copy without mipmaps, so strokes never write into
-		// origTexture. Clearing isEdited lets the next edit dispatch OnCanvasEdited again.
+		// origTexture, and destroys the copy it replaces. Clearing isEdited and the painting time
+		// lets the next edit dispatch OnCanvasEdited again.
+		if( customizedTexture != null ){
+			Destroy( customizedTexture );
+		}
 		customizedTexture = new Texture2D( origTexture.width, origTexture.height, TextureFormat.RGBA32, false );
 		customizedTexture.SetPixels32( origTexture.GetPixels32() );
+		customizedTexture.Apply();
 		renderer.sharedMaterial.mainTexture = customizedTexture;
 		if( bus != null ){
 			PostInitialization();
 		}
 		isEdited = false;
+		timePainting = 0;
 	}
 }

@@ -61,7 +61,8 @@ public class PosterAnimationHandler : DispatchingMonoBehaviour {
 	}
 	
 	void OnReleasePaper(){
-		// Once TearPaper has set reseting, a release no longer returns to the idle clip.
+		// Once TearPaper has set reseting, a release no longer returns to the idle clip until
+		// NotifyAnimationCompletion clears it.
 		if( !reseting ){
 			tearing = false;
 			animation.clip = animation["tear_idle"].clip;
@@ -72,6 +73,7 @@ public class PosterAnimationHandler : DispatchingMonoBehaviour {
 	void NotifyAnimationCompletion(){
 		tearing = false;
 		teared = false;
+		reseting = false;
 		animation.clip = animation["tear_idle"].clip;
 		animation.Play();
 		

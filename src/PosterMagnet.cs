@@ -31,9 +31,9 @@ public class PosterMagnet : DispatchingMonoBehaviour {
 	}
 	
 	void OnTouchReleaseAnywhere( UnityInputDetectorTouch touch ){
-		// fingerid is not cleared here, so a later release by a finger with the same id dispatches
-		// TearPaper again.
+		// fingerid is cleared so that only the release of the holding finger dispatches TearPaper.
 		if( fingerid == touch.fingerId ){
+			fingerid = -1;
 			DispatchMessage( "TearPaper", null );
 		}
 	}

@@ -116,7 +116,8 @@ public class SeatingGameDrag : MonoBehaviour {
 					}
 				}
 				// Subscribed even when no waiting spot was free, so a click can still seat an
-				// animal that is waiting or floating.
+				// animal that is waiting or floating; once only, however many rounds are played.
+				Seat.onAnySeatClick -= OnSeatClicked;
 				Seat.onAnySeatClick += OnSeatClicked;
 				ownCollider.enabled = true;
 				break;

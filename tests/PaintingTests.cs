@@ -246,7 +246,7 @@ public class PaintingTests
 	}
 
 	[Fact]
-	public void TearingThePosterWipesTheCanvasOnTheBusTooAndTheBoardComesBack()
+	public void TearingThePosterWipesTheCanvasOnTheBusTooAndTheBoardComesBackToBeHeldAgain()
 	{
 		Scene.New();
 		EngineHost.isEditor = true;
@@ -262,11 +262,15 @@ public class PaintingTests
 		Assert.True(poster.animation.IsPlaying("tear"));
 		Scene.Run(1.1f);
 		Assert.Equal(original.GetPixels32(), Painted.GetPixels32());
+		Assert.Equal(Painted.GetPixels(), EngineHost.Shown(Painted));
 		Assert.Same(Painted, BusTexture);
 		Assert.True(poster.position.y > home.y + 1f);
 		Scene.Run(1.1f);
 		Assert.Equal(home, poster.position);
 		Assert.True(endButton.collider.enabled);
+
+		Drag(corner.position, corner.position + new Vector3(0.3f, 0f, 0f));
+		Assert.True(poster.animation.IsPlaying("tear_idle"));
 	}
 
 	[Fact]

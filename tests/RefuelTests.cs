@@ -155,6 +155,20 @@ public class RefuelTests
 	}
 
 	[Fact]
+	public void AWrongButtonLetGoWhileItsBlinkFadesCountsAsLettingGo()
+	{
+		BuildAndPlugIn();
+		Material redLight = Button("red").renderer.material;
+		Assert.True(Scene.RunUntil(() => redLight.GetColor("_AddColor") == Color.white, 2f));
+		Scene.Tap(camera, Button("yellow").position);
+		Assert.Equal(BusState.idle, face.State);
+		Scene.Tap(camera, Button("red").position);
+
+		Assert.Equal(BusState.sad, face.State);
+		Assert.Equal(Color.black, redLight.GetColor("_AddColor"));
+	}
+
+	[Fact]
 	public void SlidingOffTheButtonCountsAsLettingGo()
 	{
 		BuildAndPlugIn();

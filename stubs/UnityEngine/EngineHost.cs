@@ -1,7 +1,7 @@
 // Part of the Unity engine stand-in: the one place where the host plays the engine's part. It runs
 // frames, gives the next frame's input, builds a scene's objects when the game loads it, and sets
-// the platform, device model, screen and system language; the engine log and what the game asked
-// of the system (URLs opened, quitting) are read here.
+// the platform, device model, screen and system language; the engine log, what the game asked
+// of the system (URLs opened, quitting) and the pixels a texture shows are read here.
 using System;
 using System.Collections.Generic;
 
@@ -113,6 +113,12 @@ namespace UnityEngine
 			return clip;
 		}
 		public static bool quit { get { return Application.quit; } }
+
+		/// <summary>The pixels a texture shows: those of its last Apply, all clear before the first.</summary>
+		public static Color[] Shown(Texture2D texture)
+		{
+			return (Color[])texture.shown.Clone();
+		}
 
 		internal static void Write(LogType type, object message)
 		{

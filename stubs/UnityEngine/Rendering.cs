@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's rendering types: renderers, materials, textures, meshes and
 // particles hold their state and draw nothing; particles move, age and are emitted with the frames.
-// Texture2D holds real pixels, so painting works.
+// Texture2D holds real pixels, so painting works; what it shows are the pixels of its last Apply,
+// none before the first.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -150,6 +151,7 @@ namespace UnityEngine
 	public class Texture2D : Texture
 	{
 		Color[] pixels;
+		internal Color[] shown;
 		int w;
 		int h;
 
@@ -165,6 +167,7 @@ namespace UnityEngine
 			h = height;
 			this.format = format;
 			pixels = new Color[width * height];
+			shown = new Color[width * height];
 		}
 
 		public override int width
@@ -246,6 +249,7 @@ namespace UnityEngine
 
 		public void Apply()
 		{
+			shown = (Color[])pixels.Clone();
 		}
 	}
 
