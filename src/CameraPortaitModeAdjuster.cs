@@ -38,7 +38,7 @@ public class CameraPortaitModeAdjuster : MonoBehaviour
 		bool heightChanged = (Screen.height != oldHeight);
 		
 		bool orthoSizeChanged = (camera.orthographicSize != oldOrthoSize);
-		bool angleChanged     = (camera.orthographicSize != oldAngle);
+		bool angleChanged     = (camera.fieldOfView != oldAngle);
 		
 		bool orthoChanged     = (camera.isOrthoGraphic != oldIsOrtho);
 		

@@ -17,6 +17,8 @@ public class FPSReadOut : MonoBehaviour
 		// Only the first instance survives, so carrying it across scenes never stacks duplicates.
 		if(FindObjectsOfType(typeof(FPSReadOut)).Length > 1)
 		{
+			// Destroy waits for the frame's end, so the copy is disabled to skip this frame's Update.
+			this.enabled = false;
 			Destroy(this.gameObject);		
 		    return;
 		}

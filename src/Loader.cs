@@ -254,10 +254,10 @@ public class Loader : DispatchingMonoBehaviour
 						StartCoroutine(FadeOutBackground(0.3f));
 						
                         AnimationHelper.SetPlaySpeed(this.animation, 1f);
+                        // Sent once, when the last loader is done.
+                        this.DispatchMessage("OnLoadSequenceComplete", null);
                     }
 
-                    // Sent on every pass, including while loaders are still busy.
-                    this.DispatchMessage("OnLoadSequenceComplete", null);
                     yield return null;
                 }       
             }

@@ -232,9 +232,9 @@ public class LoaderSplash : DispatchingMonoBehaviour
                         StartCoroutine(FadeOutBackground(0.3f));
 
                         AnimationHelper.SetPlaySpeed(this.animation, 1.0f);
+                        DispatchMessage("OnLoadSequenceComplete", null);
                     }
 
-                    DispatchMessage("OnLoadSequenceComplete", null);
                     yield return null;
                 }
             }

@@ -10,6 +10,11 @@ public class OrthoScreenAlign : MonoBehaviour
     public float normalScreenWidth = 1024.0f;
     public float normalScreenHeight = 768.0f;
 
+    /// <summary>
+    /// Marks the reference edge with a sphere, to check the alignment by eye; off in play.
+    /// </summary>
+    public bool showReferenceEdge;
+
     public enum AlignSide
     {
         Left,
@@ -47,8 +52,11 @@ public class OrthoScreenAlign : MonoBehaviour
         fromScreenPosition.x = modScreenPoint.x + fromInitX;
         this.transform.position = fromScreenPosition;
 
-        GameObject ball = GameObject.CreatePrimitive(PrimitiveType.Sphere);
-        ball.transform.position = initialPoint;
+        if (showReferenceEdge)
+        {
+            GameObject ball = GameObject.CreatePrimitive(PrimitiveType.Sphere);
+            ball.transform.position = initialPoint;
+        }
     }
 
     void Update()

@@ -309,7 +309,17 @@ public class PagedSwipeContainer : DispatchingMonoBehaviour
 					{
 						if (endZoneSpeedPerc > 0)
 						{
-							movement *= endZoneSpeedPerc;
+							// The whole movement was applied above, so all but the end-zone share of
+							// it is taken back.
+							movement *= endZoneSpeedPerc - 1;
+							if (this.isVertical)
+							{
+								container.transform.position += new Vector3(0, movement.y, 0);
+							}
+							else
+							{
+								container.transform.position += new Vector3(movement.x, 0, 0);
+							}
 						}
 						else
 						{
@@ -464,7 +474,7 @@ public class PagedSwipeContainer : DispatchingMonoBehaviour
 		{
 			// An immediate move skips the tween and finishes the roll at once, which also sets the
 			// state to InActive.
-			container.transform.position = tweenParams.position;
+			container.transform.localPosition = tweenParams.position;
 
 			OnRollOutComplete();
 		}

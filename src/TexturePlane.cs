@@ -8,6 +8,7 @@ public class TexturePlane : MonoBehaviour
     private float pixelSize;
     private Color prevColor;
     private Vector2 prevTextureSize;
+    private Mesh mesh;
 
     public float orthoCameraHeight = 1;
     public int screenHeight = 768;
@@ -38,6 +39,9 @@ public class TexturePlane : MonoBehaviour
             prevTextureSize = Vector2.zero;
         }
 
+        if (renderer.sharedMaterial == null)
+            return;
+
         Texture textureToUse = renderer.sharedMaterial.mainTexture;
         if (textureToUse == null)
             return;
@@ -64,7 +68,12 @@ public class TexturePlane : MonoBehaviour
     /// </summary>
     void Resize(float worldWidth, float worldHeight)
     {
-        Mesh mesh = new Mesh();
+        // The quad keeps one mesh and rebuilds it, so rebuilds leave no meshes behind; the counts
+        // of vertices and triangles never change.
+        if (mesh == null)
+        {
+            mesh = new Mesh();
+        }
 
         Vector3[] vertices = new Vector3[4];
 

@@ -103,7 +103,7 @@ public class TouchProxy : DispatchingMonoBehaviour
     private void SendToDetectors(bool up, Vector3 screenPoint)
     {
         Ray ray = Camera.main.ScreenPointToRay(screenPoint);
-        Debug.DrawLine(ray.origin, ray.direction * 999);
+        Debug.DrawLine(ray.origin, ray.origin + ray.direction * 999);
 
         RaycastHit hit;
         bool hasHit = Physics.Raycast(ray, out hit, float.MaxValue);

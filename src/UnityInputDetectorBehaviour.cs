@@ -4,8 +4,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Payload handed to every touch message receiver. worldPosition is set only on the message sent to
-/// the hit detector's targets; the "Anywhere" broadcasts leave it at its default.
+/// Payload handed to every touch message receiver. source and worldPosition are set when a detector
+/// is hit; the "Anywhere" broadcasts that follow carry the same touch (receivers such as BusNitro
+/// tell a touch on another detector by its source), and leave both at their defaults on a miss.
 /// </summary>
 public class UnityInputDetectorTouch
 {
@@ -314,6 +315,11 @@ public class UnityInputDetectorBehaviour : MonoBehaviour
 
                 for(int i=0; i<targets.Count; i++)
                 {
+                    // A destroyed listener is skipped here and pruned by the broadcast below.
+                    if(targets[i] == null)
+                    {
+                        continue;
+                    }
                     targets[i].SendMessage(message, touch, SendMessageOptions.DontRequireReceiver);
                     if(triggerExtraSend)
                     {

@@ -345,8 +345,11 @@ public class XmlReaderHelper
         using (XmlReader reader = XmlReader.Create(new StringReader(xmlString.Trim())))
         {
             // Lands on the title element, so the subtree's first element is title itself and the
-            // loop breaks at once.
-            reader.ReadToFollowing("title");
+            // loop breaks at once. Without one the reader is at end of file, with no subtree to read.
+            if (!reader.ReadToFollowing("title"))
+            {
+                return title;
+            }
 
             XmlReader titleReader = reader.ReadSubtree();
             while (titleReader.Read())

@@ -130,9 +130,8 @@ public class ZenleTixLogoScript : MonoBehaviour
     {
         if(this.onCompleteTarget != null)
         {
-            // The message goes to this object's own scripts, with the target passed as the
-            // argument.
-            this.SendMessage("OnLogoAnimationComplete", this.onCompleteTarget, SendMessageOptions.DontRequireReceiver);
+            // The message goes to the target's scripts, with the target passed as the argument.
+            this.onCompleteTarget.SendMessage("OnLogoAnimationComplete", this.onCompleteTarget, SendMessageOptions.DontRequireReceiver);
         }
     }
 }

@@ -41,6 +41,9 @@ public class iTweenParams
 			args.Add ("onUpdate", onUpdate);
 			args.Add ("onUpdateTarget", onUpdateTarget);
 		}
+		if (onUpdateParams != null) {
+			args.Add ("onupdateparams", onUpdateParams);
+		}
 		if (onComplete != null) {
 			args.Add ("onComplete", onComplete);
 			args.Add ("onCompleteTarget", onCompleteTarget);

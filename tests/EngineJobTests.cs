@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>The logo scene and touch input, run through the game's own scripts.</summary>
+/// <summary>The logo scene, touch input and tween settings, run through the game's own scripts.</summary>
 public class EngineJobTests
 {
 	static GameObject BuildLogo(out tk2dSprite complete)
@@ -34,9 +34,12 @@ public class EngineJobTests
 
 		Assert.True(Scene.RunUntil(() => Application.loadedLevelName == "Intro", 0.3f));
 		Assert.True(logo != null);
+		Recorder target = Scene.Make("target").AddComponent<Recorder>();
+		logo.GetComponent<ZenleTixLogoScript>().SetOnCompleteTarget(target.gameObject);
 		Scene.Run(0.5f);
 		Assert.InRange(complete.color.a, 0.3f, 0.8f);
 		Assert.True(Scene.RunUntil(() => logo == null, 1f));
+		Assert.Equal(new[] { "OnLogoAnimationComplete" }, target.messages);
 	}
 
 	[Fact]
@@ -96,6 +99,34 @@ public class EngineJobTests
 			Scene.Run(1);
 		}
 		Assert.DoesNotContain("OnTouchAndRelease", target.messages);
+
+		// A destroyed listener stops neither the touch nor the broadcasts.
+		Object.Destroy(listener.gameObject);
+		Scene.Run(1);
+		target.messages.Clear();
+		Scene.Tap(camera, Vector3.zero);
+		Assert.Equal(touched, target.messages);
+	}
+
+	[Fact]
+	public void TweenSettingsHandTheUpdateCallbackItsParameters()
+	{
+		Scene.New();
+		Recorder recorder = Scene.Make("mover").AddComponent<Recorder>();
+		UnityInputDetectorTouch given = new UnityInputDetectorTouch();
+		iTweenParams tweenParams = new iTweenParams();
+		tweenParams.time = 0.2f;
+		tweenParams.position = Vector3.one;
+		// Any callback that takes an argument will do.
+		tweenParams.onUpdate = "OnTouch";
+		tweenParams.onUpdateTarget = recorder.gameObject;
+		tweenParams.onUpdateParams = given;
+
+		iTween.MoveTo(recorder.gameObject, tweenParams.ToHash());
+		Scene.Run(0.3f);
+
+		Assert.NotEmpty(recorder.touches);
+		Assert.All(recorder.touches, touch => Assert.Same(given, touch));
 	}
 
 	[Fact]

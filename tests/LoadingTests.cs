@@ -79,17 +79,23 @@ public class LoadingTests
 	}
 
 	[Fact]
-	public void LoaderSplashReachesItsTargetAndGoes()
+	public void LoaderSplashReachesItsTargetAndGoesTellingItsListenerOnceTheTextureLoaderIsDone()
 	{
 		Scene.New();
 		Scene.LoaderScene(true);
+		EngineHost.SetSceneBuilder("Intro", () => Scene.Make("atlas").AddComponent<tk2dTextureLoader>().framesToLoad = 10);
+		Recorder listener = Scene.Make("listener").AddComponent<Recorder>();
+		Object.DontDestroyOnLoad(listener.gameObject);
 		EngineHost.log.Clear();
 
 		LoaderSplash.LoadScene("Intro");
+		Assert.True(Scene.RunUntil(() => GameObject.Find("loader") != null, 1f));
+		GameObject.Find("loader").GetComponent<LoaderSplash>().AddEventListener(listener.gameObject);
 
 		Assert.True(Scene.RunUntil(() => Application.loadedLevelName == "Intro", 5f));
 		Assert.True(Scene.RunUntil(() => GameObject.Find("loader") == null, 5f));
 		Assert.Equal(new[] { "Loaded level loader (additive)", "Loaded level empty", "Loaded level Intro" }, Levels());
+		Assert.Equal(new[] { "OnLoadSequenceComplete" }, listener.messages);
 	}
 
 	[Fact]

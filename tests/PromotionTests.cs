@@ -3,8 +3,9 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The promotion and parents screens: the paged swipe container, the Facebook launcher, the
-/// subscribe button and the cross that leaves the parents page.
+/// The promotion and parents screens: the paged swipe container, the screen edge aligner, the
+/// promotion data, the Facebook launcher, the subscribe button and the cross that leaves the
+/// parents page.
 /// </summary>
 public class PromotionTests
 {
@@ -90,6 +91,57 @@ public class PromotionTests
 		Vector3 slanted = new Vector3(Mathf.Cos(30f * Mathf.Deg2Rad), Mathf.Sin(30f * Mathf.Deg2Rad), 0f) * 1.8f * Page;
 		Drag(camera, -1.9f, slanted, 60);
 		AssertPage(2, swipe, content);
+	}
+
+	[Fact]
+	public void PastTheFirstPageTheContentFollowsAtTheEndZoneShareAndAnImmediateRollLandsOnItsPage()
+	{
+		Camera camera;
+		Transform content;
+		PagedSwipeContainer swipe = Pager(out camera, out content);
+
+		// Two units right, held: past the first page's edge, a quarter of the drag is followed.
+		EngineHost.SetMouse(camera.WorldToScreenPoint(Vector3.zero), true);
+		Scene.Run(1);
+		for (int i = 1; i <= 60; i++)
+		{
+			EngineHost.SetMouse(camera.WorldToScreenPoint(new Vector3(2f * i / 60, 0f, 0f)), true);
+			Scene.Run(1);
+		}
+		Assert.InRange(content.localPosition.x, 0.3f, 0.5f);
+		EngineHost.SetMouse(camera.WorldToScreenPoint(new Vector3(2f, 0f, 0f)), false);
+		Scene.Run(1f);
+		AssertPage(0, swipe, content);
+
+		// Away from the origin, the move goes to the page in the pager's own space.
+		swipe.transform.position = new Vector3(3f, 1f, 0f);
+		swipe.RollToPage(1, true);
+		AssertPage(1, swipe, content);
+	}
+
+	[Fact]
+	public void AnAlignerKeepsItsDistanceFromTheScreenEdgeAndAddsNothingToTheScene()
+	{
+		Scene.New();
+		EngineHost.SetScreen(1920, 1080);
+		Camera camera = Scene.Camera();
+		GameObject aligned = Scene.Build("aligned");
+		aligned.transform.position = new Vector3(-6f, 0f, 0f);
+		aligned.AddComponent<OrthoScreenAlign>().cameraToAlignTo = camera;
+		aligned.SetActive(true);
+		Scene.Run(1);
+
+		// 2/3 of a unit in from the left edge at 1024x768, so 2/3 of a unit in from this one.
+		Assert.Equal(-5f * 1920f / 1080f + 2f / 3f, aligned.transform.position.x, 3);
+		Assert.Empty(Object.FindObjectsOfType(typeof(Collider)));
+	}
+
+	[Fact]
+	public void TheShippedPromotionDataHasAnEmptyTitle()
+	{
+		Scene.New();
+		TextAsset data = Resources.Load("crosspromotion/promotion") as TextAsset;
+		Assert.Equal("", XmlReaderHelper.ReadCrosspromotionTitle(data.text));
 	}
 
 	[Fact]

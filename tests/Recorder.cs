@@ -1,7 +1,10 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>Records the touch messages (and a junk's OnJunkInTrash, a game step's PrepareStep and StartStep) its object receives.</summary>
+/// <summary>
+/// Records the touch messages (and a junk's OnJunkInTrash, a game step's PrepareStep and StartStep,
+/// a loader's OnLoadSequenceComplete and the logo's OnLogoAnimationComplete) its object receives.
+/// </summary>
 public class Recorder : MonoBehaviour
 {
 	public List<string> messages = new List<string>();
@@ -21,4 +24,6 @@ public class Recorder : MonoBehaviour
 	void OnJunkInTrash(Junk j) { Note("OnJunkInTrash", null); }
 	void PrepareStep() { Note("PrepareStep", null); }
 	void StartStep() { Note("StartStep", null); }
+	void OnLoadSequenceComplete() { Note("OnLoadSequenceComplete", null); }
+	void OnLogoAnimationComplete() { Note("OnLogoAnimationComplete", null); }
 }

@@ -100,6 +100,11 @@ namespace UnityEngine
 
 		internal static void Send(GameObject go, string name, object arg, bool hasArg, SendMessageOptions options)
 		{
+			// As in the engine, a destroyed object cannot be sent to.
+			if (go.destroyed)
+			{
+				throw new MissingReferenceException("The object of type 'GameObject' has been destroyed but you are still trying to access it.");
+			}
 			bool received = false;
 			if (go.activeInHierarchy)
 			{

@@ -262,4 +262,12 @@ namespace UnityEngine
 			return copy;
 		}
 	}
+
+	/// <summary>Thrown, as by the engine, on use of an object that has been destroyed.</summary>
+	public class MissingReferenceException : Exception
+	{
+		public MissingReferenceException(string message) : base(message)
+		{
+		}
+	}
 }
