@@ -49,8 +49,8 @@ public class AIVehicle : MonoBehaviour {
 	void Awake()
 	{
 		instance = this;
-		// Subscribed in Awake and removed in OnDestroy; the static StopSituation subscription made
-		// in Start is never removed.
+		// Subscribed in Awake and removed in OnDestroy, as is the static StopSituation subscription
+		// made in Start.
 		Patch.onBusEnterAny += OnBusEnterAnyPatch;
 		ownTransform = transform;
 	}
@@ -362,5 +362,6 @@ public class AIVehicle : MonoBehaviour {
 	void OnDestroy()
 	{
 		Patch.onBusEnterAny -= OnBusEnterAnyPatch;
+		StopSituation.onBusDrivingInAny -= OnBusDrivingIntoSituation;
 	}
 }

@@ -139,5 +139,11 @@ public class CarBody : MonoBehaviour {
         }
         TunnelMarker.onTunnelEnter -= this.OnTunnelEnter;
         TunnelMarker.onTunnelExit -= this.OnTunnelExit;
+        this.car.onImmediateSpeedSet -= OnImmediateSpeedSet;
+        this.car.onUpdate -= this.OnUpdate;
+        // The proxy is no child of the body, so it goes with it here.
+        if (this.proxyTransform != null) {
+            Destroy(this.proxyTransform.gameObject);
+        }
     }
 }

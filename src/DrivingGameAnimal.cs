@@ -169,10 +169,11 @@ public class DrivingGameAnimal : MonoBehaviour{
     /// Release occupation removes all stuff the animal did when it is reassigned to another spot.
     /// </summary>
     void ReleaseOccupation(){
-        // Every reassignment goes through here: running tweens stop, every claimed spot is
-        // released and its event handlers removed, and the scale goes back to normal.
+        // Every reassignment goes through here: running tweens and a pending sit stop, every
+        // claimed spot is released and its event handlers removed, and the scale goes back to normal.
         Debug.LogWarning("ReleaseOccupation() " + name);
 		iTween.Stop(gameObject);
+		CancelInvoke("SetSitState");
         // release claimed seat
         if (claimedSeat != null){
             claimedSeat.Release();
@@ -289,9 +290,9 @@ public class DrivingGameAnimal : MonoBehaviour{
     /// </summary>
     /// <param name="position">Position.</param>
     void OnWalkUpdate(Vector3 position){
-        // The ray starts one unit above the animal and points down, so it still hits the zigzag
-        // surface when the animal is slightly below it.
-        Ray ray = new Ray(transform.position + new Vector3(0,1,0), Vector3.down);
+        // The ray starts one unit above the new position and points down, so it still hits the
+        // zigzag surface when the animal is slightly below it.
+        Ray ray = new Ray(position + new Vector3(0,1,0), Vector3.down);
         RaycastHit hit;
         float posY = startHeight;
         if (Physics.Raycast(ray, out hit, float.MaxValue, 1 << zebraLayerId)) {

@@ -123,12 +123,13 @@ public class DrivingGameAnimalGraphic : MonoBehaviour {
         // cache control script
         control = GetComponent<DrivingGameAnimal>();
 
+        // cached before the current state is read, since a floating animal faces the camera from it
+        ownTransform = transform;
+
         // read current state
         OnControlStateChange(control);
         // install listener to state changes
         control.onAnimalStateChanged += OnControlStateChange;
-        
-        ownTransform = transform;
                 
         // create empty transform that is used to calculate the light probe position
         lightCollector = new GameObject().transform;
@@ -289,6 +290,15 @@ public class DrivingGameAnimalGraphic : MonoBehaviour {
     /// </summary>
     void CheerDone(){
         animation.CrossFade(clipAfterCheer.name, fadeTimeAfterCheer, PlayMode.StopAll);
+    }
+
+    /// <summary>
+    /// The light collector is no child of the animal, so it is destroyed with it here.
+    /// </summary>
+    void OnDestroy(){
+        if (lightCollector != null){
+            Destroy(lightCollector.gameObject);
+        }
     }
 
 }

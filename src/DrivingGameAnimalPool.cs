@@ -43,12 +43,18 @@ public class DrivingGameAnimalPool : MonoBehaviour {
 	}
 	
 	void Start () {
+        // A second pool adds no groups either.
+        if (instance != this){
+            return;
+        }
         // first create the initial groups
         for (int i = 0; i < preAllocate; i++){
             CreateGroup();                        
         }
-        // This throws if preAllocate is 0, because no group exists yet.
-        availableAnimalsCopy = availableAnimals[0];
+        // With preAllocate 0 no group exists yet; groups are then created on demand.
+        if (availableAnimals.Count > 0){
+            availableAnimalsCopy = availableAnimals[0];
+        }
 	}
 	
     /// <summary>

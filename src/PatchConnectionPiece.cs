@@ -107,4 +107,8 @@ public class PatchConnectionPiece : MonoBehaviour {
 		return null;
 	}
 
+	void OnDestroy () {
+		availablePieces.Remove(this);
+	}
+
 }

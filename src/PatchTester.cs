@@ -72,8 +72,11 @@ public class PatchTester : MonoBehaviour
 
         ZebraCrossing zebra = patch.GetComponentInChildren<ZebraCrossing>();
 
-        // Assumes the current patch has a zebra crossing; otherwise zebra is null here.
-        DriveIntoSituation(zebra.gameObject);
+        // A patch with no zebra crossing skips straight to the next countdown.
+        if (zebra == null)
+            SituationDone();
+        else
+            DriveIntoSituation(zebra.gameObject);
     }
 
     void BusStop()
@@ -118,8 +121,10 @@ public class PatchTester : MonoBehaviour
 
     private void SituationDone()
     {
-        // Unsubscribes so that later releases do not reset the countdown again.
-        stop.onBusRelease -= SituationDone;
+        // Unsubscribes so that later releases do not reset the countdown again; no situation was
+        // driven into yet when the first patches have none.
+        if (stop != null)
+            stop.onBusRelease -= SituationDone;
         countDownTime = 40;
 
     }

@@ -131,7 +131,7 @@ public class StopSituation : MonoBehaviour {
 	}
 
 	public static StopSituation GetWhereBusIs() {
-		return currentlyTouchedSituations[0];
+		return currentlyTouchedSituations[currentlyTouchedSituations.Count - 1];
 	}
 
 	public static bool BusIsInsideAny() {

@@ -392,6 +392,27 @@ public class BusStopTests
 	}
 
 	[Fact]
+	public void AnAnimalTakenUpBeforeItsFirstFrameHoldsAndOneTakenUpWhileSittingDownStaysUp()
+	{
+		Build(false, 1);
+		DrivingGameAnimal animal = DrivingGameAnimalPool.GetAvailableAnimal();
+		Animation graphic = animal.GetComponent<DrivingGameAnimalGraphic>().GetAnimation();
+		animal.FloatAt(seats[0].transform.position);
+		s.Run(2);
+		Assert.True(graphic.IsPlaying("holdClip"));
+
+		animal.SitInBus(seats[0], false);
+		s.Run(0.2f);
+		animal.FloatAt(seats[1].transform.position);
+		s.Run(1f);
+		Assert.Equal(DrivingGameAnimal.State.Floating, animal.GetState());
+		animal.SitInBus(seats[1], true);
+		s.Run(0.5f);
+		Assert.True(graphic.IsPlaying("sittingClip"));
+		Assert.DoesNotContain(EngineHost.log, line => line.StartsWith("Exception"));
+	}
+
+	[Fact]
 	public void EachSignDropsAtTheZonesItIsMadeForAndLiftsWhenTheBusLeaves()
 	{
 		Build(false, 1);

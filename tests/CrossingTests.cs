@@ -425,6 +425,18 @@ public class CrossingTests
 	}
 
 	[Fact]
+	public void ADestroyedAICarIsNoLongerSentAwayWhenTheBusDrivesIntoAStop()
+	{
+		AIVehicle ai = AICarAhead(1000f);
+		GameObject.Destroy(s.ai);
+		s.Run(1);
+		s.bus.transform.position = new Vector3(0f, 0f, 83f);
+		s.Run(2);
+		Assert.False(Released);
+		Assert.Equal(AIVehicle.State.Normal, ai.GetState());
+	}
+
+	[Fact]
 	public void AICarHidesAfterTwoSecondsOffTheRoad()
 	{
 		AIVehicle ai = AICarAhead(100f);

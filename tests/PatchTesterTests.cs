@@ -9,8 +9,9 @@ public class PatchTesterTests
 	/// The driving scene in the editor: three patches 60 long, each with a zebra crossing (its
 	/// zone at z 20) and a bus stop (its zone at z 44, one animal spot), the first forced as the
 	/// start so no stop is driven into, the seating game, an animal pool and the tester set to run.
+	/// Without crossings the other two are bare.
 	/// </summary>
-	static Patch[] Build()
+	static Patch[] Build(bool crossings = true)
 	{
 		DrivingScene.New();
 		EngineHost.platform = RuntimePlatform.OSXPlayer;
@@ -23,6 +24,11 @@ public class PatchTesterTests
 		Patch[] road = new Patch[3];
 		for (int i = 0; i < road.Length; i++)
 		{
+			if (!crossings && i > 0)
+			{
+				road[i] = DrivingScene.MakePatch("patch" + i, Vector3.zero, Vector3.back, new Vector3(0f, 0f, 60f), Vector3.forward);
+				continue;
+			}
 			road[i] = DrivingScene.BusStopPatch("patch" + i);
 			StopSituation zone;
 			DrivingScene.Zebra(road[i].transform, out zone);
@@ -49,6 +55,14 @@ public class PatchTesterTests
 		Assert.Equal(new[] { "enter " + next, "ZebraCrossing " + next, "release ZebraCrossing", "BusStop " + next }, seen);
 		StopSituation stop = Patch.GetCurrentPatch().GetComponentInChildren<BusStop>().GetComponentInChildren<StopSituation>();
 		Assert.True(Vector3.Distance(stop.GetStopPosition(), Bus.GetInstance().transform.position) < 0.5f);
+	}
+
+	[Fact]
+	public void OnPatchesWithoutAZebraCrossingOrBusStopItSwitchesOnToAnotherPatch()
+	{
+		Build(false);
+		Assert.True(Scene.RunUntil(() => EngineHost.log.Contains("switchCount 2"), 10f));
+		Assert.DoesNotContain(EngineHost.log, line => line.StartsWith("Exception"));
 	}
 
 	[Fact]

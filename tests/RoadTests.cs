@@ -36,7 +36,7 @@ public class RoadTests
 		GameObject body = Scene.Make("body", go.transform);
 		body.AddComponent<Animation>().clip = EngineHost.AnimationClip("bump", 0.5f);
 		Set(go.AddComponent<Bus>(), "body", body.AddComponent<CarBody>());
-		go.AddComponent<Car>();
+		Set(body.GetComponent<CarBody>(), "car", go.AddComponent<Car>());
 		foreach (MonoBehaviour mb in go.GetComponentsInChildren<MonoBehaviour>(true))
 		{
 			mb.enabled = false;
