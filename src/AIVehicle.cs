@@ -206,7 +206,7 @@ public class AIVehicle : MonoBehaviour {
 			car.maxSpeed = appropriateMaxSpeed;
 		}
 		
-		var isMaxSpeed = car.maxSpeed == appropriateMaxSpeed;
+		var isMaxSpeed = car.GetVelocity() >= car.maxSpeed;
 		
 		if (car.IsAboveRoad() != aboveRoad)
 		{
@@ -219,8 +219,8 @@ public class AIVehicle : MonoBehaviour {
 		{
 			float time = offroadTimer.GetTime();
 			
-			// Hidden only after staying off the road for offRoadTimeBeforeHide seconds while at
-			// the target speed.
+			// Hidden only after staying off the road for offRoadTimeBeforeHide seconds while
+			// driving at the car's top speed.
 			if (time >= offRoadTimeBeforeHide)
 			{
 				Hide();
