@@ -40,7 +40,7 @@ public class BirdsSound : MonoBehaviour
     {
         // The upper bound is sounds.Length - 1, which only stays a valid index if BetterRandomInt
         // includes both ends.
-        int rdm = (int)Mathf2.BetterRandomInt(0, sounds.Length - 1);
+        int rdm = Mathf2.BetterRandomInt(0, sounds.Length - 1);
         AudioSource source = sounds[rdm];
         source.Play();
         source.GetComponent<AudioVolumeControl>().SetRelativeVolume(Random.Range(minVolume, maxVolume));

@@ -26,7 +26,7 @@ public class BusSounds : MonoBehaviour {
         bus = Bus.GetInstance();
         this.car = bus.GetComponent<Car>();
         bus.onCrash += OnCrash;
-        maxSpeed = (float)this.bus.GetMaxSpeed();
+        maxSpeed = this.bus.GetMaxSpeed();
 
         stationarySound.Play();
         drivingSound.Play();
@@ -66,7 +66,7 @@ public class BusSounds : MonoBehaviour {
     void Update() {
         // Speed as a fraction of the bus's max speed; it can go above 1 when the car runs faster
         // than that max.
-        float busSpeed = (float)car.GetVelocity() / maxSpeed;
+        float busSpeed = car.GetVelocity() / maxSpeed;
         float inverseBusSpeed = 1 - busSpeed;
 
         float driveVolumeMultiplier = busSpeed;

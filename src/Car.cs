@@ -178,7 +178,7 @@ public class Car : MonoBehaviour {
         this.steer = 0;
         this.steerInput = Mathf.Clamp(steerInput, -1, 1);
         // Steering rate grows with speed, so a stationary car does not turn at all.
-        float speedMultiplier = (float)this.velocity / (float)origMaxSpeed;
+        float speedMultiplier = this.velocity / origMaxSpeed;
         this.steer = this.steerDegreeSecond * steerInput * speedMultiplier;
         this.lastUsedSteerInput = this.steerInput;
 

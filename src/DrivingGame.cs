@@ -46,7 +46,7 @@ public class DrivingGame : MonoBehaviour
     {
         MusicManager.SetClipNameSupplier(MusicSupplier.SupplyForScene);
         MusicManager.StartMusicFor(string.Empty);
-        Screen.sleepTimeout = (int) SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         // On iOS, only devices whose model name contains "iphone" use tilt; any other iOS device
         // uses drag.
         if (Application.platform == RuntimePlatform.IPhonePlayer)
