@@ -86,8 +86,8 @@ void Start()
 		Hashtable data = SaveGame.Load(name);
 		if(data != null)
 		{
-			Quaternion forwardSpinOffset = (Quaternion)data["rotation"];
-			SetPosition((Vector3)data["position"], forwardSpinOffset * Vector3.forward);
+			Quaternion savedRotation = (Quaternion)data["rotation"];
+			SetPosition((Vector3)data["position"], savedRotation * Vector3.forward);
 		}
 		else
 		{
@@ -219,8 +219,8 @@ void Update()
 	else if(playerControl)
 	{
 		bool usingTilt = DrivingGame.steeringMode == DrivingGame.SteeringMode.Tilt;
-		bool lookingBack = insideCamera.IsOn();
-		if(usingTilt && !lookingBack)
+		bool insideCameraOn = insideCamera.IsOn();
+		if(usingTilt && !insideCameraOn)
 		{
 			float inputSteer = 0;
 			if(Application.isEditor && Input.GetKey(KeyCode.LeftShift))

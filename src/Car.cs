@@ -214,16 +214,16 @@ public class Car : MonoBehaviour {
         // still found.
         Vector3 extraPos = proxyTransform.up * raycastOffset;
 
-        bool hasHit = false;
+        bool anyRayMissed = false;
 
         //front bottom point
 
         Ray frontRay = new Ray(this.frontBottomPoint.position + extraPos, -proxyTransform.up);
         RaycastHit frontHit;
         if (!Physics.Raycast(frontRay, out frontHit, float.MaxValue, this.allButInsideMask)) {
-            // hasHit is set when a ray misses; any miss makes every ground branch below skip, so
-            // the car keeps its height that step.
-            hasHit = true;
+            // Any miss makes every ground branch below skip, so the car keeps its height that
+            // step.
+            anyRayMissed = true;
         }
         float distanceToFrontHit = Vector3.Distance(frontHit.point, this.frontBottomPoint.position);
 
@@ -232,58 +232,58 @@ public class Car : MonoBehaviour {
         Ray rearRay = new Ray(this.rearBottomPoint.position + extraPos, -proxyTransform.up);
         RaycastHit rearHit;
         if (!Physics.Raycast(rearRay, out rearHit, float.MaxValue, this.allButInsideMask)) {
-            hasHit = true;
+            anyRayMissed = true;
         }
         Ray leftRay = new Ray(this.leftBottomPoint.position + extraPos, -proxyTransform.up);
         RaycastHit leftHit;
         if (!Physics.Raycast(leftRay, out leftHit, float.MaxValue, this.allButInsideMask)) {
-            hasHit = true;
+            anyRayMissed = true;
         }
         Ray rightRay = new Ray(this.rightBottomPoint.position + extraPos, -proxyTransform.up);
         RaycastHit rightHit;
         if (!Physics.Raycast(rightRay, out rightHit, float.MaxValue, this.allButInsideMask)) {
-            hasHit = true;
+            anyRayMissed = true;
         }
-        isAboveRoad = !hasHit;
+        isAboveRoad = !anyRayMissed;
         float distanceToRearHit = Vector3.Distance(rearHit.point, this.rearBottomPoint.position);
 
         bool isOnGround = this.onGround;
-        if (distanceToRearHit <= groundStickDistance && distanceToFrontHit <= groundStickDistance && !hasHit) {
+        if (distanceToRearHit <= groundStickDistance && distanceToFrontHit <= groundStickDistance && !anyRayMissed) {
 
             Vector3 leftRightDir = rightHit.point - leftHit.point;
             Vector3 tempHitDir = (rightHit.point - leftHit.point) + proxyTransform.forward;
             // Up vector for LookAt, taken as the cross of the left-right ground vector with itself
             // plus forward, so the body rolls with sideways slope.
-            Vector3 bottomDir = Vector3.Cross(tempHitDir, leftRightDir);
+            Vector3 upDir = Vector3.Cross(tempHitDir, leftRightDir);
 
             this.proxyTransform.position = rearHit.point;
-            this.proxyTransform.LookAt(frontHit.point, bottomDir);
+            this.proxyTransform.LookAt(frontHit.point, upDir);
 
             gravity = 0f;
             onGround = true;
-        } else if (distanceToRearHit <= groundStickDistance && distanceToFrontHit > groundStickDistance && !hasHit) {
+        } else if (distanceToRearHit <= groundStickDistance && distanceToFrontHit > groundStickDistance && !anyRayMissed) {
             proxyTransform.position = rearHit.point;
 
 
             Vector3 leftRightDir = rightHit.point - leftHit.point;
             Vector3 tempHitDir = (rightHit.point - leftHit.point) + proxyTransform.forward;
-            Vector3 bottomDir = Vector3.Cross(tempHitDir, leftRightDir);
+            Vector3 upDir = Vector3.Cross(tempHitDir, leftRightDir);
 
-            proxyTransform.LookAt(proxyTransform.position + proxyTransform.forward, bottomDir);
+            proxyTransform.LookAt(proxyTransform.position + proxyTransform.forward, upDir);
             // With only the rear on ground, the nose is pitched down a little each step to settle
             // the front.
             proxyTransform.RotateAroundLocal(Vector3.right, -Time.deltaTime * this.landingRotateSpeed);
 
             gravity = 0f;
             onGround = true;
-        } else if (!hasHit) {
+        } else if (!anyRayMissed) {
             // Fall speed builds up at 9.81 per second and resets to zero on landing.
             gravity += 9.81f * Time.deltaTime;
             proxyTransform.Translate(Vector3.down * gravity * Time.deltaTime);
             onGround = false;
         }
 
-        float roll = this.steer;
+        float effectiveSteer = this.steer;
 
 
         Vector3 normal;
@@ -292,10 +292,10 @@ public class Car : MonoBehaviour {
         if (whiskers.GetEvadingDirection(out normal, out point) != CarWhiskers.EvadeDirection.None) {
             float evadeDegreeSecond = GetEvadeDegreeSecond(out normal);
             // Whisker evasion adds to player steering rather than replacing it.
-            roll += evadeDegreeSecond;
+            effectiveSteer += evadeDegreeSecond;
         }
-        this.lastEffectiveSteer = roll;
-        proxyTransform.RotateAroundLocal(Vector3.up, roll * Time.fixedDeltaTime);
+        this.lastEffectiveSteer = effectiveSteer;
+        proxyTransform.RotateAroundLocal(Vector3.up, effectiveSteer * Time.fixedDeltaTime);
         
         // Forward speed scales with slope: climbing (forward.y > 0) slows the car, descending
         // speeds it up, at a rate of heightSpeedMultiplier.
