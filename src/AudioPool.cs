@@ -65,9 +65,9 @@ public class AudioPool : MonoBehaviour
 			src.maxDistance = rollOfDistance;
 			
 			go.AddComponent<AudioVolumeControl>();
-			AudioRandomPitch change = go.AddComponent<AudioRandomPitch>();
-			change.minPitch = minPitch;
-			change.maxPitch = maxPitch;
+			AudioRandomPitch randomPitch = go.AddComponent<AudioRandomPitch>();
+			randomPitch.minPitch = minPitch;
+			randomPitch.maxPitch = maxPitch;
 			list.Add(src);
 			return src;
 		}

@@ -28,7 +28,6 @@ public class AudioRandomPitch : MonoBehaviour
 	
 	void Reset()
 	{
-		float pitch = UnityEngine.Random.Range(minPitch, maxPitch);
-		audio.pitch = pitch;
+		audio.pitch = UnityEngine.Random.Range(minPitch, maxPitch);
 	}
 }

@@ -40,8 +40,8 @@ public class BirdsSound : MonoBehaviour
     {
         // The upper bound is sounds.Length - 1, which only stays a valid index if BetterRandomInt
         // includes both ends.
-        int rdm = Mathf2.BetterRandomInt(0, sounds.Length - 1);
-        AudioSource source = sounds[rdm];
+        int index = Mathf2.BetterRandomInt(0, sounds.Length - 1);
+        AudioSource source = sounds[index];
         source.Play();
         source.GetComponent<AudioVolumeControl>().SetRelativeVolume(Random.Range(minVolume, maxVolume));
         // The next sound starts after the clip ends plus a random gap of 3.5 to 6 seconds by

@@ -6,8 +6,7 @@ public class BusDrivingPanda : MonoBehaviour
     private List<Renderer> renderers;
     void Start()
     {
-        var al = GetComponentsInChildren<Renderer>();
-        renderers = new List<Renderer>(al);
+        renderers = new List<Renderer>(GetComponentsInChildren<Renderer>());
         BusInsideCamera.GetInstance().onToggleVisible += OnInsideCameraToggle;
         // Starts visible, as it would be with the inside camera off.
         OnInsideCameraToggle(false);

@@ -34,8 +34,7 @@ public class RainbowLight : MonoBehaviour {
         mesh.MarkDynamic();
 
         // For example id 3 starts at 60 degrees, id 20 wraps to 40.
-        float subtract = (id * hueIncreasePerId) % 360;
-        hue += subtract;
+        hue += (id * hueIncreasePerId) % 360;
     }
 
     void SetColor(Color color) {
