@@ -16,7 +16,7 @@ public class ConstantRotate : MonoBehaviour
 	
 	// Update is called once per frame
 	void Update () {
-		// Speed is in degrees per second. At 90 and 60 fps, each frame turns 1.5 degrees.
+		// Speed is in degrees per second. At a speed of 90 and 60 fps, each frame turns 1.5 degrees.
 		increase = speed * Time.deltaTime;
 		transform.Rotate (	axis == RotatingAxis.X ? increase:0,
 							axis == RotatingAxis.Y ? increase:0,
