@@ -192,8 +192,8 @@ public class Patch : MonoBehaviour {
 				if (data.ContainsKey("activepatch" + i)) {
 
 					string name = (string)data["activepatch" + i];
-					Vector3 vec1 = (Vector3)data["activepatch" + i + "position"];
-					Vector3 vec2 = (Vector3)data["activepatch" + i + "forward"];
+					Vector3 savedPosition = (Vector3)data["activepatch" + i + "position"];
+					Vector3 savedForward = (Vector3)data["activepatch" + i + "forward"];
 					int entry = (int)data["activepatch" + i + "entry"];
 
 					Debug.Log("restoring patch " + name);
@@ -221,7 +221,7 @@ public class Patch : MonoBehaviour {
 					if (buildings.Count != patch.placeHolders.Length)
 						throw new System.Exception("Amount of buildings does not match amount of placeholders");
 
-					patch.AttachAndActivate(vec1, vec2, entry, buildings);
+					patch.AttachAndActivate(savedPosition, savedForward, entry, buildings);
 
 					if (patch != currentPatch) {
 						waitingPatches.Add(patch);
@@ -307,11 +307,11 @@ public class Patch : MonoBehaviour {
 				continue;
 
 			Transform nextTarget = entry.GetTransform();
-			Patch a = GetAvailablePatch();
-			if (a == this)
+			Patch nextPatch = GetAvailablePatch();
+			if (nextPatch == this)
 				Debug.LogError("Trying to reattach ourselves!");
-			a.AttachAndActivate(nextTarget.position, nextTarget.forward);
-			waitingPatches.Add(a);
+			nextPatch.AttachAndActivate(nextTarget.position, nextTarget.forward);
+			waitingPatches.Add(nextPatch);
 
 		}
 	}
