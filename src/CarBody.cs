@@ -36,7 +36,7 @@ public class CarBody : MonoBehaviour {
     [SerializeField] bool isBus = false;
 
     Transform proxyTransform;
-    float count;
+    float angleVelocity;
 
     void Start() {
         SetTextureFlip(this.FlipCubemap);
@@ -80,7 +80,7 @@ public class CarBody : MonoBehaviour {
         // Speeding up tips the body back and braking tips it forward, in proportion to the
         // per-frame speed change.
         float goalAngle = delta * -accel2XAngle;
-        angle = Mathf.SmoothDamp(angle, goalAngle, ref count, dampTime);
+        angle = Mathf.SmoothDamp(angle, goalAngle, ref angleVelocity, dampTime);
         angle = Mathf.Clamp(angle, -maxXAngle, maxXAngle);
         
         proxyTransform.RotateAround(ownTransform.right, angle);

@@ -28,12 +28,12 @@ public class EntryMarker : MonoBehaviour {
 
 	private float enterTime = float.NegativeInfinity;
 
-	private static int exitCount;
+	private static int markerCount;
 
 	void Start() {
-		exitCount++;
+		markerCount++;
 		// Numbers each marker in start order so log lines can tell markers apart.
-		name = "EntryMarker " + exitCount;
+		name = "EntryMarker " + markerCount;
 		ownTransform = transform;
 		busTransform = Bus.GetInstance().GetTransform();
 		GetComponentInChildren<Renderer>().enabled = false;
