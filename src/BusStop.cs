@@ -103,8 +103,7 @@ public class BusStop : MonoBehaviour {
 
     void OnBusStopped(StopSituation situation) {
         inSituation = true;
-        Minigame1Seating minigame = Minigame1Seating.GetInstance() as Minigame1Seating;
-        minigame.StartGame(this);
+        Minigame1Seating.GetInstance().StartGame(this);
     }
 
     void OnSeatingGameStarted() {

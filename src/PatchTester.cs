@@ -143,7 +143,7 @@ public class PatchTester : MonoBehaviour
         List<Patch> patches = Patch.GetWaitingPatches();
         // Picks a random waiting patch, placing the bus 50 units out along its chosen entry's
         // forward and driving it in.
-        int index = (int) Mathf2.BetterRandomInt(0, patches.Count - 1);
+        int index = Mathf2.BetterRandomInt(0, patches.Count - 1);
 
         Patch switchTo = patches[index];
 
