@@ -217,7 +217,7 @@ public class BusStop : MonoBehaviour {
 
 
     void AddAnimals() {
-        int count = Mathf2.BetterRandomInt(1, 1);
+        int count = Mathf2.BetterRandomInt(1, maxAnimalsForPickup);
 
         List<BusStopAnimalSpot> tmpAnimalSpots = new List<BusStopAnimalSpot>(animalSpots);
         int index = 0;
