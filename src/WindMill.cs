@@ -32,7 +32,7 @@ public class WindMill : MonoBehaviour {
 		// three times rotateSpeed.
 		speed = Random.Range(1, 4);
 		speed *= rotateSpeed;
-		// startAngle is set here but not used in the shown code.
+		// startAngle is set here but never used.
 		startAngle = Random.Range(0f, 360f);
 	}
 
