@@ -431,7 +431,7 @@ public class DrivingGameAnimal : MonoBehaviour{
 		
 		// The world height of the graphic is read before the root is moved onto the seat, so the
 		// fall starts from where the animal was.
-		Vector3 height = animation.transform.position;
+		Vector3 graphicPosition = animation.transform.position;
         ownTransform.localPosition = Vector3.zero;
 
         if (immediate){
@@ -440,7 +440,7 @@ public class DrivingGameAnimal : MonoBehaviour{
             DispatchStateChange();
         }else{
             Vector3 seatPosition = seat.GetSeatingPoint().position;
-            animation.transform.position = new Vector3(seatPosition.x, height.y, seatPosition.z);
+            animation.transform.position = new Vector3(seatPosition.x, graphicPosition.y, seatPosition.z);
 
             iTweenParams p = new iTweenParams();
             // This tween is very short, so the drop is nearly instant. The 0.5-second Invoke below
