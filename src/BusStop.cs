@@ -103,8 +103,7 @@ public class BusStop : MonoBehaviour {
 
     void OnBusStopped(StopSituation situation) {
         inSituation = true;
-        Minigame1Seating minigame = Minigame1Seating.GetInstance() as Minigame1Seating;
-        minigame.StartGame(this);
+        Minigame1Seating.GetInstance().StartGame(this);
     }
 
     void OnSeatingGameStarted() {
@@ -218,7 +217,7 @@ public class BusStop : MonoBehaviour {
 
 
     void AddAnimals() {
-        int count = Mathf2.BetterRandomInt(1, 1);
+        int count = Mathf2.BetterRandomInt(1, maxAnimalsForPickup);
 
         List<BusStopAnimalSpot> tmpAnimalSpots = new List<BusStopAnimalSpot>(animalSpots);
         int index = 0;
