@@ -16,7 +16,7 @@ public class Pump : DispatchingMonoBehaviour
 	/// <summary>
 	/// Cursor over the sequence given to DefinePath. MoveOnThePath advances it one point per call.
 	/// </summary>
-	private IEnumerator<Vector3> flag;
+	private IEnumerator<Vector3> pathCursor;
 	
 	public delegate void OnPumpOver();
 	public event OnPumpOver OnNextStep;
@@ -55,15 +55,15 @@ public class Pump : DispatchingMonoBehaviour
 	public void DefinePath(IEnumerable<Vector3> path)
 	{
 		this.path = new List<Vector3>(path);
-		flag = path.GetEnumerator();
+		pathCursor = path.GetEnumerator();
 	}
 	
 	public void MoveOnThePath()
 	{
-		if(flag.MoveNext())
+		if(pathCursor.MoveNext())
 		{
 			iTweenParams animParams = new iTweenParams();
-			animParams.position = flag.Current;
+			animParams.position = pathCursor.Current;
 			animParams.time = 2f;
 			animParams.onComplete = "OnMoved";
 			animParams.onCompleteTarget = this.gameObject;

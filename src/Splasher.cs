@@ -26,7 +26,7 @@ public class Splasher : DispatchingMonoBehaviour
 	private float deactivationTime;
 	
 	private List<Bubbles> bubblesInZoe;
-	IEnumerator<Bubbles> flag;
+	IEnumerator<Bubbles> bubblesCursor;
 	
 	//here we detect de bubbles we can erase
 	private Collider[] zoneOfEffect;
@@ -242,7 +242,7 @@ public class Splasher : DispatchingMonoBehaviour
 		bubblesInZoe.Sort(SortBubbles);
 		
 		//then iterator
-		flag = bubblesInZoe.GetEnumerator();
+		bubblesCursor = bubblesInZoe.GetEnumerator();
 	}
 	
 	
@@ -287,14 +287,14 @@ public class Splasher : DispatchingMonoBehaviour
 	public void RemoveFoam()
 	{
 		//if enumerator returns something
-		if (flag.MoveNext())
+		if (bubblesCursor.MoveNext())
 		{
 			// Null or already vanishing entries are skipped by recursing to the next one, so each
 			// call removes at most one bubble; an exhausted enumerator does nothing.
-			if (flag.Current != null && !flag.Current.isDisappearing)
+			if (bubblesCursor.Current != null && !bubblesCursor.Current.isDisappearing)
 			{
 				//del
-				flag.Current.Disappear();
+				bubblesCursor.Current.Disappear();
 			}
 			else RemoveFoam();
 		}
