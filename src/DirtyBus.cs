@@ -40,14 +40,13 @@ public class DirtyBus : MonoBehaviour
 	
 	}
 
-    public void MoveTo(Vector3 position, float speed)
+    public void MoveTo(Vector3 position, float duration)
     {
         moveSound.Play();
         iTweenParams param = new iTweenParams();
         param.easeType = iTween.EaseType.easeInOutCubic;
         param.position = position;
-        // Despite the name, this is the tween duration in seconds.
-        param.time = speed;
+        param.time = duration;
         param.onCompleteTarget = game.gameObject;
         // On arrival the main game is sent OnStartStep, which starts the station at the current
         // step index.

@@ -20,9 +20,9 @@ public class EndPaintingButton : DispatchingMonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		// AssertInactiveScreen returns true while any touch is in the Moved phase, so idle time
+		// AssertTouchMoving returns true while any touch is in the Moved phase, so idle time
 		// only builds up when nothing is being dragged.
-		if( shakeActivated && !AssertInactiveScreen() ){
+		if( shakeActivated && !AssertTouchMoving() ){
 			timeInactive += Time.deltaTime;
 			// After more than half a second without a moving finger the attention animation plays;
 			// any movement stops it and resets the timer.
@@ -85,13 +85,13 @@ public class EndPaintingButton : DispatchingMonoBehaviour {
 	}
 	
 	void Animate(){
-		iTweenParams params_ = new iTweenParams();
-		params_.amount = new Vector3(2.0f, 3f, 2f);
-		params_.time = 2.0f;
-		iTween.PunchScale(gameObject, params_.ToHash());
+		iTweenParams tween = new iTweenParams();
+		tween.amount = new Vector3(2.0f, 3f, 2f);
+		tween.time = 2.0f;
+		iTween.PunchScale(gameObject, tween.ToHash());
 	}
 	
-	bool AssertInactiveScreen(){
+	bool AssertTouchMoving(){
 		for( int i = 0; i < Input.touches.Length; ++i ){
 			if( Input.touches[i].phase == TouchPhase.Moved ){
 				return true;

@@ -56,7 +56,7 @@ public class PhysDrag : DispatchingMonoBehaviour
 	{
 		switch (state) {
 			case DraggableState.dragged:
-				GetVelocity();
+				ApplyDragVelocity();
 				break;
 
 			case DraggableState.released:
@@ -119,7 +119,7 @@ public class PhysDrag : DispatchingMonoBehaviour
 		state = DraggableState.none;
 	}
 	
-	void GetVelocity()
+	void ApplyDragVelocity()
 	{
 		DetectFingerMovement();
 		
