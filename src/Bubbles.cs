@@ -54,14 +54,12 @@ public class Bubbles : DispatchingMonoBehaviour
 	private void RandomBubblesEmission()
 	{
 		// Each emission schedules the next, giving a random interval between 1 and 2 seconds.
-		var nextbubble = Random.Range(1f, 2f);
-		Invoke("EmitBubbles", nextbubble);
+		Invoke("EmitBubbles", Random.Range(1f, 2f));
 	}
 
 	private void EmitBubbles()
 	{
-		int emitted = 1;
-		particleSystem.Emit(emitted);
+		particleSystem.Emit(1);
 		RandomBubblesEmission();
 	}
 

@@ -49,7 +49,7 @@ public class JunksManager : StepStateDispatcher
             junks[i].transform.position = placeholders[i].position;
             junks[i].SetTarget(trashbin.transform);
             rdmSelection.RemoveAt(randomIndex);
-			sound.Play((ulong)1);
+			sound.Play(1);
 		}
     }
 

@@ -100,8 +100,7 @@ public class PaintingCanvas : DispatchingMonoBehaviour {
 	Vector3 GetMouseWorldPosition(){
 		// The z of 1 is the depth from the camera at which the screen point is converted to world
 		// space.
-		Vector3 position = Camera.mainCamera.ScreenToWorldPoint( Input.mousePosition + new Vector3( 0, 0, 1 ) );
-		return position;
+		return Camera.mainCamera.ScreenToWorldPoint( Input.mousePosition + new Vector3( 0, 0, 1 ) );
 	}
 	
 	// Update is called once per frame

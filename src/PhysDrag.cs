@@ -92,8 +92,7 @@ public class PhysDrag : DispatchingMonoBehaviour
 		// distance is about 2.31 (d/cos).
 		float xscreendec = distanceFromCamera * Mathf.Tan(angle*Mathf.Deg2Rad);
 		float distance = Mathf.Sqrt(Mathf.Pow(distanceFromCamera,2) + Mathf.Pow(xscreendec,2));
-		Vector3 p = Camera.mainCamera.transform.position + direction * distance;
-		return p;
+		return Camera.mainCamera.transform.position + direction * distance;
 	}
 	
 	public void SetMaxDragSpeed(float speed)
