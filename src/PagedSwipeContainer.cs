@@ -544,24 +544,24 @@ public class PagedSwipeContainer : DispatchingMonoBehaviour
 		var containerItemBoundsCollider = container.collider;
 		Bounds containerItemBounds = containerItemBoundsCollider.bounds;
 		
-		float deltaY;
+		float delta;
 		
 		if (this.isVertical)
 		{
 			itemSize = this.collider.bounds.size.y;
 		
-			deltaY = worldPosition.y - containerItemBounds.min.y;
+			delta = worldPosition.y - containerItemBounds.min.y;
 		}
 		else
 		{
 			itemSize = this.collider.bounds.size.x;
 			
-			deltaY = worldPosition.x - containerItemBounds.min.x;
+			delta = worldPosition.x - containerItemBounds.min.x;
 		}
 		
 		
 		
-		float accmulatedPosition = deltaY / itemSize;
+		float accmulatedPosition = delta / itemSize;
 		
 		// With rounding, 1.6 pages gives page 2. With truncation it gives page 1.
 		int retPage = round ? Mathf.RoundToInt(accmulatedPosition) : (int) accmulatedPosition;
@@ -589,19 +589,19 @@ public class PagedSwipeContainer : DispatchingMonoBehaviour
 		Bounds containerBounds = containerBoundsCollider.bounds;
 		Bounds containerItemBounds = containerItemBoundsCollider.bounds;
 		
-		var out0fBounds = false;
+		var outOfBounds = false;
 		
 		if (this.isVertical)
 		{
 			if (containerItemBounds.min.y > containerBounds.min.y)
 			{
-				out0fBounds = true;
+				outOfBounds = true;
 				correction = (containerBounds.min.y - containerItemBounds.min.y);
 			}
 			else
 			if (containerItemBounds.max.y < containerBounds.max.y)
 			{
-				out0fBounds = true;
+				outOfBounds = true;
 				correction = (containerBounds.max.y - containerItemBounds.max.y);
 			}
 			else
@@ -613,13 +613,13 @@ public class PagedSwipeContainer : DispatchingMonoBehaviour
 		{
 			if (containerItemBounds.min.x > containerBounds.min.x)
 			{
-				out0fBounds = true;
+				outOfBounds = true;
 				correction = (containerBounds.min.x - containerItemBounds.min.x);
 			}
 			else
 			if (containerItemBounds.max.x < containerBounds.max.x)
 			{
-				out0fBounds = true;
+				outOfBounds = true;
 				correction = (containerBounds.max.x - containerItemBounds.max.x);
 			}
 			else
@@ -628,7 +628,7 @@ public class PagedSwipeContainer : DispatchingMonoBehaviour
 			}
 		}
 
-		return out0fBounds;
+		return outOfBounds;
 	}
 
 	public int GetCurrentPage()
