@@ -247,7 +247,7 @@ public class UnityInputDetectorBehaviour : MonoBehaviour
     /// Stationary and canceled phases are dropped entirely, so a canceled touch sends no release
     /// message.
     /// </summary>
-    private void processTouchAt(Vector2 position, TouchPhase phase, int index) 
+    private void processTouchAt(Vector2 position, TouchPhase phase, int fingerId) 
     {
         if (phase == TouchPhase.Stationary) return;
         if (phase == TouchPhase.Canceled) return;
@@ -308,7 +308,7 @@ public class UnityInputDetectorBehaviour : MonoBehaviour
                 // registered on it.
                 List<GameObject> targets = lookup[detector];
 
-                touch.fingerId = index;
+                touch.fingerId = fingerId;
                 touch.position = position;
                 touch.source = detector; 
                 touch.worldPosition = hit.point;
@@ -348,7 +348,7 @@ public class UnityInputDetectorBehaviour : MonoBehaviour
             for(int i=0; i<instances.Count; i++)
             {
                 List<GameObject> targets = lookup[instances[i]];
-                touch.fingerId = index;
+                touch.fingerId = fingerId;
                 touch.position = position;
 
                 // Destroyed listeners are pruned while iterating: j and c step back together so
@@ -368,7 +368,7 @@ public class UnityInputDetectorBehaviour : MonoBehaviour
         }
         else
         {
-            touch.fingerId = index;
+            touch.fingerId = fingerId;
             touch.position = position;
 
             message = "OnTouchMoveAnywhere";
