@@ -45,27 +45,27 @@ public class ColliderHelper
 	
 	private static void CopyColliderTo( SphereCollider collider, GameObject target )
 	{
-		SphereCollider box = target.AddComponent<SphereCollider>();
+		SphereCollider sphere = target.AddComponent<SphereCollider>();
 
-		box.center = collider.center;
-		box.radius = collider.radius;
+		sphere.center = collider.center;
+		sphere.radius = collider.radius;
 
-		box.sharedMaterial = collider.sharedMaterial;
-		box.enabled = collider.enabled;
-		box.isTrigger = collider.isTrigger;
+		sphere.sharedMaterial = collider.sharedMaterial;
+		sphere.enabled = collider.enabled;
+		sphere.isTrigger = collider.isTrigger;
 	}
 	
 	private static void CopyColliderTo( CapsuleCollider collider, GameObject target )
 	{
-		CapsuleCollider box = target.AddComponent<CapsuleCollider>();
+		CapsuleCollider capsule = target.AddComponent<CapsuleCollider>();
 
-		box.center = collider.center;
-		box.direction = collider.direction;
-		box.height = collider.height;
-		box.radius = collider.radius;
+		capsule.center = collider.center;
+		capsule.direction = collider.direction;
+		capsule.height = collider.height;
+		capsule.radius = collider.radius;
 
-		box.sharedMaterial = collider.sharedMaterial;
-		box.enabled = collider.enabled;
-		box.isTrigger = collider.isTrigger;
+		capsule.sharedMaterial = collider.sharedMaterial;
+		capsule.enabled = collider.enabled;
+		capsule.isTrigger = collider.isTrigger;
 	}
 }
