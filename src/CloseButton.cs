@@ -17,11 +17,11 @@ public class CloseButton : MonoBehaviour
 
         // Shift right so the collider's right edge meets the screen's right edge. For example,
         // screen edge x=5 and button edge x=4.2 give an offset of 0.8.
-        float closeButtonXMaxLocalCoordinate = closeButton.collider.bounds.max.x;
-        float cameraXMaxLocalCoordinate =
+        float closeButtonWorldXMax = closeButton.collider.bounds.max.x;
+        float cameraWorldXMax =
             Camera.mainCamera.ScreenToWorldPoint(
                 new Vector3(Camera.mainCamera.GetScreenWidth(), 0, 0)).x;
-        float xWorldCoordinateOffset = cameraXMaxLocalCoordinate - closeButtonXMaxLocalCoordinate;
+        float xWorldCoordinateOffset = cameraWorldXMax - closeButtonWorldXMax;
 
         closeButton.transform.position += new Vector3(xWorldCoordinateOffset, 0, 0);
     }

@@ -52,11 +52,11 @@ public class CrossButton : MonoBehaviour
 
         // Same right-edge alignment as CloseButton: the offset is the camera's right x minus the
         // collider's max x.
-        float closeButtonXMaxLocalCoordinate = closeButton.collider.bounds.max.x;
-        float cameraXMaxLocalCoordinate =
+        float closeButtonWorldXMax = closeButton.collider.bounds.max.x;
+        float cameraWorldXMax =
             Camera.mainCamera.ScreenToWorldPoint(
                 new Vector3(Camera.mainCamera.GetScreenWidth(), 0, 0)).x;
-        float xWorldCoordinateOffset = cameraXMaxLocalCoordinate - closeButtonXMaxLocalCoordinate;
+        float xWorldCoordinateOffset = cameraWorldXMax - closeButtonWorldXMax;
 
         closeButton.transform.position += new Vector3(xWorldCoordinateOffset, 0, 0);
     }

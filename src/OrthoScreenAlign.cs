@@ -29,7 +29,7 @@ public class OrthoScreenAlign : MonoBehaviour
     /// </summary>
     void Start()
     {
-        bool side = align == AlignSide.Left;
+        bool alignLeft = align == AlignSide.Left;
         float trueHalfWidth = Screen.width / 2f;
         float halfWidth = (float)Screen.width / 2;
 
@@ -38,16 +38,16 @@ public class OrthoScreenAlign : MonoBehaviour
         float mod = curAspect / normalAspect;
         float modHalfWidth = trueHalfWidth * mod;
 
-        Vector3 mousePos = new Vector3(side ? halfWidth - modHalfWidth : halfWidth + modHalfWidth, 0, 0);
-        Vector3 initialPoint = cameraToAlignTo.ScreenToWorldPoint(mousePos);
+        Vector3 referenceEdge = new Vector3(alignLeft ? halfWidth - modHalfWidth : halfWidth + modHalfWidth, 0, 0);
+        Vector3 initialPoint = cameraToAlignTo.ScreenToWorldPoint(referenceEdge);
 
         // This is the offset from the reference edge. It is reapplied from the real screen edge
         // below.
         float fromInitX = this.transform.position.x - initialPoint.x;
 
-        Vector3 modMousePos = new Vector3(side ? halfWidth - trueHalfWidth : halfWidth + trueHalfWidth, 0, 0);
+        Vector3 screenEdge = new Vector3(alignLeft ? halfWidth - trueHalfWidth : halfWidth + trueHalfWidth, 0, 0);
 
-        Vector3 modScreenPoint = cameraToAlignTo.ScreenToWorldPoint(modMousePos);
+        Vector3 modScreenPoint = cameraToAlignTo.ScreenToWorldPoint(screenEdge);
         var fromScreenPosition = this.transform.position;
         fromScreenPosition.x = modScreenPoint.x + fromInitX;
         this.transform.position = fromScreenPosition;

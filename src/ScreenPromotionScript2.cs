@@ -134,15 +134,15 @@ public class ScreenPromotionScript2 : MonoBehaviour
         if (t != null)
         {
             //Set Image to promotional texture
-            GameObject promt = GameObject.Find(this.name + "/PromotionalImage");
-            promt.GetComponent<TexturePlane>().UpdateNow();
-            promt.renderer.sharedMaterial.mainTexture = t;
+            GameObject promotionalImage = GameObject.Find(this.name + "/PromotionalImage");
+            promotionalImage.GetComponent<TexturePlane>().UpdateNow();
+            promotionalImage.renderer.sharedMaterial.mainTexture = t;
 
             //Remove the loading image animation
             LoadingAnimation(false);
             // The picture is only shown after its texture is assigned, so an empty plane never
             // appears.
-            promt.renderer.enabled = true;
+            promotionalImage.renderer.enabled = true;
             state = ScreenState.SCREENFULL;
         }
         else

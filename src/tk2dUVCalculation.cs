@@ -48,8 +48,8 @@ public class tk2dUVCalculation
         float uvForward = (definition.uvs[2].y - definition.uvs[0].y);
         uvForward = definition.uvs[0].y + uvForward * retY;
 
-        Texture a = sprite.renderer.sharedMaterial.mainTexture;
-        return new Vector3(uvRight * a.width, uvForward * a.height);
+        Texture texture = sprite.renderer.sharedMaterial.mainTexture;
+        return new Vector3(uvRight * texture.width, uvForward * texture.height);
     }
 
 }
