@@ -272,9 +272,7 @@ public class UnityInputDetectorBehaviour : MonoBehaviour
         UnityInputDetectorBehaviour detector = null;
         if(hasHit)
         {
-            Collider collider = hit.collider;
-            GameObject go = collider.gameObject;        
-            detector = go.GetComponent<UnityInputDetectorBehaviour>();
+            detector = hit.collider.GetComponent<UnityInputDetectorBehaviour>();
         }
         
         UnityInputDetectorTouch touch = new UnityInputDetectorTouch();

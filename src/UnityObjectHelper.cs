@@ -6,14 +6,12 @@ public class UnityObjectHelper
 {
     public static T FindObjectByType<T>() where T : UnityEngine.Object
 	{
-		var type = typeof(T);
-        return UnityEngine.Object.FindObjectOfType(type) as T;
+        return UnityEngine.Object.FindObjectOfType(typeof(T)) as T;
 	}
 
     public static T[] FindObjectsByType<T>() where T : UnityEngine.Object
 	{
-		var type = typeof(T);
-        return UnityEngine.Object.FindObjectsOfType(type) as T[];
+        return UnityEngine.Object.FindObjectsOfType(typeof(T)) as T[];
 	}
 
     public static List<T> FindObjectsByTypeAsList<T>() where T : UnityEngine.Object
