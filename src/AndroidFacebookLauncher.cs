@@ -5,7 +5,7 @@ public class AndroidFacebookLauncher {
 	/**
 	 * Launch the facebook native app for the given URL.
 	 *
-	 * This behaves the same as Application.OpenUrl except that it will attempt to launch the Facebook
+	 * This behaves the same as Application.OpenURL except that it will attempt to launch the Facebook
 	 * native app instead of a browser where applicable. If the facebook app is unavailable, it will use
 	 * a browser.
 	 * Returns whether a url was successfully launched.
