@@ -264,10 +264,10 @@ public class PagedSwipeContainer : DispatchingMonoBehaviour
 					else
 					{
 						var dragDir = movement;
-						var vertDir = new Vector3(movement.x, 0, 0);
+						var horizontalDir = new Vector3(movement.x, 0, 0);
 						dragDir.Normalize();
-						vertDir.Normalize();
-						var angle = Vector3.Angle(dragDir, vertDir);
+						horizontalDir.Normalize();
+						var angle = Vector3.Angle(dragDir, horizontalDir);
 
 						if (angle < 20F)
 						{
