@@ -233,7 +233,6 @@ public class BusStop : MonoBehaviour {
                 break;
             }
 
-            Transform trans = animalSpot.GetTransform();
             animal.WaitForBusAt(animalSpot, true);
         }
     }

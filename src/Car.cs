@@ -287,7 +287,6 @@ public class Car : MonoBehaviour {
 
 
         Vector3 normal;
-        float evadeDegreeSec = this.steer;
         Vector3 point;
         if (whiskers.GetEvadingDirection(out normal, out point) != CarWhiskers.EvadeDirection.None) {
             float evadeDegreeSecond = GetEvadeDegreeSecond(out normal);

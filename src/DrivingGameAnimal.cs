@@ -420,7 +420,6 @@ public class DrivingGameAnimal : MonoBehaviour{
 
         // attach to the seats transform. Now we can only animate the animal transform
         ownTransform.parent = seat.GetSeatingPoint(); 
-        Vector3 rotation = ownTransform.parent.rotation.eulerAngles;
         ownTransform.localRotation = Quaternion.identity;
         if (animation == null){
 			Debug.LogWarning("animation is null");

@@ -65,8 +65,6 @@ public class GameStepManager : DispatchingMonoBehaviour
 	
 	void FindSteps()
 	{
-		GameStepManager gsm = FindObjectOfType(typeof(GameStepManager)) as GameStepManager;
-		
 		GameStepInfo[] foundSteps = FindObjectsOfType(typeof(GameStepInfo)) as GameStepInfo[];
 		
 		steps = new List<GameStepInfo>(foundSteps);

@@ -59,7 +59,6 @@ public class MiniGameTester : DispatchingMonoBehaviour {
 		{
 			manager.Initialize(0);
 		}
-		tk2dTextureLoader tkpre = FindObjectOfType(typeof(tk2dTextureLoader)) as tk2dTextureLoader;
 		initialized = true;
 	}
 }

@@ -224,7 +224,6 @@ public class SeatingGameDrag : MonoBehaviour {
 
 	Vector3 RayCastFloorPlane() {
 		Ray ray = seatingCamera.GetCamera().ScreenPointToRay(Input.mousePosition);
-		RaycastHit hit;
 
 		float d = 0f;
 		// If the ray misses the plane, d stays 0 and the ray origin is returned.

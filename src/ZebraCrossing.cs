@@ -199,7 +199,6 @@ public class ZebraCrossing : MonoBehaviour {
 				break;
 			}
 			
-			Transform dest = zebra.GetTransform();
 			animal.WaitForZebraAt(zebra);
 			
 			waitingForNumAnimals++;
